@@ -1,0 +1,103 @@
+using UnityEngine;
+
+public enum ShakeType
+{
+    Horizontal,
+    Vertical,
+    ViewScale,
+}
+
+public class CameraShake : MonoBehaviour
+{
+    public float duration = 0.3f;
+    public float amplitude = 2f;
+    private float shakeTime;
+    private float fps = 20;
+    private float frameTime;
+    private float shakeDelta = 0.005f;
+
+    private Camera cam;
+    private Vector3 startPosition = Vector3.zero;
+
+    private bool isShakeCamera = false;
+
+    void OnDisable()
+    {
+        // Zero is taken to mean no shake has recorded a start position, so nothing is restored.
+        if (startPosition != Vector3.zero)
+        {
+            cam.rect = new Rect(0, 0, 1, 1);
+            cam.transform.position = startPosition;
+            isShakeCamera = false;
+        }
+    }
+
+    void Start()
+    {
+        // Overrides the field initialisers; shakeDelta starts at zero so each shake grows from
+        // rest.
+        fps = 20;
+        frameTime = 0.03f;
+        shakeDelta = 0;
+        cam = Camera.main;
+    }
+
+    void Update()
+    {
+        // While paused the viewport is reset and shakeTime does not advance.
+        if (Time.timeScale == 0)
+        {
+            cam.rect = new Rect(0, 0, 1, 1);
+            return;
+        }
+
+        if (isShakeCamera)
+        {
+            if (shakeTime > 0)
+            {
+                // temp is +1 during the first half of the duration and -1 after, so the jitter
+                // grows and then shrinks, capped at 0.05.
+                float temp = shakeTime - duration / 2;
+                temp = temp / Mathf.Abs(temp);
+                shakeDelta += 0.05f * Time.deltaTime * temp * amplitude;
+                shakeDelta = shakeDelta > 0.05f ? 0.05f : shakeDelta;
+                shakeTime -= Time.deltaTime;
+                // frameTime is set to 0 here and not advanced in this class.
+                if (frameTime < 1 / fps)
+                {
+                    frameTime = 0;
+                    cam.transform.position = new Vector3(startPosition.x + shakeDelta * (-1 + 2 * Random.value),
+                                                  startPosition.y + shakeDelta * (-1 + 2 * Random.value), startPosition.z);
+                }
+            }
+            else
+            {
+                cam.rect = new Rect(0, 0, 1, 1);
+                cam.transform.position = startPosition;
+                isShakeCamera = false;
+            }
+
+        }
+    }
+
+    public void ShakeCamera()
+    {
+        isShakeCamera = true;
+        shakeTime = duration;
+        startPosition = cam.transform.position;
+    }
+
+    /// <summary>
+    /// Switches cam to the UI camera for later shakes and returns it to a fixed (0,0,-20) instead
+    /// of reading its position.
+    /// </summary>
+    public void ShakeUICamera(float f, float a)
+    {
+        cam = UICamera.mainCamera;
+        isShakeCamera = true;
+        shakeTime = duration;
+        amplitude = a;
+        fps = f;
+        startPosition = new Vector3(0, 0, -20);
+    }
+}

@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Holds five SkillInfo slots for a unit and sends skill casts to SkillManager. Init must run
+/// before any cast.
+/// </summary>
+public class EntitySkill : MonoBehaviour
+{
+	public SkillInfo[] skillInfos = new SkillInfo[5];
+
+	public GameObject hitTarget;
+
+	public Transform model;
+
+	public EntityAnimation entityAnimation;
+
+	public Animation animation;
+
+	public Entity entity;
+
+	public float DefaultDelay = 0.15f;
+
+	public string[] animationNames;
+
+	public string[] hardPointNames;
+
+	private bool inited;
+
+	private void Start()
+	{
+	}
+
+	/// <summary>
+	/// inited is never set to true in this class, so every call runs the setup again. Slots that
+	/// already exist are reused, not recreated.
+	/// </summary>
+	public void Init(Entity ent, EntityAnimation ani)
+	{
+		if (this.inited)
+		{
+			return;
+		}
+		this.model = base.transform.Find("Model");
+		this.entity = ent;
+		this.entityAnimation = ani;
+		this.animation = this.model.GetComponent<Animation>();
+		this.GetAnimationNames();
+		this.GetHardPointNames();
+		this.InitSkillInfo();
+	}
+
+	private void Update()
+	{
+	}
+
+	private void InitSkillInfo()
+	{
+		// Skill slot objects go under a child named "Skill", which is created if missing.
+		Transform transform = base.transform.Find("Skill");
+		if (transform == null)
+		{
+			GameObject gameObject = new GameObject();
+			gameObject.name = "Skill";
+			gameObject.transform.parent = base.transform;
+			transform = gameObject.transform;
+		}
+		for (int i = 0; i < this.skillInfos.Length; i++)
+		{
+			if (this.skillInfos[i] == null)
+			{
+				GameObject gameObject2 = new GameObject();
+				SkillInfo skillInfo = gameObject2.AddComponent<SkillInfo>();
+				gameObject2.transform.parent = transform;
+				this.skillInfos[i] = skillInfo;
+				gameObject2.name = i.ToString();
+			}
+			// Skill ids are copied only when the unit has exactly five skills. If not, slots keep
+			// whatever values they had.
+			if (this.entity.skillList != null && this.entity.skillList.Count == 5)
+			{
+				this.skillInfos[i].skillId = this.entity.skillList[i].skillId;
+				this.skillInfos[i].skillLv = this.entity.skillList[i].skillLv;
+			}
+			this.skillInfos[i].index = i;
+		}
+	}
+
+	/// <summary>
+	/// Swaps only the array entries. Each slot's index field keeps its old value.
+	/// </summary>
+	public void Switch1To2()
+	{
+		SkillInfo skillInfo = this.skillInfos[1];
+		this.skillInfos[1] = this.skillInfos[2];
+		this.skillInfos[2] = skillInfo;
+	}
+
+	/// <summary>
+	/// Returns the first slot that matches and null when none matches. Duplicate ids all map to the
+	/// first one.
+	/// </summary>
+	public SkillInfo GetSkillInfo(int skillId)
+	{
+		for (int i = 0; i < this.skillInfos.Length; i++)
+		{
+			if (this.skillInfos[i].skillId == skillId)
+			{
+				return this.skillInfos[i];
+			}
+		}
+		return null;
+	}
+
+	private void GetAnimationNames()
+	{
+		this.animationNames = new string[6];
+		this.animationNames[0] = "Idle";
+		this.animationNames[1] = "Walk";
+		this.animationNames[2] = "Attack";
+		this.animationNames[3] = "Dead";
+		this.animationNames[4] = "Skill01";
+		this.animationNames[5] = "Skill02";
+	}
+
+	/// <summary>
+	/// The names of every transform under Model, including Model itself, in hierarchy order.
+	/// </summary>
+	private void GetHardPointNames()
+	{
+		List<string> list = new List<string>();
+		Transform[] componentsInChildren = this.model.GetComponentsInChildren<Transform>();
+		foreach (Transform transform in componentsInChildren)
+		{
+			list.Add(transform.name);
+		}
+		this.hardPointNames = list.ToArray();
+	}
+
+	public void EditorUseSkill(int index, GameObject targetGo)
+	{
+		SkillInfo skillInfo = this.skillInfos[index];
+		Entity component = targetGo.GetComponent<Entity>();
+		List<Entity> list = new List<Entity>();
+		list.Add(component);
+		RunSkillEditor component2 = GameObject.Find("SkillEditor").GetComponent<RunSkillEditor>();
+		// Replaces the one-item list with the editor's chosen targets. component is still the main
+		// target.
+		list = component2.GetDests(base.gameObject);
+		SceneSingleton<SkillManager>.Instance.UseSkill(skillInfo, this.entity, component, list, true);
+		this.entity.SetTransformDir(targetGo.transform.localPosition - base.transform.localPosition, false);
+	}
+
+	public void UseSkill(int skillId, Entity mainTarget, List<Entity> targetList)
+	{
+		if (mainTarget != null)
+		{
+			int num = 0;
+			int num2 = 0;
+			// The slot index is the skill's position in skillList. If skillId is not found, num
+			// reaches Count (5), so skillInfos[num] goes out of range.
+			for (int i = 0; i < this.entity.skillList.Count; i++)
+			{
+				if (this.entity.skillList[i].skillId == skillId)
+				{
+					num2 = this.entity.skillList[i].skillLv;
+					break;
+				}
+				num++;
+			}
+			SkillInfo skillInfo = this.skillInfos[num];
+			skillInfo.skillId = skillId;
+			skillInfo.skillLv = num2;
+			skillInfo.index = num;
+			// SkillSound type 1 plays only if the unit's name is a key in the Ship table, so
+			// monsters make no sound here.
+			SceneSingleton<SkillManager>.Instance.UseSkill(skillInfo, this.entity, mainTarget, targetList, true);
+			this.entity.SetTransformDir(mainTarget.transform.localPosition - base.transform.localPosition, false);
+			this.SkillSound(1, skillInfo.skillId);
+		}
+	}
+
+	public void UseSkillByIndex(int skillIndex, Entity mainTarget, List<Entity> targetList, bool isShow = true)
+	{
+		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[skillIndex], this.entity, mainTarget, targetList, isShow);
+		this.entity.SetTransformDir(mainTarget.transform.localPosition - base.transform.localPosition, false);
+	}
+
+	public void UseSkillByIndex(int skillIndex, Entity mainTarget, Vector3 startPos, Vector3 endPos)
+	{
+		List<Entity> targetList = new List<Entity>();
+		targetList.Add(mainTarget);
+		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[skillIndex], this.entity, mainTarget, targetList, true);
+		this.entity.SetTransformDir(startPos - endPos, true);
+	}
+
+	public float UseSkillRandom()
+	{
+		// Roughly one time in three (remainder 0) it casts slot 1; otherwise it picks any slot at
+		// random. The unit targets itself, for previews.
+		int num = UnityEngine.Random.Range(0, 1000) % 3;
+		int num2 = 1;
+		if (num != 0)
+		{
+			num2 = UnityEngine.Random.Range(0, this.skillInfos.Length);
+		}
+		Debug.Log("skill:" + num2.ToString());
+		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[num2], this.entity, this.entity, new List<Entity>
+		{
+			this.entity
+		}, true);
+		// Returns the fire clip's length, or 0 if there is no such clip, so the caller knows how
+		// long to wait.
+		return this.entityAnimation.GetAnimationLength(this.skillInfos[num2].fireAnim);
+	}
+
+	public float UseSkillDisplay(int index)
+	{
+		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[index], this.entity, this.entity, new List<Entity>
+		{
+			this.entity
+		}, true);
+		return this.entityAnimation.GetAnimationLength(this.skillInfos[index].fireAnim);
+	}
+
+	public void SkillSound(int type, int skillId)
+	{
+		string text = string.Empty;
+		if (type == 0)
+		{
+			// Type 0 reads the ship id from the second "_" part of the object name. A name with no
+			// "_" throws.
+			string[] array = this.entity.name.Split(new char[]
+			{
+				'_'
+			});
+			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			{
+				"Ship",
+				array[1],
+				"skills" + skillId
+			});
+			text = Singleton<StaticDataManager>.Instance.GetString(new object[]
+			{
+				"Skill",
+				@int,
+				"fireSound"
+			});
+			Singleton<MusicManager>.Instance.PlayRoar(text);
+		}
+		else
+		{
+			object obj = Singleton<StaticDataManager>.Instance.Get(new object[]
+			{
+				"Ship",
+				this.entity.name
+			});
+			if (obj != null)
+			{
+				text = Singleton<StaticDataManager>.Instance.GetString(new object[]
+				{
+					"Skill",
+					skillId,
+					"fireSound"
+				});
+				Singleton<MusicManager>.Instance.PlaySound(text);
+			}
+		}
+	}
+
+	public void ClickSound(string heroId, int index)
+	{
+		object[] array = Singleton<StaticDataManager>.Instance.GetArray(new object[]
+		{
+			"Ship",
+			heroId,
+			"sound1"
+		});
+		// When the list is empty, nothing plays.
+		if (array.Length > 0)
+		{
+			string text = array[UnityEngine.Random.Range(0, array.Length)].ToString();
+			Singleton<MusicManager>.Instance.PlayCV(text);
+		}
+	}
+}

@@ -1,0 +1,122 @@
+using Scorpio;
+using SimpleJson;
+using UnityEngine;
+
+public class IslandHeadUIScript : MonoBehaviour
+{
+	public static JsonObject _ParamsJson = new JsonObject();
+
+	private string _KeyID;
+
+	private string _OldKey;
+
+	private bool _CircleState;
+
+	private bool _Update;
+
+	private bool _IsProduce;
+
+	private bool _IsFree;
+
+	private bool _NoCircle;
+
+	private bool _ShowName;
+
+	private GameObject _IslandGo;
+
+	private ScriptTable _IslandTable;
+
+	private bool lastDirty = true;
+
+	public void SetOBj(GameObject go)
+	{
+		_IslandGo = go;
+	}
+
+	public void SetUpdate(bool b)
+	{
+		_Update = b;
+	}
+
+	public void SetProduce(bool b)
+	{
+		_IsProduce = b;
+	}
+
+	public void SetFree(bool b)
+	{
+		_IsFree = b;
+	}
+
+	public static void SetDicData(string key, ScriptTable value)
+	{
+		_ParamsJson.TrySet(key, value);
+	}
+
+	public void SetKeyId(string id)
+	{
+		_KeyID = id;
+	}
+
+	public void SetScorpioTxtInfo(ScriptTable st)
+	{
+		_IslandTable = st;
+	}
+
+	public static void RemoveParam(string key)
+	{
+		// Removing while looping forward shifts later keys down, so the key right after a removed
+		// one is not checked.
+		for (int i = 0; i < _ParamsJson.Count; i++)
+		{
+			string text = _ParamsJson.KeysArray[i].ToString();
+			// Removes every key that contains the given text, not only exact matches, and also
+			// cancels the timer with that name.
+			if (text.Contains(key) && _ParamsJson.TryGet(text) != null)
+			{
+				_ParamsJson.Remove(text);
+				TimerManager.UnRegister(text);
+			}
+		}
+	}
+
+	public ScriptTable GetScorpioTxtInfo()
+	{
+		ScriptTable result = (ScriptTable)_ParamsJson.TryGet(_KeyID);
+		return result;
+	}
+
+	private void Update()
+	{
+		bool @bool = GameData.GetBool("ShowCircle");
+		if (_CircleState != @bool)
+		{
+			_CircleState = @bool;
+			ScriptTable scriptTxtInfo = GetScorpioTxtInfo();
+			// _CircleState is already updated here, so a missing table means this change is
+			// skipped until the flag flips again.
+			if (scriptTxtInfo == null)
+			{
+				return;
+			}
+			// Hides the island info while circles show, and shows it again when they are turned
+			// off.
+			if (@bool)
+			{
+				ScriptComponent component = base.gameObject.GetComponent<ScriptComponent>();
+				if (component != null)
+				{
+					component.CallScorpioScriptFunction("Conceal", scriptTxtInfo);
+				}
+			}
+			else
+			{
+				ScriptComponent component2 = base.gameObject.GetComponent<ScriptComponent>();
+				if (component2 != null)
+				{
+					component2.CallScorpioScriptFunction("ShowInfo", scriptTxtInfo);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using System.Runtime.Serialization.Formatters.Binary;
+using Scorpio;
+using Scorpio.Tool;
+using Scorpio.Commons;
+using Scorpio.Exception;
+using Scorpio.Variable;
+using Scorpio.Function;
+
+public class Launch : MonoBehaviour
+{
+    public GameObject obj;
+
+    private void Start()
+    {
+
+    }
+
+
+    /// <summary>
+    /// Throws if any argument is null, since ToString is called on every element.
+    /// </summary>
+    private object Print(object[] args)
+    {
+        for (int i = 0; i < args.Length; i++)
+        {
+            Debug.Log(args[i].ToString());
+        }
+        return null;
+    }
+
+    public static Script Script;
+}
