@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Scorpio;
 using SimpleJson;
-using HotfixCore;
 
 /// <summary>
 /// Projectile skill: one flying effect per target, launched in batches. flyEffList, hitCountList,

@@ -2,11 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SimpleJson;
-using Crosstales;
-using PureMVC.Patterns;
-using DG.Tweening;
-using Bighead;
-using Framework;
 
 
 /// <summary>

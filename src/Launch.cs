@@ -1,11 +1,6 @@
 using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
 using Scorpio;
-using Scorpio.Tool;
-using Scorpio.Commons;
-using Scorpio.Exception;
-using Scorpio.Variable;
-using Scorpio.Function;
 
 public class Launch : MonoBehaviour
 {

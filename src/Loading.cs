@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
 using Scorpio;
-using Scorpio.Tool;
 using UnityEngine.SceneManagement;
 
 public class Loading : MonoBehaviour

@@ -274,7 +274,7 @@ public class Op : MonoBehaviour
                 if (isOne)
                 {
                     isOne = false;
-                    CameraPos(pos[5], cameraDepth[0], mobileCamera[2], 0, false);
+                    CameraPos(this.pos[5], cameraDepth[0], mobileCamera[2], 0, false);
                 }
 
                 // Step 9 never resets time, so it runs every frame until the fade-out ends.

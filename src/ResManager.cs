@@ -4219,17 +4219,17 @@ public class ResManager : Singleton<ResManager>
 		GameObject sp01 = GameObject.Find("UI Root/Splash/Splash0").gameObject;
 		GameObject sp02 = GameObject.Find("UI Root/Splash/Splash1").gameObject;
 		sp01.SetActive(true);
-		Singleton<UIManager>.Instance.DelayFunc(delegate
+		Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 		{
 			sp02.SetActive(true);
-			Singleton<UIManager>.Instance.DelayFunc(delegate
+			Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 			{
 				sp01.SetActive(false);
 				sp02.SetActive(false);
 				this.Init();
 				this.inited = true;
-			}, 2f);
-		}, 2f);
+			}), 2f);
+		}), 2f);
 	}
 
 	public bool inited;

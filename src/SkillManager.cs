@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Scorpio;
 using SimpleJson;
-using HotfixCore;
 
 public class SkillManager : SceneSingleton<SkillManager>
 {

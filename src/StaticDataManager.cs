@@ -3,7 +3,6 @@ using SimpleJson;
 using System;
 using System.Collections.Generic;
 using Scorpio;
-using HotfixCore;
 
 /// <summary>
 /// Tables are queued in sdRes as name/body pairs and parsed either a few per frame or on demand by

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Scorpio;
-using HotfixCore;
 
 /// <summary>
 /// One countdown. The slider and labels are optional, and table is passed to the callback when the

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Scorpio;
-using message;
 using System.Text;
 
 public static class Util

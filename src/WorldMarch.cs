@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Scorpio;
 using JsonFx.Json;
-using Framework;
-using Protocol;
 using SimpleJson;
 
 public class WorldMarch : MonoBehaviour
