@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): WWW, fetching a URL: file:// and jar:file:// from disk (at once),
-// http:// through HttpClient on a background task (so the http_proxy setting points a named host at a local server).
+// http:// through HttpClient on a background task (so the http_proxy setting points a named host at a local server);
+// a request still running when a later frame asks for it is waited for, so results come on a fixed frame.
 using System;
 using System.IO;
 using System.Net;
@@ -22,6 +23,8 @@ namespace UnityEngine
         string failure;
         long received, length;
         AssetBundle bundle;
+        Task pending;
+        int startFrame;
 
         public WWW(string url) : this(url, null) { }
 
@@ -46,7 +49,8 @@ namespace UnityEngine
             else if (url.StartsWith("http://") || url.StartsWith("https://"))
             {
                 HttpClient http = Client();
-                Task.Run(() => Download(http));
+                startFrame = Time.frameCount;
+                pending = Task.Run(() => Download(http));
             }
             else
             {
@@ -105,9 +109,16 @@ namespace UnityEngine
             done = true;
         }
 
-        public override bool keepWaiting => !done;
+        bool Done()
+        {
+            if (!done && pending != null && Time.frameCount > startFrame)
+                pending.Wait();
+            return done;
+        }
 
-        public bool isDone => done;
+        public override bool keepWaiting => !Done();
+
+        public bool isDone => Done();
 
         public float progress => done ? 1f : length > 0 ? (float)received / length : 0f;
 

@@ -1,0 +1,53 @@
+using UnityEngine;
+
+/// <summary>
+/// One live T for the whole game: Instance finds the T in the scene or creates a GameObject named
+/// after T with T added, kept across scene loads. A destroyed instance (Unity == null) is found or
+/// created again.
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = Object.FindObjectOfType<T>();
+				if (instance == null)
+				{
+					GameObject go = new GameObject(typeof(T).Name);
+					Object.DontDestroyOnLoad(go);
+					instance = go.AddComponent<T>();
+				}
+			}
+			return instance;
+		}
+	}
+}
+
+/// <summary>
+/// One live T for the current scene: as Singleton, but its object is unloaded with the scene.
+/// </summary>
+public class SceneSingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = Object.FindObjectOfType<T>();
+				if (instance == null)
+				{
+					instance = new GameObject(typeof(T).Name).AddComponent<T>();
+				}
+			}
+			return instance;
+		}
+	}
+}
