@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Scorpio;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,28 @@ public abstract class EngineTest : IDisposable
         PlayerLoop.DataPath = Dir("Data");
         PlayerLoop.StreamingAssetsPath = Dir("StreamingAssets");
         PlayerLoop.PersistentDataPath = Dir("Persistent");
+        GameData.usingLocalRes = true;
+        Launch.Script = new Script();
+    }
+
+    /// <summary>A Scorpio table standing for one of the game's scripts: key/value pairs, functions as ScorpioFunction.</summary>
+    protected static ScriptTable Table(params object[] keyValues)
+    {
+        var table = new ScriptTable(Launch.Script);
+        for (int i = 0; i < keyValues.Length; i += 2) table.SetValue(keyValues[i], keyValues[i + 1]);
+        return table;
+    }
+
+    /// <summary>Queues a static data table (JSON text) the way ResManager hands tables on.</summary>
+    protected static void Data(string table, string json)
+    {
+        Singleton<StaticDataManager>.Instance.ReadStaticData(table, json);
+    }
+
+    /// <summary>Writes a file under the engine's Resources folder (a view is a .prefab JSON file).</summary>
+    protected string Resource(string path, string text)
+    {
+        return Write(Path.Combine("Resources", path), text);
     }
 
     protected string Dir(string name)
