@@ -8,7 +8,7 @@ public class Launch : MonoBehaviour
 
     private void Start()
     {
-
+        Singleton<ResManager>.Instance.Run();
     }
 
 

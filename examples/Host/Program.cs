@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using UnityEngine;
 
-// The engine's part: points the engine stand-in at the shipped Assets/ folder and runs frames.
+// The engine's part: points the engine stand-in at the shipped Assets/ folder, creates the start objects
+// as the start scene holds them, and runs frames until the start has reached UIManager.Init.
 class Program
 {
     static void Main(string[] args)
@@ -12,8 +13,25 @@ class Program
         PlayerLoop.DataPath = assets;
         PlayerLoop.StreamingAssetsPath = Path.Combine(assets, "StreamingAssets");
         PlayerLoop.PersistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-persistent")).FullName;
-        int frames = args.Length > 0 ? int.Parse(args[0]) : 10;
-        for (int i = 0; i < frames; i++) PlayerLoop.RunFrame(1f / 30f);
-        Console.WriteLine("ran " + Time.frameCount + " frames, " + Time.time.ToString("0.00") + " s");
+
+        UnityEngine.Object.Instantiate(Resources.Load("Start/Main Camera")).name = "Main Camera";
+        UnityEngine.Object.Instantiate(Resources.Load("Start/UI Root")).name = "UI Root";
+        new GameObject("Launch").AddComponent<Launch>();
+
+        int limit = args.Length > 0 ? int.Parse(args[0]) : 300;
+        UIManager ui = null;
+        while (Time.frameCount < limit && (ui == null || ui.uiRoot == null))
+        {
+            PlayerLoop.RunFrame(1f / 30f);
+            ui = UnityEngine.Object.FindObjectOfType<UIManager>();
+        }
+
+        var data = Singleton<ResManager>.Instance.staticData;
+        Console.WriteLine("frames run: " + Time.frameCount);
+        Console.WriteLine("static data tables: " + string.Join(", ", data.Keys));
+        Console.WriteLine("text 20000001: " + GameData.GetTextById(20000001));
+        Console.WriteLine(ui != null && ui.uiRoot != null
+            ? "UIManager.Init: UI Root sized " + ui.uiRoot.manualWidth + "x" + ui.uiRoot.manualHeight
+            : "UIManager.Init not reached");
     }
 }
