@@ -24,10 +24,10 @@ public class CSV
         // more breaks in a row still leave empty rows.
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
+        if (!text.EndsWith("\n")) text += "\n";
         string[] rows = text.Split(new char[] { '\n' });
 
-        // The last split element is dropped, assuming the text ends with a newline; otherwise the
-        // final row is lost. Empty text makes table[0] below throw.
+        // A line break ends the text, so the last split element is empty and is dropped.
         table = new string[rows.Length - 1][];
         for (int i = 0; i < rows.Length - 1; i++)
         {
@@ -49,6 +49,7 @@ public class CSV
 
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
+        if (!text.EndsWith("\n")) text += "\n";
         string[] rows = text.Split(new char[] { '\n' });
 
         table = new string[rows.Length - 1][];
@@ -106,6 +107,7 @@ public class CSV
         text = (textass as TextAsset).text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
+        if (!text.EndsWith("\n")) text += "\n";
         string[] rows = text.Split(new char[] { '\n' });
 
         table = new string[rows.Length - 1][];

@@ -29,9 +29,9 @@ public static class GameTime
         if (result != null && _Ping == 0)
         {
             double time = Convert.ToDouble(result);
-            // Offset = server time in ms minus local time in ms, so local time plus this offset
-            // gives server time.
-            _Ping = (time * 1000) - (DateTime.Now - DateTime_1970).TotalMilliseconds;
+            // Offset = server time in ms minus the device's UTC time in ms, so UTC time plus this
+            // offset gives server time.
+            _Ping = (time * 1000) - (DateTime.UtcNow - DateTime_1970).TotalMilliseconds;
         }
     }
 
@@ -359,10 +359,9 @@ public static class GameTime
     {
         DateTime nowTime = CurServerDateTime();
         DateTime toTime;
-        int nHour = nowTime.Hour;
-        // If the target hour has already been reached today, the countdown runs to that time
+        // If the target time has already been reached today, the countdown runs to that time
         // tomorrow.
-        if (nHour >= targetHour)
+        if (nowTime.TimeOfDay >= new TimeSpan(targetHour, minute, second))
         {
             DateTime tDate = nowTime.AddDays(1);
             toTime = new DateTime(tDate.Year, tDate.Month, tDate.Day, targetHour, minute, second);

@@ -77,7 +77,7 @@ public class MusicManager : Singleton<MusicManager>
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Sound", single2);
+			PlayerPrefs.SetFloat("Voice", single2);
 		}
 		if (PlayerPrefs.HasKey("Roar"))
 		{
@@ -85,7 +85,7 @@ public class MusicManager : Singleton<MusicManager>
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Sound", single1);
+			PlayerPrefs.SetFloat("Roar", single1);
 		}
 		// Each setter also writes its value back to PlayerPrefs, so applying settings always
 		// persists them too.
@@ -171,7 +171,7 @@ public class MusicManager : Singleton<MusicManager>
 	public void RoarVolume(float v)
 	{
 		this.roarVolume = v;
-		PlayerPrefs.SetFloat("Voice1", v);
+		PlayerPrefs.SetFloat("Roar", v);
 		this.sound3.loop = false;
 		this.sound3.volume = v * 1f;
 	}
@@ -180,7 +180,7 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		music.Play();
 		music.pitch = 1f;
-		music.loop = true;
+		music.loop = loop;
 		Fade fade = new Fade(music, 1f, true);
 		this.fadings.Add(fade);
 	}
@@ -200,13 +200,13 @@ public class MusicManager : Singleton<MusicManager>
 		if (Singleton<ResManager>.Instance.GetSound(name) != null)
 		{
 			this.music.clip = Singleton<ResManager>.Instance.GetSound(name);
-			this.FadeIn(this.music, 1f, true);
+			this.FadeIn(this.music, 1f, loop);
 		}
 		else
 		{
 			Singleton<ResManager>.Instance.PreLoadSound(name, () => {
 				this.music.clip = Singleton<ResManager>.Instance.GetSound(name);
-				this.FadeIn(this.music, 1f, true);
+				this.FadeIn(this.music, 1f, loop);
 			});
 			Singleton<ResManager>.Instance.BeginLoad(true);
 		}

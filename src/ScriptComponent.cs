@@ -15,6 +15,18 @@ public class ScriptComponent : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A component that comes with a view hosts the script named by package: the script global of
+	/// that name, as ResManager keeps its scripts.
+	/// </summary>
+	void Awake()
+	{
+		if (table == null && !string.IsNullOrEmpty(package) && Launch.Script != null)
+		{
+			table = Launch.Script.GetValue(package) as ScriptTable;
+		}
+	}
+
+	/// <summary>
 	/// The table's functions are called through their own script, so script is not kept.
 	/// </summary>
 	public void Initialize(Script script, ScriptTable table)

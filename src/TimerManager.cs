@@ -107,6 +107,8 @@ public class TimerManager : Singleton<TimerManager>
     public static void Register(float leftTime, float totalTime, object callback, string timerId,
         GameObject slider, UILabel timeTxt, ScriptTable st, UILabel islandLabel = null)
     {
+        // The instance's Update ticks timerList, so it is created with the first timer.
+        _ = Instance;
         if (timerList.ContainsKey(timerId))
         {
             timerList.Remove(timerId);

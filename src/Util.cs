@@ -459,9 +459,7 @@ public static class Util
 			return;
 		}
 		
-		// transform.rotation.x and .y are quaternion components, not Euler angles, so the X and Y
-		// values passed to Euler are not the current angles.
-		obj.transform.rotation = Quaternion.Euler(obj.transform.rotation.x, obj.transform.rotation.y, z);
+		obj.transform.rotation = Quaternion.Euler(obj.transform.eulerAngles.x, obj.transform.eulerAngles.y, z);
 	}
 	public static void SetRotationY(GameObject obj, float y)
 	{
@@ -470,7 +468,7 @@ public static class Util
 			return;
 		}
 		
-		obj.transform.rotation = Quaternion.Euler(obj.transform.rotation.x, y, obj.transform.rotation.z);
+		obj.transform.rotation = Quaternion.Euler(obj.transform.eulerAngles.x, y, obj.transform.eulerAngles.z);
 	}
 	
 	public static Vector3 GetPos( GameObject obj )
@@ -878,8 +876,7 @@ public static class Util
         }
 
         // Zeller-style weekday formula: January and February count as months 13 and 14 of the
-        // previous year. The "% 7 + 1" maps Saturday to 1, Sunday to 2 and so on through Friday to
-        // 7, which is a different numbering from CaculateWeekDay.
+        // previous year. The "% 7 + 1" gives Monday 1 through Sunday 7, as CaculateWeekDay does.
         int result = (day + 2 * month + 3 * (month + 1) / 5 + year + year / 4 - year / 100 + year / 400) % 7 + 1;
 
         return result;

@@ -971,10 +971,10 @@ public class SoundInfo
 	public void Update()
 	{
 		life+=UnityEngine.Time.deltaTime;
-		// Once life reaches 0.5 seconds, the play count is cleared on every Update.
+		// Every 0.5 seconds the play count is cleared and a new period starts.
 		if(life>=0.5f)
 		{
-			
+			life = 0;
 			cnt = 0;
 		}
 	}

@@ -16,4 +16,14 @@ public class CsvTests
         Assert.Equal("c", csv.ToJson().TryGet("1", "2", "name"));
         Assert.Equal("d", csv.ToJson("2")["name"]);
     }
+
+    [Fact]
+    public void KeepsTheLastRowWithoutAFinalLineBreak()
+    {
+        var csv = new CSV();
+        csv.Load("url", "id,name\r\n1,a\r\n2,b");
+
+        Assert.Equal(2, csv.GetRowCount());
+        Assert.Equal("b", csv.Get("name", "2"));
+    }
 }
