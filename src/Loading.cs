@@ -255,7 +255,7 @@ public class Loading : MonoBehaviour
                 int _Actcount = acType.Count;
                 for (int j = 0; j < _Actcount; j++)
                 {
-                    int type = Singleton<StaticDataManager>.Instance.GetInt(new object[] { "Activity", j, "type" });
+                    int type = Singleton<StaticDataManager>.Instance.GetInt(new object[] { "Activity", j + 1, "type" });
                     if (Convert.ToInt32(value[0]) == type)
                     {
                         over = true;

@@ -841,7 +841,7 @@ public class ResManager : Singleton<ResManager>
 			this.GetLocalUnit(name);
 			return this._units[name];
 		}
-		GameObject gameObject = (GameObject)this._LoadAssetRes("unit", name);
+		GameObject gameObject = (GameObject)this._LoadAssetRes("unit", name.Substring(name.LastIndexOf('/') + 1));
 		return gameObject;
 	}
 
@@ -958,7 +958,7 @@ public class ResManager : Singleton<ResManager>
 			break;
 		case 1:
 			flag = this.IsStaticDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			if (!flag && flag2 && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1090,7 +1090,7 @@ public class ResManager : Singleton<ResManager>
 			break;
 		case 7:
 			flag = this.IsScriptDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			if (!flag && flag2 && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -2321,7 +2321,7 @@ public class ResManager : Singleton<ResManager>
 
 	public void WriteFile(string fullPath, byte[] bytes)
 	{
-		FileStream fileStream = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+		FileStream fileStream = new FileStream(fullPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
 		fileStream.Write(bytes, 0, bytes.Length);
 		fileStream.Close();
 	}
@@ -3679,6 +3679,11 @@ public class ResManager : Singleton<ResManager>
 		if (this._abMap.ContainsKey(text))
 		{
 			this._abMap[text].Unload(unloadAllLoadedObjects);
+			this._abMap.Remove(text);
+			if (unloadAllLoadedObjects)
+			{
+				this._objMap.Remove(text);
+			}
 		}
 	}
 
@@ -3850,11 +3855,7 @@ public class ResManager : Singleton<ResManager>
 		try
 		{
 			StreamReader streamReader = new StreamReader(file_path);
-			string text = string.Empty;
-			while (!streamReader.EndOfStream)
-			{
-				text += streamReader.ReadLine();
-			}
+			string text = streamReader.ReadToEnd();
 			streamReader.Close();
 			result = text;
 		}
@@ -3984,6 +3985,11 @@ public class ResManager : Singleton<ResManager>
 			int version = GameData.localVersion + 1;
 			this.curWWW = new WWW(this.webResUrl + version + ".zip");
 			yield return this.curWWW;
+			if (this.curWWW.error != null)
+			{
+				this.ShowNetErrorUI(this.curWWW.error);
+				yield break;
+			}
 			this.curDowloadCnt++;
 			File.WriteAllBytes(this._persistentUrl + version + ".zip", this.curWWW.bytes);
 			ArrayList fileNames = Zip.UnpackFiles(this._persistentUrl + version + ".zip", this._persistentUrl);

@@ -120,7 +120,7 @@ namespace UnityEngine
 
         public bool isDone => Done();
 
-        public float progress => done ? 1f : length > 0 ? (float)received / length : 0f;
+        public float progress => Done() ? 1f : length > 0 ? (float)received / length : 0f;
 
         public string error => done ? failure : null;
 
