@@ -158,6 +158,7 @@ public class WorldMap : MonoBehaviour
         }
         else
         {
+            disabledIslandHead.Remove(obj);
             Destroy(obj);
         }
     }

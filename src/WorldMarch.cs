@@ -131,6 +131,7 @@ public class WorldMarch : MonoBehaviour
             lr.SetPosition(0, startPos);
             lr.SetPosition(1, endPos);
             Transform tranBox = this.transform.Find("Box");
+            tranBox.gameObject.SetActive(true);
             // The box collider lies along the whole route so the line can be tapped. Its length
             // equals the route length, and it is 0.5 thick.
             tranBox.transform.localPosition = (startPos + endPos) / 2;
@@ -659,7 +660,7 @@ public class WorldMarch : MonoBehaviour
                                         skillKey = "skills" + realSkillIndex;
                                     int skillId = Singleton<StaticDataManager>.Instance.GetInt("Ship", shipId.ToString(), skillKey);
                                     string sound = Singleton<StaticDataManager>.Instance.GetString("Skill", skillId.ToString(), "fireSound");
-                                    Singleton<MusicManager>.Instance.StereoMusic(marchInfo.TryGet("playerId").ToString(), modelGo, "SE/" + sound, false, 1f, 19.0f);
+                                    Singleton<MusicManager>.Instance.StereoMusic(marchInfo.TryGet("playerId").ToString(), modelGo, "SE/" + sound, false, 19.0f, 1f);
 
                                     float animationLength = ship.entityAni.GetAnimationLength(ship.entitySkill.skillInfos[realSkillIndex].fireAnim);
                                     fireTime = Time.realtimeSinceStartup + animationLength;

@@ -427,6 +427,10 @@ public class WorldUnit : MonoBehaviour
             // A unit without a model stops updating entirely.
             enabled = false;
         }
+        else
+        {
+            enabled = true;
+        }
     }
 
     void OnDestroy()
