@@ -65,9 +65,7 @@ public class IslandHeadUIScript : MonoBehaviour
 
 	public static void RemoveParam(string key)
 	{
-		// Removing while looping forward shifts later keys down, so the key right after a removed
-		// one is not checked.
-		for (int i = 0; i < _ParamsJson.Count; i++)
+		for (int i = _ParamsJson.Count - 1; i >= 0; i--)
 		{
 			string text = _ParamsJson.KeysArray[i].ToString();
 			// Removes every key that contains the given text, not only exact matches, and also

@@ -194,10 +194,8 @@ using Scorpio;
 		}
 		// 显式移动 move and call back
 		if(GameData.GetBool("OnCamMove")){
-			// The counter reaches -1 only after moveCnt + 1 steps have run, so the camera moves
-			// one extra step past delta.
 			moveCnt --;
-			if(moveCnt < 0){
+			if(moveCnt <= 0){
 				GameData.SetBool("OnCamMove", false);
 				if (onMoveDone != null) {
 					// The callback runs before it is cleared, so a callback that starts a new

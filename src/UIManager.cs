@@ -451,7 +451,7 @@ public class UIManager : Singleton<UIManager>
         int uiCount = uiQueue.Count;
         for (int i = 0; i < uiCount; i++)
         {
-            if (uiQueue[i] != "newUserUI")
+            if (uiQueue[i] != "NewUserUI")
             {
                 ShowUI(uiQueue[i]);
             }
@@ -604,7 +604,7 @@ public class UIManager : Singleton<UIManager>
         {
             for (int i = 0; i < uiQueue.Count; i++)
             {
-                if (uiQueue[i] != "hideall" && uiQueue[i] != "destroyall" && uiQueue[i] != "newUserUI")
+                if (uiQueue[i] != "hideall" && uiQueue[i] != "destroyall" && uiQueue[i] != "NewUserUI")
                     ShowUI(uiQueue[i]);
             }
         }
@@ -720,14 +720,14 @@ public class UIManager : Singleton<UIManager>
             }
             else
             {   
-                if (!uiQueue.Contains(name) && name != "newUserUI")
+                if (!uiQueue.Contains(name) && name != "NewUserUI")
                 {
                     uiQueue.Add(name);
                 }
 
                 //开始一个新的界面
                 uiQueue.Remove(name);
-                if (name != "newUserUI")
+                if (name != "NewUserUI")
                 {
                     uiQueue.Add(name);
                 }
@@ -1394,7 +1394,7 @@ public class UIManager : Singleton<UIManager>
         GameObject maxObj = null;
         foreach (KeyValuePair<string, GameObject> p in UIs)
         {
-            if (p.Value.activeSelf == true && p.Key != "NoticeUI" && p.Key != "ItemEffectUI" && p.Key != "MessageUI" && p.Key != "GuideUI" && p.Key != "newUserUI")
+            if (p.Value.activeSelf == true && p.Key != "NoticeUI" && p.Key != "ItemEffectUI" && p.Key != "MessageUI" && p.Key != "GuideUI" && p.Key != "NewUserUI")
             {
                 int depth = p.Value.GetComponent<UIPanel>().depth;
                 if (depth > maxDepth)
