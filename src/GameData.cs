@@ -46,9 +46,22 @@ public static class GameData
 	private static Dictionary<string, int> flags = new Dictionary<string, int>();
 	private static LuaTable luaGlobal;
 
+	private static Camera mainCamera;
+
+	/// <summary>
+	/// The scene's main camera (Camera.main), kept so that it is still reached while it is switched
+	/// off, as UIManager does under a fullscreen screen; found again once it is destroyed.
+	/// </summary>
 	public static Camera cameraMain
 	{
-		get { return Camera.main; }
+		get
+		{
+			if (mainCamera == null)
+			{
+				mainCamera = Camera.main;
+			}
+			return mainCamera;
+		}
 	}
 
 	/// <summary>
