@@ -612,6 +612,8 @@ public class UiHeadScriptTests : UiTest
     public void U7_IslandHeadFollowsTheCircleFlagAndDropsAGridsParams()
     {
         Head("IslandHeadUI", "IslandHeadUIScript", "", "Conceal", "ShowInfo");
+        IslandHeadUIScript._ParamsJson = new SimpleJson.JsonObject();
+        GameData.SetBool("ShowCircle", false);
         GameObject head = UI.CreateIcon("IslandHeadUI");
         IslandHeadUIScript script = head.GetComponent<IslandHeadUIScript>();
         ScriptTable info = Table("id", 1), other = Table("id", 2);
