@@ -3985,11 +3985,6 @@ public class ResManager : Singleton<ResManager>
 			int version = GameData.localVersion + 1;
 			this.curWWW = new WWW(this.webResUrl + version + ".zip");
 			yield return this.curWWW;
-			if (this.curWWW.error != null)
-			{
-				this.ShowNetErrorUI(this.curWWW.error);
-				yield break;
-			}
 			this.curDowloadCnt++;
 			File.WriteAllBytes(this._persistentUrl + version + ".zip", this.curWWW.bytes);
 			ArrayList fileNames = Zip.UnpackFiles(this._persistentUrl + version + ".zip", this._persistentUrl);

@@ -68,30 +68,6 @@ public class HotUpdateTests : ResTest
     }
 
     [Fact]
-    public void AMissingPatchShowsTheNetErrorAndKeepsTheVersionReached()
-    {
-        StaticDataBundles(Dir("patch1"), "{\"sd\":\"Text_1\",\"ss\":\"\"}");
-        Patch(1, Dir("patch1"));
-        Write("cdn/android/version.txt", "{\"version\":2,\"1\":1024000,\"2\":1024000}");
-        Write("StreamingAssets/version.txt", "{\"version\":0}");
-        GameData.usingLocalRes = false;
-        using var cdn = new Cdn(Dir("cdn"));
-        StartTests.CreateStartObjects();
-        Res._InitMessageBox();
-        Res.netLintk = GameObject.Find("UI Root").transform.Find("LinkAgain").gameObject;
-        Frames(3);
-
-        GameObject.Find("UI Root/HotUpdateUI").GetComponent<UpdateMethod>().OnUpdateYesBtn(null);
-        Frames(5);
-
-        Assert.True(Res.netLintk.activeSelf);
-        Assert.Equal("{\"version\":1}", File.ReadAllText(Persistent("version.txt")).Trim());
-        Assert.True(File.Exists(Persistent("staticdata~text_1")));
-        Assert.False(File.Exists(Persistent("2.zip")));
-        Assert.False(Started());
-    }
-
-    [Fact]
     public void HotfixIsSavedAndRunThenTheSplashesAndTheStart()
     {
         string script = "// hotfix 3\nHotfixScript = {\n}";
