@@ -75,7 +75,7 @@ public class Buff {
 			case BuffType.ChangeAtkSpeed:
                     // effectRate is in ten-thousandths, and each tick gets an equal share.
                     // Example: atkSpeed 10, rate 2000, value 1 gives (2 + 1) / 3 = 1 per tick.
-                    damage.trueDamage = (dest.curAttr.atkSpeed * effectRate / 10000f + effectValue) / intervalCount;
+                    damage.damage = (dest.curAttr.atkSpeed * effectRate / 10000f + effectValue) / intervalCount;
 				break;
 			case BuffType.ChangeLife:
                     damage.damage = (dest.life * effectRate / 10000f + effectValue) / intervalCount;
@@ -85,7 +85,7 @@ public class Buff {
 				break;
 			case BuffType.ChangeIgnoreDamage:
                     damage.trueDamage = dest.curAttr.armor/(src.curAttr.attack + dest.curAttr.armor);
-                    damage.trueDamage = (damage.damage * effectRate / 10000f + effectValue) / intervalCount;
+                    damage.trueDamage = (damage.trueDamage * effectRate / 10000f + effectValue) / intervalCount;
 				break;
 			case BuffType.ChangeAttack:
                     damage.damage = (dest.curAttr.attack * effectRate / 10000f + effectValue)/ intervalCount;

@@ -303,7 +303,7 @@ public class Entity : MonoBehaviour
     {
         // Only monsters fire rage skills on their own; other units reach powerSkill through
         // SelectSkill or an outside UsePowerSkill call.
-        if (type != "Monster")
+        if (entityType != "Monster")
             return;
 
         if (power >= 100)
@@ -438,8 +438,7 @@ public class Entity : MonoBehaviour
             targetPosition = new Vector3(transform.position.x, 0, SceneSingleton<FightManager>.Instance.enemyStartZ);
         }
 
-        // Runs every frame once the unit has arrived, not only once, because MoveToTargetPos keeps
-        // calling it.
+        // Runs once, when the unit has arrived.
         arriveCallback = delegate()
         {
             // 新手引导 加载战斗UI
@@ -481,6 +480,8 @@ public class Entity : MonoBehaviour
         }
         else
         {
+            // Arrived: the destination is cleared so the callback runs once.
+            targetPosition = Vector3.zero;
             arriveCallback();
         }
     }
@@ -766,7 +767,7 @@ public class Entity : MonoBehaviour
 
             case 4:
                 // 随机
-                int num = Mathf.FloorToInt(UnityEngine.Random.Range(0f, targetEntitys.Count));
+                int num = UnityEngine.Random.Range(0, targetEntitys.Count);
                 target = targetEntitys[num];
                 break;
 
@@ -1318,9 +1319,8 @@ public class Entity : MonoBehaviour
     {
         for (int i = 0; i < targetList.Count; i++)
         {
-            // Removing inside this forward loop shifts the list, so the buff right after a removed
-            // one is not checked.
-            for (int j = 0; j < targetList[i].buffList.Count; j++)
+            // Backwards, so removing a buff does not shift the ones still to be checked.
+            for (int j = targetList[i].buffList.Count - 1; j >= 0; j--)
             {
                 int buffState = Singleton<StaticDataManager>.Instance.GetInt("Buff", targetList[i].buffList[j].buffId, "buffType");
                 if (buffState == state)
@@ -1793,7 +1793,7 @@ public class Entity : MonoBehaviour
 
     public void ReleaseShieldEffect()
     {
-        for (int i = 0; i < buffList.Count; i++)
+        for (int i = buffList.Count - 1; i >= 0; i--)
         {
             int buffId = buffList[i].buffId;
 
@@ -1896,6 +1896,7 @@ public class Entity : MonoBehaviour
                 deadHero.revived = true;
                 deadHero.reviveTime = existTime;
 
+                deadHero.CancelInvoke("DestroySelf");
                 deadHero.gameObject.SetActive(true);
 
                 int h = Convert.ToInt32(deadHero.fightInfo.TryGet("hp"));

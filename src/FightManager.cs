@@ -5,7 +5,7 @@ using Random = UnityEngine.Random;
 
 public class FightManager : SceneSingleton<FightManager>
 {
-    const float fightTimeMax = 540;
+    float fightTimeMax = 540;
 
     int _fightPower;
     public int fightPower
@@ -318,7 +318,7 @@ public class FightManager : SceneSingleton<FightManager>
         instanceId = insId;
         friendInfo = friendHeroArray;
         enemyInfo = enemyHeroArray;
-        fightTime = timeLimit;
+        fightTime = fightTimeMax = timeLimit;
         instanceType = iType;
         // Needs instanceId, instanceType and fightPower set first, since GetAttScale reads all
         // three.
@@ -681,9 +681,9 @@ public class FightManager : SceneSingleton<FightManager>
         {
             SetAllState("Normal");
         }
-        // Timeout fires once, on the frame the clock crosses zero; the side with more total
-        // remaining life wins, and a tie goes to the enemy.
-        if (fightTime <= 0 && oldFightTime > 0)
+        // Timeout fires once, on the frame the clock crosses zero, unless the fight has already
+        // ended; the side with more total remaining life wins, and a tie goes to the enemy.
+        if (fightTime <= 0 && oldFightTime > 0 && !fightOver && !endlessFightOver)
         {
             bool win = friendTotalHP > enemyTotalHP;
             SetAllState("Ready");
@@ -805,7 +805,8 @@ public class FightManager : SceneSingleton<FightManager>
                 avgZ += liveEnemies[i].transform.position.z;
             }
             avgZ = avgZ / (liveFriends.Count + liveEnemies.Count);
-            if (GameData.cameraMain)
+            // With no ship left on the field the camera keeps FightEnd's target.
+            if (GameData.cameraMain && liveFriends.Count + liveEnemies.Count > 0)
             {
                 Vector3 currCamPos1 = GameData.cameraMain.transform.parent.position;
                 currCamPos1.z = avgZ;
@@ -1326,8 +1327,9 @@ public class FightManager : SceneSingleton<FightManager>
             for (int j = 0; j < friendInfo.Count; j++)
             {
                 SimpleJson.JsonObject objInfo = (SimpleJson.JsonObject)friendInfo[j];
-                // Matched by shipId against entity id, so every entry with that id is marked dead.
-                if (objInfo.TryGet("shipId").ToString() == hero.id.ToString())
+                // Matched by entityId (reserves not yet entered have none), so only this ship's
+                // entry is marked dead.
+                if (Convert.ToString(objInfo.TryGet("entityId")) == hero.entityId.ToString())
                 {
                     objInfo.TrySet("deadShip", 1);
                 }
@@ -1342,7 +1344,7 @@ public class FightManager : SceneSingleton<FightManager>
             for (int j = 0; j < enemyInfo.Count; j++)
             {
                 SimpleJson.JsonObject objInfo = (SimpleJson.JsonObject)enemyInfo[j];
-                if (objInfo.TryGet("shipId").ToString() == hero.id.ToString())
+                if (Convert.ToString(objInfo.TryGet("entityId")) == hero.entityId.ToString())
                 {
                     objInfo.TrySet("deadShip", 1);
                 }
@@ -1376,6 +1378,8 @@ public class FightManager : SceneSingleton<FightManager>
             fightOver = true;
         }
         isFake = false;
+        // The camera frames the end and sends the result even if no cast has started it yet.
+        cameraRepositionNow = true;
 
         fightResult.win = win;
         fightResult.flag = flag;
@@ -1384,18 +1388,19 @@ public class FightManager : SceneSingleton<FightManager>
 
         for (int j = 0; j < liveFriends.Count; j++)
         {
-            // Revived and child ships are removed from the list here, so the index steps back. A
-            // ship that is both revived and a FriendChild is removed twice, and removing the last
-            // entry leaves j pointing past the list.
+            // Revived and child ships are removed from the list here, so the index steps back and
+            // the loop goes on with the ship that moved into this place.
             if (liveFriends[j].revived)
             {
                 liveFriends[j].RemoveRevivedHero();
                 j--;
+                continue;
             }
             if (liveFriends[j].type == "FriendChild")
             {
                 liveFriends[j].RemoveRevivedHero();
                 j--;
+                continue;
             }
             liveFriends[j].HideHpBar();
         }

@@ -60,7 +60,7 @@ public class RemoteSkill : Skill
         float temp = fireTime;
         base.Update();
         maxFireDelay -= Time.deltaTime;
-        if (temp > 0 && fireTime <= 0)
+        if (temp >= 0 && fireTime < 0)
         {
             GetSkillTargetAndDelay();
             startUpdate = true;
@@ -89,7 +89,7 @@ public class RemoteSkill : Skill
                 }
                 else
                 {
-                    if (!src.HasSpacialState("Slient") || src.normalSkill != this.id)
+                    if (!src.HasSpacialState("Silent") || src.normalSkill != this.id)
                     {
                         GetSkillDamage();
                         HitTarget(i);

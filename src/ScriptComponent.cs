@@ -15,6 +15,17 @@ public class ScriptComponent : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A view's component names its script in package: the script's global table of that name.
+	/// </summary>
+	private void Awake()
+	{
+		if (table == null && package != string.Empty && Launch.Script != null)
+		{
+			table = Launch.Script.GetValue(package) as ScriptTable;
+		}
+	}
+
+	/// <summary>
 	/// The table's functions are called through their own script, so script is not kept.
 	/// </summary>
 	public void Initialize(Script script, ScriptTable table)

@@ -85,9 +85,10 @@ public class Skill
             Damage damageInfo = new Damage();
             switch (damageType)
             {
-                // Heals still add an empty Damage to keep damageList aligned with destList.
+                // Heals restore the flat value, split across flights like FixPhysical.
                 case (int)DamageType.Heal: // 治疗
                 case (int)DamageType.TrueHeal: // 真实治疗
+                    damageInfo.damage = realDamage / skillData.flyCount;
                     damageList.Add(damageInfo);
                     break;
                 case (int)DamageType.Physical: // 物理
@@ -175,12 +176,12 @@ public class Skill
 
                 if (temp >= 0 && skillData.fireEffectDelay[i] < 0)
                 {
-                    // Dizzy and Transformer suppress cast effects. Slient suppresses them only for
+                    // Dizzy and Transformer suppress cast effects. Silent suppresses them only for
                     // the source's normal skill.
                     if (src.HasSpacialState("Dizzy") || src.HasSpacialState("Transformer"))
                         continue;
 
-                    if (src.HasSpacialState("Slient") && this.src.normalSkill == this.id)
+                    if (src.HasSpacialState("Silent") && this.src.normalSkill == this.id)
                         continue;
 
                     string effectName = skillData.fireEffects[i].name;

@@ -60,7 +60,7 @@ public class SkillManager : SceneSingleton<SkillManager>
             skill.Update();
             if (skill.fireTime < 0 && oFireTime >= 0)
             {
-                // Damage is skipped only when the caster is Dizzy or Transformer, is also Slient,
+                // Damage is skipped only when the caster is Dizzy or Transformer, is also Silent,
                 // and this skill is its normalSkill.
                 if (!skill.src.HasSpacialState("Dizzy") && !skill.src.HasSpacialState("Transformer"))
                 {
@@ -69,7 +69,7 @@ public class SkillManager : SceneSingleton<SkillManager>
                 }
                 else
                 {
-                    if(!(skill.src.HasSpacialState("Slient") && skill.src.normalSkill==skill.id))
+                    if(!(skill.src.HasSpacialState("Silent") && skill.src.normalSkill==skill.id))
                     {
                         skill.GetSkillDamage();
                         skill.HitTarget();

@@ -238,7 +238,7 @@ namespace Engine
             if (m_template != null)
             {
                 //是不是循环方式的动作,如果不是,则需要,结束的时候处理方式
-                int action_index = m_template.GetActionIndex(m_actionName);
+                int action_index = m_template.GetActionIndex(action_name);
                 RenewState(action_index, t);
                 // The weapon update runs after the mesh update, using the frame index it just
                 // returned.
@@ -251,7 +251,7 @@ namespace Engine
         {
             if (m_template != null)
             {
-                int action_index = m_template.GetActionIndex(m_actionName);
+                int action_index = m_template.GetActionIndex(action_name);
                 RenewState(action_index, frame_index);
                 m_lastIndex = m_template.UpdateMesh(m_mesh, action_name, frame_index, m_lastIndex);
                 UpdateWeapon();

@@ -162,8 +162,8 @@ namespace Engine {
         }
 
         /// <summary>
-        /// Templates made here are never counted, and they are loaded by the plain name without the
-        /// "fcb/" prefix or '$' handling.
+        /// Templates made here are counted like Load's, but they are loaded by the plain name without
+        /// the "fcb/" prefix or '$' handling.
         /// </summary>
         public GameObject CreateCharacter (string name) {
             CharacterTemplate ctemplate = null;
@@ -172,8 +172,10 @@ namespace Engine {
                 ctemplate.LoadMeshSync (name);
                 ctemplate.LoadMeshAsync2 ();
                 m_templates[name] = ctemplate;
+                m_templatesCount[name] = 1;
             } else {
                 ctemplate = m_templates[name];
+                m_templatesCount[name] += 1;
             }
 
             var obj = new GameObject (name);

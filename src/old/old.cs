@@ -842,7 +842,7 @@ public class ModelManager : SceneSingleton<ModelManager>
 		foreach(KeyValuePair<string,ModelRenderTexture> et in mrTextures)
 		{
 			if(et.Value == null) {
-				mrTextures.Remove(et.Key);
+				rms.Add(et.Key);
 			} else {
 				et.Value.Clean();
 				if(et.Value.uis.Count == 0)
