@@ -55,13 +55,13 @@ public abstract class BattleTest : EngineTest
         Data("GameParams", J("{'ReducedParams':300,'attackSpeedNum':100,'intervalNum':1,'critNum':100,'precisionNum':100,'dodgeNum':100,"
             + "'Combat_parameters':1,'worldBossMoveTime':5,'animation':'op'}"));
         Data("Ship", Rows(ShipRow, "'1001':'attack':100", "'1002':'shipLocationType':150,'armor':100", "'1003':'attack':10,'speed':0",
-            "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF'", "'1006':'skills':3", "'1007':'skills':8"));
+            "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF','attack':70", "'1006':'skills':3", "'1007':'skills':8"));
         Data("Monster", Rows(MonsterRow, "'2001':'_ap':10", "'2002':'_ap':500", "'2003':'_ap':0,'_armor':100,'speed':0", "'10007':'_ap':0,'speed':0"));
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
             "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10'", "'6':'damagePercent':0,'buffId':'1','buffTarget':'2','buffProbability':'10000'",
             "'7':'specialType':6,'damagePercent':0,'targetType':1,'targetChoose':6", "'8':'specialType':9,'damageType':4,'damage':50,'targetType':1,'targetChoose':1",
             "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8"));
-        Data("Buff", Rows(BuffRow, Enumerable.Range(1, 19).Select(i => "'" + i + "':'effectType':" + i).ToArray()));
+        Data("Buff", Rows(BuffRow, Enumerable.Range(1, 19).Select(i => "'" + i + "':'effectType':" + i + (i == 10 ? ",'effect':'Ring'" : i == 4 ? ",'effectRate':10000,'effectValue':0" : "")).ToArray()));
         Data("Instance", J("{'1':{'instancePower':1000,'instancePowerCoefficient':1},'2':{'instancePower':500}}"));
         Data("EndlessTask", J("{'7':{'power':1000,'powerCoefficient':1}}"));
         Data("Text", J("{'10001101':{'text':'miss'},'10001102':{'text':'crit'}}"));
@@ -142,6 +142,14 @@ public abstract class BattleTest : EngineTest
         Fight.StartFight(insId, friends, enemies, timeLimit, type);
         Assert.True(FramesUntil(() => Fight.liveFriends.Count + Fight.liveEnemies.Count == friends.Count + Math.Min(enemies.Count, 5)
             && Fight.liveFriends.Concat(Fight.liveEnemies).All(e => e.state != "Ready"), 20), "the fight did not begin");
+    }
+
+    /// <summary>Puts a buff on dest as a skill of level 1 would.</summary>
+    protected static void Buff(int id, Entity dest, Entity src = null)
+    {
+        var skill = new Skill { id = 6 };
+        skill.skillData.skillLv = 1;
+        SceneSingleton<BuffManager>.Instance.AddBuff(id, src ?? dest, dest, skill);
     }
 
     protected static void Kill(Entity e) => e.ReduceLife(new Damage { damage = 100000 });
