@@ -35,6 +35,7 @@ namespace Engine
         private bool m_isBattle = true;
 
         private bool m_inited = false;
+        private bool m_cleared = false;
 
         public bool useClip = false;
 
@@ -50,8 +51,9 @@ namespace Engine
 
         void OnDestroy()
         {
-            // Unity's overloaded equality makes this false for an already destroyed object.
-            if (this != null)
+            // Unity's overloaded equality makes this false for an already destroyed object. An
+            // object the manager has already removed (and cleared) is not counted off again.
+            if (this != null && !m_cleared)
             {
                 Singleton<CharacterManager>.Instance.RemoveObj(this.gameObject, true);
             }
@@ -401,6 +403,7 @@ namespace Engine
 
         public void Clear()
         {
+            m_cleared = true;
             // A mesh and material created at runtime are not freed along with the GameObject, so
             // they are destroyed explicitly here.
             if (m_mesh)

@@ -55,7 +55,8 @@ public abstract class BattleTest : EngineTest
         Data("GameParams", J("{'ReducedParams':300,'attackSpeedNum':100,'intervalNum':1,'critNum':100,'precisionNum':100,'dodgeNum':100,"
             + "'Combat_parameters':1,'worldBossMoveTime':5,'animation':'op'}"));
         Data("Ship", Rows(ShipRow, "'1001':'attack':100", "'1002':'shipLocationType':150,'armor':100", "'1003':'attack':10,'speed':0",
-            "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF','attack':70", "'1006':'skills':3", "'1007':'skills':8"));
+            "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF','attack':70", "'1006':'skills':3", "'1007':'skills':8",
+            "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100"));
         Data("Monster", Rows(MonsterRow, "'2001':'_ap':10", "'2002':'_ap':500", "'2003':'_ap':0,'_armor':100,'speed':0", "'10007':'_ap':0,'speed':0"));
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
             "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10'", "'6':'damagePercent':0,'buffId':'1','buffTarget':'2','buffProbability':'10000'",
