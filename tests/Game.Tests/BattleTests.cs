@@ -19,7 +19,8 @@ public abstract class BattleTest : EngineTest
 
     protected static string J(string s) => s.Replace('\'', '"');
 
-    // Ships: 1001 plain, 1002 armoured, 1003 weak and still, 1004 remote, 1005 flying, 1006 healer, 1007 reviver.
+    // Ships: 1001 plain, 1002 armoured, 1003 weak and still, 1004 remote, 1005 flying, 1006 healer, 1007 reviver,
+    // 1008 fast and precise, 1009 a preview model.
     // Monsters: 2001 weak, 2002 strong, 2003 still and harmless. Skills: 1 attack, 2 rage, 3 heal, 4 remote,
     // 5 knock-back, 6 buff giver, 7 purge, 8 mass revive, 9 power up, 10 flying. Buff n has effectType n.
     const string ShipRow = "'shipLocationType':100,'armor':0,'attack':100,'attackSpeed':0,'crit':0,'precision':0,'dodge':0,"
@@ -56,7 +57,7 @@ public abstract class BattleTest : EngineTest
             + "'Combat_parameters':1,'worldBossMoveTime':5,'animation':'op'}"));
         Data("Ship", Rows(ShipRow, "'1001':'attack':100", "'1002':'shipLocationType':150,'armor':100", "'1003':'attack':10,'speed':0",
             "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF','attack':70", "'1006':'skills':3", "'1007':'skills':8",
-            "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100"));
+            "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100", "'1009':'animation':'ShipP'"));
         Data("Monster", Rows(MonsterRow, "'2001':'_ap':10", "'2002':'_ap':500", "'2003':'_ap':0,'_armor':100,'speed':0", "'10007':'_ap':0,'speed':0"));
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
             "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10'", "'6':'damagePercent':0,'buffId':'1','buffTarget':'2','buffProbability':'10000'",
