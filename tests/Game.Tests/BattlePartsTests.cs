@@ -131,4 +131,62 @@ public class BattlePartsTests : BattleTest
         Assert.True(hero == null);
         Assert.NotNull(models.GetHeroModel("1001"));
     }
+
+    Op OpScene()
+    {
+        Resource("UI/OpUI.prefab", J("{'name':'OpUI','components':[{'type':'ScriptComponent'}],'children':[{'name':'BgSpriteL','children':[{'name':'Texture','components':[{'type':'UITexture'}]},"
+            + "{'name':'Name','children':[{'name':'Label','components':[{'type':'UILabel'}]}]},{'name':'Label','components':[{'type':'UILabel'}]}]},"
+            + "{'name':'Bg','components':[{'type':'UISprite'}],'children':[{'name':'Label','components':[{'type':'UILabel'}]},{'name':'Label1','components':[{'type':'UILabel'}]}]},"
+            + "{'name':'UI_Effect_33'},{'name':'Skip','components':[{'type':'UIButton'}]}]}"));
+        Resource("UI/CreateRoleUI.prefab", J("{'name':'CreateRoleUI'}"));
+        foreach (string hero in new[] { "Zeus", "Balanar", "OmniKnight", "Abaddon" })
+            Resource("Icon/Icon_Paint_Hero_" + hero + "_01.png", "png");
+        foreach (string unit in new[] { "Hero/Hero_Abaddon_01", "Hero/Hero_Lich_01", "Hero/Hero_Balanar_01", "Hero/Hero_OmniKnight_01", "Monster/Monster_Infantry_01", "Hero/Hero_AnubArak_01" })
+        {
+            Resource("Unit/" + unit + ".prefab", J("{'name':'U','components':[{'type':'EntityAnimation','fields':{'aniCom':'@Model'}}],'children':[{'name':'Model','components':[{'type':'Animation'}]}]}"));
+            Clips(unit, ("Idle", 0), ("Walk", 0), ("Win", 1));
+        }
+        new GameObject("Effect_Login_New_03").AddComponent<SpawnFireBall>().enabled = false;
+        return new GameObject("Op").AddComponent<Op>();
+    }
+
+    [Fact]
+    public void OpeningCutscenePlaysItsStepsThenOpensRoleCreation()
+    {
+        Op op = OpScene();
+        Frames(2);
+        GameObject ui = Singleton<UIManager>.Instance.GetUI("OpUI");
+        UILabel caption = ui.transform.Find("Bg/Label").GetComponent<UILabel>(), line = ui.transform.Find("BgSpriteL/Label").GetComponent<UILabel>();
+        UITexture portrait = ui.transform.Find("BgSpriteL/Texture").GetComponent<UITexture>();
+        Assert.StartsWith("来自洛丹伦", caption.text);
+        Assert.Equal(66, op.transform.childCount + 1);
+        Assert.Equal("op", Singleton<MusicManager>.Instance.GetCurMusic());
+        var lines = new System.Collections.Generic.List<string>();
+        var portraits = new System.Collections.Generic.HashSet<string>();
+        Vector3 camera = Camera.main.transform.position;
+        Assert.True(FramesUntil(() =>
+        {
+            if (line.text != null && (lines.Count == 0 || lines[lines.Count - 1] != line.text)) lines.Add(line.text);
+            if (portrait.mainTexture != null) portraits.Add(portrait.mainTexture.name);
+            return Singleton<UIManager>.Instance.GetUI("CreateRoleUI") != null;
+        }, 3000), "no role creation");
+        Assert.Equal(11, lines.Count(l => l != ""));
+        Assert.Equal("我们走，跟随茱莉安娜撤离卡丹纳！", lines.Last());
+        Assert.Equal(4, portraits.Count);
+        Assert.Equal("卡丹纳 沦陷了...", caption.text);
+        Assert.NotEqual(camera, Camera.main.transform.position);
+        Assert.Null(Singleton<UIManager>.Instance.GetUI("OpUI"));
+    }
+
+    [Fact]
+    public void SkippingTheCutsceneGoesStraightToRoleCreation()
+    {
+        OpScene();
+        Frames(2);
+        GameObject skip = Singleton<UIManager>.Instance.GetUI("OpUI").transform.Find("Skip").gameObject;
+        UIEventListener.Get(skip).onClick(skip);
+        Frames(2);
+        Assert.NotNull(Singleton<UIManager>.Instance.GetUI("CreateRoleUI"));
+        Assert.Null(Singleton<UIManager>.Instance.GetUI("OpUI"));
+    }
 }
