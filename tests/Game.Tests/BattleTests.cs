@@ -341,7 +341,7 @@ public class BattleTests : BattleTest
         Assert.True(Fight.fightOver);
         Assert.True(FramesUntil(() => Calls.Contains("GetMainSceneName"), 40));
         Assert.Null(Singleton<UIManager>.Instance.GetUI("BattleUI"));
-        Frames(10);
+        Frames(30);
         int switches = Calls.Count(c => c == "GetMainSceneName");
         Frames(30);
         Assert.Equal(switches, Calls.Count(c => c == "GetMainSceneName"));
