@@ -130,6 +130,8 @@ public class BattlePartsTests : BattleTest
         Assert.Null(models.GetHeroModel("1009"));
         Assert.True(hero == null);
         Assert.NotNull(models.GetHeroModel("1001"));
+        models.Remove("Hero_1001");
+        Assert.Null(models.GetHeroModel("1001"));
     }
 
     Op OpScene()

@@ -21,8 +21,9 @@ public abstract class BattleTest : EngineTest
 
     // Ships: 1001 plain, 1002 armoured, 1003 weak and still, 1004 remote, 1005 flying, 1006 healer, 1007 reviver,
     // 1008 fast and precise, 1009 a preview model.
-    // Monsters: 2001 weak, 2002 strong, 2003 still and harmless. Skills: 1 attack, 2 rage, 3 heal, 4 remote,
-    // 5 knock-back, 6 buff giver, 7 purge, 8 mass revive, 9 power up, 10 flying. Buff n has effectType n.
+    // Monsters: 2001 weak, 2002 strong, 2003 still, armoured and harmless, 10007 the tutorial's own.
+    // Skills: 1 attack, 2 rage, 3 heal, 4 remote, 5 knock-back with a buff, 8 mass revive, 9 power up, 10 flying.
+    // Buff n has effectType n.
     const string ShipRow = "'shipLocationType':100,'armor':0,'attack':100,'attackSpeed':0,'crit':0,'precision':0,'dodge':0,"
         + "'range':2,'attackPower':20,'beAttackPower':10,'maxPower':100,'killGainPower':30,'skillsorder':'0','skills':1,'skills1':2,"
         + "'skills2':3,'skills3':9,'skills4':5,'skillEffect':'0$0$0$0$0','speed':10,'animation':'ShipA','sound1':[]";
@@ -41,13 +42,12 @@ public abstract class BattleTest : EngineTest
     }
 
     /// <summary>A unit view: collider, animation driver, Model with its Animation and bind points; optional skill slots.</summary>
-    protected static string Unit(string name, string slot0 = null, string extraComponents = "")
+    protected static string Unit(string name, string slot0 = null)
     {
         string slots = slot0 == null ? "" : ",{'name':'Skill','children':[{'name':'0','components':[{'type':'SkillInfo','fields':{" + slot0 + "}}]},"
             + string.Join(",", Enumerable.Range(1, 4).Select(i => "{'name':'" + i + "','components':[{'type':'SkillInfo'}]}")) + ",{'name':'Bolt'}]}";
         string skill = slot0 == null ? "" : ",{'type':'EntitySkill','fields':{'skillInfos':['@Skill/0','@Skill/1','@Skill/2','@Skill/3','@Skill/4']}}";
-        return J("{'name':'" + name + "','components':[{'type':'CapsuleCollider','fields':{'radius':0.4,'height':1}},{'type':'EntityAnimation'}" + skill
-            + extraComponents + "],'children':[{'name':'Model','components':[{'type':'Animation'}],'children':[{'name':'HP_Body'},{'name':'HP_Attack'}]}" + slots + "]}");
+        return J("{'name':'" + name + "','components':[{'type':'CapsuleCollider','fields':{'radius':0.4,'height':1}},{'type':'EntityAnimation'}" + skill + "],'children':[{'name':'Model','components':[{'type':'Animation'}],'children':[{'name':'HP_Body'},{'name':'HP_Attack'}]}" + slots + "]}");
     }
 
     protected BattleTest()
@@ -60,8 +60,8 @@ public abstract class BattleTest : EngineTest
             "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100", "'1009':'animation':'ShipP'"));
         Data("Monster", Rows(MonsterRow, "'2001':'_ap':10", "'2002':'_ap':500", "'2003':'_ap':0,'_armor':100,'speed':0", "'10007':'_ap':0,'speed':0"));
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
-            "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10'", "'6':'damagePercent':0,'buffId':'1','buffTarget':'2','buffProbability':'10000'",
-            "'7':'specialType':6,'damagePercent':0,'targetType':1,'targetChoose':6", "'8':'specialType':9,'damageType':4,'damage':50,'targetType':1,'targetChoose':1",
+            "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10','buffId':'1','buffTarget':'2','buffProbability':'10000'",
+            "'8':'specialType':9,'damageType':4,'damage':50,'targetType':1,'targetChoose':1",
             "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8"));
         Data("Buff", Rows(BuffRow, Enumerable.Range(1, 19).Select(i => "'" + i + "':'effectType':" + i + (i == 10 ? ",'effect':'Ring'" : i == 4 ? ",'effectRate':10000,'effectValue':0" : "")).ToArray()));
         Data("Instance", J("{'1':{'instancePower':1000,'instancePowerCoefficient':1},'2':{'instancePower':500}}"));
@@ -112,7 +112,7 @@ public abstract class BattleTest : EngineTest
 
     protected static FightManager Fight => SceneSingleton<FightManager>.Instance;
 
-    /// <summary>Adds clips (name, seconds; names starting with lower-case loop) to a unit view's Model.</summary>
+    /// <summary>Adds clips (name, seconds; 0 makes a looping clip) to a unit view's Model, as its imported model would have.</summary>
     protected static void Clips(string unit, params (string name, float length)[] clips)
     {
         Animation anim = Resources.Load<GameObject>("Unit/" + unit).transform.Find("Model").GetComponent<Animation>();
@@ -149,7 +149,7 @@ public abstract class BattleTest : EngineTest
     /// <summary>Puts a buff on dest as a skill of level 1 would.</summary>
     protected static void Buff(int id, Entity dest, Entity src = null)
     {
-        var skill = new Skill { id = 6 };
+        var skill = new Skill { id = 5 };
         skill.skillData.skillLv = 1;
         SceneSingleton<BuffManager>.Instance.AddBuff(id, src ?? dest, dest, skill);
     }
@@ -345,6 +345,15 @@ public class BattleTests : BattleTest
         int switches = Calls.Count(c => c == "GetMainSceneName");
         Frames(30);
         Assert.Equal(switches, Calls.Count(c => c == "GetMainSceneName"));
+
+        // A prompt step: the dialogue closes, the prompt points at the ship, and its tap fires the rage skill.
+        Fight.SetNewUserStep(6, 0);
+        close();
+        Assert.Equal(new Vector3(-135, -510, 0), (Vector3)Last("NewUserUI.InitPosition")[0]);
+        Assert.Equal(0f, Time.timeScale);
+        Fight.UsePowerSkill(1001);
+        Assert.Equal(8, Fight.newUserStep);
+        Assert.Equal(1f, Time.timeScale);
 
         int paused = 0;
         Time.timeScale = 1;

@@ -34,7 +34,9 @@ public class SkillTests : BattleTest
 
         Vector3 before = monster.transform.position;
         caster.entitySkill.UseSkill(5, monster, new List<Entity> { monster });
-        Frames(10);
+        Frames(4);
+        Assert.Equal(10f, monster.curAttr.atkSpeed);
+        Frames(6);
         Assert.Equal(35f, monster.transform.position.z, 3);
         Assert.NotEqual(35f, before.z);
         Assert.Equal(5000 - 75f, monster.life);
