@@ -35,6 +35,7 @@ namespace Engine
         private bool m_isBattle = true;
 
         private bool m_inited = false;
+        private bool m_cleared = false;
 
         public bool useClip = false;
 
@@ -50,8 +51,9 @@ namespace Engine
 
         void OnDestroy()
         {
-            // Unity's overloaded equality makes this false for an already destroyed object.
-            if (this != null)
+            // Unity's overloaded equality makes this false for an already destroyed object. An
+            // object the manager has already removed (and cleared) is not counted off again.
+            if (this != null && !m_cleared)
             {
                 Singleton<CharacterManager>.Instance.RemoveObj(this.gameObject, true);
             }
@@ -238,7 +240,7 @@ namespace Engine
             if (m_template != null)
             {
                 //是不是循环方式的动作,如果不是,则需要,结束的时候处理方式
-                int action_index = m_template.GetActionIndex(m_actionName);
+                int action_index = m_template.GetActionIndex(action_name);
                 RenewState(action_index, t);
                 // The weapon update runs after the mesh update, using the frame index it just
                 // returned.
@@ -251,7 +253,7 @@ namespace Engine
         {
             if (m_template != null)
             {
-                int action_index = m_template.GetActionIndex(m_actionName);
+                int action_index = m_template.GetActionIndex(action_name);
                 RenewState(action_index, frame_index);
                 m_lastIndex = m_template.UpdateMesh(m_mesh, action_name, frame_index, m_lastIndex);
                 UpdateWeapon();
@@ -401,6 +403,7 @@ namespace Engine
 
         public void Clear()
         {
+            m_cleared = true;
             // A mesh and material created at runtime are not freed along with the GameObject, so
             // they are destroyed explicitly here.
             if (m_mesh)
