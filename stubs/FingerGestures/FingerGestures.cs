@@ -2,7 +2,7 @@
 // The input device and recognisers are not rebuilt; the host or tests build these and send the messages.
 using UnityEngine;
 
-public enum ContinuousGesturePhase { None, Started, Updated, Ended }
+public enum ContinuousGesturePhase { Started = 1, Updated, Ended }
 
 public class FingerGestures
 {
@@ -23,13 +23,11 @@ public class FingerUpEvent
 public class DragGesture
 {
     public ContinuousGesturePhase Phase { get; set; }
-    public Vector2 StartPosition { get; set; }
     public Vector2 Position { get; set; }
     public Vector2 DeltaMove { get; set; }
 }
 
 public class PinchGesture
 {
-    public ContinuousGesturePhase Phase { get; set; }
     public float Delta { get; set; }
 }

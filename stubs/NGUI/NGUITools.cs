@@ -14,14 +14,6 @@ public static class NGUITools
         return go;
     }
 
-    /// <summary>A copy of prefab under parent, at its origin, on its layer.</summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab)
-    {
-        GameObject go = Object.Instantiate(prefab);
-        Attach(go, parent);
-        return go;
-    }
-
     /// <summary>A new child named after T, carrying a new T.</summary>
     public static T AddChild<T>(GameObject parent) where T : Component
     {
@@ -39,11 +31,6 @@ public static class NGUITools
         t.localRotation = Quaternion.identity;
         t.localScale = Vector3.one;
         go.layer = parent.layer;
-    }
-
-    public static void SetActive(GameObject go, bool state)
-    {
-        if (go != null) go.SetActive(state);
     }
 
     /// <summary>Detaches every child at once and destroys it (at the end of the frame).</summary>

@@ -1,13 +1,11 @@
-// Stand-in for NGUI (UIGrid): lays its active children out in cells (left to right and downward, or top to
-// bottom and rightward), maxPerLine to a line, on Start, when repositionNow is set, or on Reposition().
+// Stand-in for NGUI (UIGrid): lays its active children out in cells (left to right and downward),
+// maxPerLine to a line, on Start, when repositionNow is set, or on Reposition().
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
     public delegate void OnReposition();
-    public enum Arrangement { Horizontal, Vertical }
 
-    public Arrangement arrangement = Arrangement.Horizontal;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public int maxPerLine = 0;
@@ -37,9 +35,7 @@ public class UIGrid : MonoBehaviour
             int line = maxPerLine > 0 ? i / maxPerLine : 0;
             int pos = maxPerLine > 0 ? i % maxPerLine : i;
             float z = child.localPosition.z;
-            child.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * pos, -cellHeight * line, z)
-                : new Vector3(cellWidth * line, -cellHeight * pos, z);
+            child.localPosition = new Vector3(cellWidth * pos, -cellHeight * line, z);
             i++;
         }
         if (onReposition != null) onReposition();

@@ -6,13 +6,10 @@ using UnityEngine;
 
 public class UIPanel : UIRect
 {
-    public enum RenderQueue { Automatic, StartAt, Explicit }
-    public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
+    public enum Clipping { None, SoftClip = 2 }
 
     [SerializeField] int mDepth;
     [SerializeField] float mAlpha = 1f;
-    [SerializeField] RenderQueue mRenderQueue = RenderQueue.Automatic;
-    [SerializeField] int mStartingRenderQueue = 3000;
     public Clipping clipping = Clipping.None;
     /// <summary>Clip area: centre (x, y) and size (z, w).</summary>
     public Vector4 baseClipRegion;
@@ -23,9 +20,7 @@ public class UIPanel : UIRect
 
     public int depth { get { return mDepth; } set { mDepth = value; SetDirty(); } }
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
-    public RenderQueue renderQueue { get { return mRenderQueue; } set { mRenderQueue = value; SetDirty(); } }
-    public int startingRenderQueue { get { return mStartingRenderQueue; } set { mStartingRenderQueue = value; SetDirty(); } }
-    public bool hasClipping { get { return clipping == Clipping.SoftClip || clipping == Clipping.TextureMask; } }
+    public bool hasClipping { get { return clipping == Clipping.SoftClip; } }
 
     /// <summary>The clip area as the draw calls get it: centre moved by clipOffset, and half the size.</summary>
     public Vector4 drawCallClipRange
@@ -58,9 +53,9 @@ public class UIPanel : UIRect
 
     /// <summary>
     /// Rebuilds the draw calls (at most once a frame unless something changed): live panels in depth order;
-    /// an Automatic panel starts where the previous one ended (the first at 3000); each panel's drawn widgets
+    /// a panel starts where the previous one ended (the first at 3000); each panel's drawn widgets
     /// in depth order, consecutive widgets with the same material sharing one draw call, each draw call one
-    /// queue higher (an Explicit panel puts all of them on its startingRenderQueue).
+    /// queue higher.
     /// </summary>
     internal static void UpdateDrawCalls()
     {
@@ -73,8 +68,7 @@ public class UIPanel : UIRect
         int rq = 3000;
         foreach (UIPanel p in panels)
         {
-            if (p.mRenderQueue == RenderQueue.Automatic) p.mStartingRenderQueue = rq;
-            int start = p.mStartingRenderQueue, count = 0;
+            int start = rq, count = 0;
             UIDrawCall dc = null;
             Material mat = null;
             IEnumerable<UIWidget> widgets = p.GetComponentsInChildren<UIWidget>()
@@ -84,15 +78,14 @@ public class UIPanel : UIRect
                 Material m = w.material;
                 if (dc == null || m != mat)
                 {
-                    dc = new UIDrawCall { panel = p, renderQueue = p.mRenderQueue == RenderQueue.Explicit ? start : start + count };
+                    dc = new UIDrawCall { renderQueue = start + count };
                     count++;
                     mat = m;
                 }
                 w.mDrawCall = dc;
                 w.mDrawCallBuild = sBuild;
             }
-            int end = p.mRenderQueue == RenderQueue.Explicit ? start + 1 : start + count;
-            rq = Mathf.Max(rq, end);
+            rq = start + count;
         }
     }
 }

@@ -9,7 +9,7 @@ public class UIAtlas : MonoBehaviour
 
 public abstract class UIBasicSprite : UIWidget
 {
-    public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+    public enum Type { Simple }
 
     [SerializeField] protected Type mType = Type.Simple;
 
@@ -41,8 +41,6 @@ public class UISprite : UIBasicSprite
 public class UILabel : UIWidget
 {
     [SerializeField] string mText = "";
-    [SerializeField] int mFontSize = 16;
 
     public string text { get { return mText; } set { mText = value ?? ""; MarkAsChanged(); } }
-    public int fontSize { get { return mFontSize; } set { mFontSize = value; MarkAsChanged(); } }
 }

@@ -1,30 +1,23 @@
 // Stand-in for NGUI (UITweener, TweenPosition, TweenScale, TweenRotation, TweenAlpha, TweenColor): a tween moves
 // its value from `from` to `to` over `duration` (after `delay`), eased by `method`, one step per frame in game
-// or real time; Once stops at the end (disables itself, runs onFinished), Loop restarts, PingPong turns back.
-using System.Collections.Generic;
+// or real time; Once stops at the end (disables itself), PingPong turns back.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-    public enum Style { Once, Loop, PingPong }
+    public enum Method { Linear, BounceIn = 4 }
+    public enum Style { Once, PingPong = 2 }
 
     public Method method = Method.Linear;
     public Style style = Style.Once;
     public bool ignoreTimeScale = true;
     public float delay = 0f;
     public float duration = 1f;
-    List<EventDelegate> mOnFinished;
 
     bool mStarted;
     float mStartTime;
     float mFactor;
     float mDir = 1f;
-
-    public List<EventDelegate> onFinished { get { return mOnFinished ??= new List<EventDelegate>(); } }
-
-    /// <summary>How far the tween is, 0..1 (before easing).</summary>
-    public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
     float amountPerDelta { get { return (duration > 0f ? 1f / duration : 1000f) * mDir; } }
 
@@ -40,11 +33,7 @@ public abstract class UITweener : MonoBehaviour
         if (time < mStartTime) return;
 
         mFactor += amountPerDelta * delta;
-        if (style == Style.Loop)
-        {
-            if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
-        }
-        else if (style == Style.PingPong)
+        if (style == Style.PingPong)
         {
             if (mFactor > 1f) { mFactor = 1f - (mFactor - Mathf.Floor(mFactor)); mDir = -1f; }
             else if (mFactor < 0f) { mFactor = -mFactor; mFactor -= Mathf.Floor(mFactor); mDir = 1f; }
@@ -55,7 +44,6 @@ public abstract class UITweener : MonoBehaviour
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
             enabled = false;
-            EventDelegate.Execute(mOnFinished);
         }
         else
         {
@@ -69,11 +57,7 @@ public abstract class UITweener : MonoBehaviour
         float t = Mathf.Clamp01(factor);
         switch (method)
         {
-            case Method.EaseIn: t = 1f - Mathf.Cos(t * Mathf.PI * 0.5f); break;
-            case Method.EaseOut: t = Mathf.Sin(t * Mathf.PI * 0.5f); break;
-            case Method.EaseInOut: t = t - Mathf.Sin(t * Mathf.PI * 2f) / (Mathf.PI * 2f); break;
             case Method.BounceIn: t = Bounce(t); break;
-            case Method.BounceOut: t = 1f - Bounce(1f - t); break;
         }
         OnUpdate(t, isFinished);
     }
@@ -118,7 +102,6 @@ public abstract class UITweener : MonoBehaviour
         comp.mDir = 1f;
         comp.duration = duration;
         comp.style = Style.Once;
-        comp.onFinished.Clear();
         comp.enabled = true;
         return comp;
     }
@@ -179,15 +162,6 @@ public class TweenRotation : UITweener
     public Quaternion value { get { return transform.localRotation; } set { transform.localRotation = value; } }
 
     protected override void OnUpdate(float f, bool isFinished) { value = Quaternion.Euler(from * (1f - f) + to * f); }
-
-    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
-    {
-        TweenRotation comp = Begin<TweenRotation>(go, duration);
-        comp.from = comp.value.eulerAngles;
-        comp.to = rot.eulerAngles;
-        comp.FinishIfInstant();
-        return comp;
-    }
 }
 
 /// <summary>Fades the UIRect (widget or panel) on the object, else its renderer's material, else a UIRect below it.</summary>

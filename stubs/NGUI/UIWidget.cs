@@ -10,19 +10,15 @@ public abstract class UIRect : MonoBehaviour
 public class UIDrawCall
 {
     public int renderQueue;
-    public UIPanel panel;
 }
 
 public class UIWidget : UIRect
 {
-    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
-
     [SerializeField] protected Color mColor = Color.white;
     [SerializeField] protected int mWidth = 100;
     [SerializeField] protected int mHeight = 100;
     [SerializeField] protected int mDepth;
     [SerializeField] protected Material mMat;
-    public Pivot pivot = Pivot.Center;
     internal UIDrawCall mDrawCall;
     internal int mDrawCallBuild;
 

@@ -10,12 +10,10 @@ namespace Facebook.Unity
 
     public interface ILoginResult
     {
-        string Error { get; }
     }
 
     class LoginResult : ILoginResult
     {
-        public string Error { get; set; }
     }
 
     public class AccessToken
@@ -71,8 +69,6 @@ namespace Facebook.Unity
             LoginResult result = new LoginResult();
             if (testUserId != null)
                 AccessToken.CurrentAccessToken = new AccessToken(testUserId, testToken);
-            else
-                result.Error = "not signed in";
             if (callback != null)
                 callback(result);
         }

@@ -6,21 +6,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public sealed class AnimationClip : Object
     {
         [SerializeField] private float m_Length;
         [SerializeField] private WrapMode m_WrapMode;
 
-        public AnimationClip() { name = ""; }
-
         // A clip of the given length in seconds (its curves are not kept: nothing is animated).
         public AnimationClip(float length, string name, WrapMode wrapMode) { m_Length = length; this.name = name; m_WrapMode = wrapMode; }
 
         public float length => m_Length;
         public WrapMode wrapMode { get => m_WrapMode; set => m_WrapMode = value; }
-        public bool isLooping => m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong;
+        public bool isLooping => m_WrapMode == WrapMode.Loop;
     }
 
     public sealed class AnimationState
@@ -39,11 +37,9 @@ namespace UnityEngine
         public float length => clip.length;
         public WrapMode wrapMode { get; set; }
 
-        // Playing or not; a clip that plays once stops (and rewinds) when its time passes its length.
-        public bool enabled { get { m_Owner.Sync(); return m_Enabled; } set { m_Owner.Sync(); m_Enabled = value; } }
-        public float time { get { m_Owner.Sync(); return m_Time; } set { m_Owner.Sync(); m_Time = value; } }
         public float speed { get => m_Speed; set { m_Owner.Sync(); m_Speed = value; } }
 
+        // A clip that plays once stops (and rewinds) when its time passes its length.
         internal void Advance(float dt)
         {
             if (!m_Enabled) return;
@@ -86,10 +82,7 @@ namespace UnityEngine
 
         private AnimationState Find(string name) => States.Find(s => s.name == name);
 
-        public AnimationState this[string name] { get { Sync(); return Find(name); } }
-
         public AnimationClip GetClip(string name) => Find(name)?.clip;
-        public int GetClipCount() => States.Count;
 
         // Adds the clip under a name, replacing a clip of that name.
         public void AddClip(AnimationClip clip, string newName)
@@ -104,7 +97,6 @@ namespace UnityEngine
             m_ClipNames = names.ToArray();
         }
 
-        public bool isPlaying { get { Sync(); return States.Exists(s => s.m_Enabled); } }
         public bool IsPlaying(string name) { Sync(); return Find(name)?.m_Enabled ?? false; }
 
         // Plays the named clip and stops (rewinds) the others; a clip already playing is not rewound.
@@ -126,13 +118,6 @@ namespace UnityEngine
         {
             Sync();
             foreach (AnimationState s in States) { s.m_Enabled = false; s.m_Time = 0f; }
-        }
-
-        public void Stop(string name)
-        {
-            Sync();
-            AnimationState s = Find(name);
-            if (s != null) { s.m_Enabled = false; s.m_Time = 0f; }
         }
 
         public IEnumerator GetEnumerator() { Sync(); return States.ToArray().GetEnumerator(); }

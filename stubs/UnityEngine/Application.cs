@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Application — paths (set by the host through PlayerLoop), platform
 // (Android), level loading, Quit.
-using System;
-
 namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
@@ -12,7 +10,6 @@ namespace UnityEngine
     {
         public static string dataPath => PlayerLoop.DataPath;
         public static string persistentDataPath => PlayerLoop.PersistentDataPath;
-        public static string streamingAssetsPath => PlayerLoop.StreamingAssetsPath;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static bool isPlaying { get; private set; } = true;

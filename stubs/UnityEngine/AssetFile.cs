@@ -171,7 +171,7 @@ namespace UnityEngine
             }
             if (t.IsValueType && v.ValueKind == JsonValueKind.Array)
             {
-                // Vector2/3/4, Color, Color32, Quaternion, Rect …: the constructor taking as many numbers as the array holds
+                // Vector2/3/4, Color, Quaternion, Rect …: the constructor taking as many numbers as the array holds
                 int n = v.GetArrayLength();
                 ConstructorInfo ctor = t.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == n
                     && c.GetParameters().All(p => p.ParameterType.IsPrimitive));

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1 }
 
     public sealed class AudioClip : Object
     {
@@ -23,11 +23,11 @@ namespace UnityEngine
     {
         [SerializeField] private AudioClip m_Clip;
         [SerializeField] private float m_Volume = 1f, m_Pitch = 1f;
-        [SerializeField] private bool m_Loop, m_Mute;
-        [SerializeField] private float m_SpatialBlend, m_MinDistance = 1f, m_MaxDistance = 500f;
+        [SerializeField] private bool m_Loop;
+        [SerializeField] private float m_SpatialBlend, m_MaxDistance = 500f;
         [SerializeField] private AudioRolloffMode m_RolloffMode = AudioRolloffMode.Logarithmic;
 
-        private bool m_Playing, m_Paused;
+        private bool m_Playing;
         private float m_Time;
         private readonly List<float> m_OneShots = new List<float>();   // seconds left of each one-shot
         private float m_LastTime = float.NaN;
@@ -37,23 +37,18 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Math.Clamp(value, 0f, 1f); }
         public float pitch { get => m_Pitch; set { Sync(); m_Pitch = value; } }
         public bool loop { get => m_Loop; set { Sync(); m_Loop = value; } }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Math.Clamp(value, 0f, 1f); }
-        public float minDistance { get => m_MinDistance; set => m_MinDistance = value; }
         public float maxDistance { get => m_MaxDistance; set => m_MaxDistance = value; }
         public AudioRolloffMode rolloffMode { get => m_RolloffMode; set => m_RolloffMode = value; }
 
-        // Play position in the clip, in seconds.
-        public float time { get { Sync(); return m_Time; } set { Sync(); m_Time = value; } }
-
-        // True while the clip plays (not paused) or a one-shot is still sounding.
-        public bool isPlaying { get { Sync(); return (m_Playing && !m_Paused) || m_OneShots.Count > 0; } }
+        // True while the clip plays or a one-shot is still sounding.
+        public bool isPlaying { get { Sync(); return m_Playing || m_OneShots.Count > 0; } }
 
         public void Play()
         {
             Sync();
             if (m_Clip == null) return;
-            m_Playing = true; m_Paused = false; m_Time = 0f;
+            m_Playing = true; m_Time = 0f;
         }
 
         public void PlayOneShot(AudioClip clip)
@@ -63,20 +58,19 @@ namespace UnityEngine
             m_OneShots.Add(clip.length);
         }
 
-        public void Stop() { Sync(); m_Playing = false; m_Paused = false; m_Time = 0f; m_OneShots.Clear(); }
-        public void Pause() { Sync(); m_Paused = true; }
+        public void Stop() { Sync(); m_Playing = false; m_Time = 0f; m_OneShots.Clear(); }
 
         private void Sync()
         {
             if (m_StateOwner != GetInstanceID())
             {
                 m_StateOwner = GetInstanceID();
-                m_Playing = m_Paused = false; m_Time = 0f; m_OneShots.Clear(); m_LastTime = float.NaN;
+                m_Playing = false; m_Time = 0f; m_OneShots.Clear(); m_LastTime = float.NaN;
             }
             float now = Time.unscaledTime;
             float dt = float.IsNaN(m_LastTime) ? 0f : Math.Max(0f, now - m_LastTime) * Math.Abs(m_Pitch);
             m_LastTime = now;
-            if (dt <= 0f || m_Paused) return;
+            if (dt <= 0f) return;
             for (int i = m_OneShots.Count - 1; i >= 0; i--)
                 if ((m_OneShots[i] -= dt) <= 0f) m_OneShots.RemoveAt(i);
             if (!m_Playing) return;

@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Color = 2 }
 
     public class Camera : Behaviour
     {
@@ -14,7 +14,6 @@ namespace UnityEngine
         [SerializeField] private float m_Aspect = -1f;            // < 0: follows the pixel rect
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
         [SerializeField] private float m_Depth;
-        [SerializeField] private int m_CullingMask = -1;
         [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
         [SerializeField] private Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] private RenderTexture m_TargetTexture;
@@ -35,11 +34,9 @@ namespace UnityEngine
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float depth { get => m_Depth; set => m_Depth = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
         public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
-        public float nearClipPlane { get => m_Near; set => m_Near = value; }
         public float farClipPlane { get => m_Far; set => m_Far = value; }
 
         // Normalized viewport rect (0..1 of the target).

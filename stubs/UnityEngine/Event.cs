@@ -2,7 +2,7 @@
 // current event is always the layout pass's.
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum EventType { MouseUp = 1, Layout = 8 }
 
     public sealed class Event
     {

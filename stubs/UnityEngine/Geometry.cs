@@ -55,8 +55,6 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size => m_Extents * 2f;
         public Vector3 min => m_Center - m_Extents;
         public Vector3 max => m_Center + m_Extents;
 
@@ -76,8 +74,6 @@ namespace UnityEngine
     {
         internal Collider m_Collider;
 
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Collider collider => m_Collider;
 
         // The hit Rigidbody's transform if the collider moves with one, else the collider's.

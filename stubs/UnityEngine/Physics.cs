@@ -50,7 +50,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public Vector3 size { get => m_Size; set => m_Size = value; }
 
         public override Bounds bounds
@@ -92,7 +91,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private float m_Radius = 0.5f;
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
 
         internal override bool AsCapsule(out Vector3 a, out Vector3 b, out float r)
@@ -117,7 +115,6 @@ namespace UnityEngine
         public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public int direction { get => m_Direction; set => m_Direction = value; }
 
         internal override bool AsCapsule(out Vector3 a, out Vector3 b, out float r)
         {
@@ -177,7 +174,7 @@ namespace UnityEngine
                 if (c.Intersect(ray, out float t) && t < best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { m_Collider = c, distance = t, point = ray.GetPoint(t) };
+                    hitInfo = new RaycastHit { m_Collider = c };
                 }
             }
             return hitInfo.collider != null;

@@ -24,7 +24,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> lifecycle = new Dictionary<(Type, string), MethodInfo>();
         internal static string sceneName = "";
 
-        sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float due, rate; public int frame; }
+        sealed class InvokeEntry { public MonoBehaviour owner; public string method; public float due; public int frame; }
 
         sealed class SceneLoad : AsyncOperation
         {
@@ -45,7 +45,7 @@ namespace UnityEngine
                     mb.started = true;
                     MethodInfo start = Lifecycle(mb.GetType(), "Start");
                     if (start != null && Invoke(mb, start, null) is IEnumerator routine)
-                        StartCoroutine(mb, routine, null);
+                        StartCoroutine(mb, routine);
                 }
             CallAll("Update");
             StepCoroutines(false);
@@ -188,7 +188,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
                 throw new NullReferenceException("routine is null");
@@ -197,7 +197,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -304,14 +304,11 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate) =>
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + time, rate = rate, frame = Time.frameCount });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
+            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + time, frame = Time.frameCount });
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(e => e.owner == (object)owner && (method == null || e.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(e => e.owner == (object)owner && (method == null || e.method == method));
 
         static void RunInvokes()
         {
@@ -326,10 +323,7 @@ namespace UnityEngine
                 }
                 if (Time.frameCount <= e.frame || Time.time < e.due)
                     continue;
-                if (e.rate > 0f)
-                    e.due += e.rate;
-                else
-                    invokes.Remove(e);
+                invokes.Remove(e);
                 MethodInfo m = FindMessage(e.owner.GetType(), e.method, null, true);
                 if (m == null)
                     Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
@@ -460,7 +454,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original)
         {
             if (!Object.Alive(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -471,20 +465,8 @@ namespace UnityEngine
             GameObject copy = CloneTree(source, map);
             copy.name = source.name + "(Clone)";
             Transform t = copy.transform, st = source.transform;
-            if (parent != null && !worldStays)
-                t.SetParent(parent, false);
-            else
-            {
-                t.localPosition = st.position;
-                t.localRotation = st.rotation;
-                if (parent != null)
-                    t.SetParent(parent, true);
-            }
-            if (position.HasValue)
-            {
-                t.position = position.Value;
-                t.rotation = rotation.Value;
-            }
+            t.localPosition = st.position;
+            t.localRotation = st.rotation;
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from && !(from is Transform))
                 {

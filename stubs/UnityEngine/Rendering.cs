@@ -7,8 +7,7 @@ namespace UnityEngine.Rendering
 {
     public enum BlendMode
     {
-        Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5,
-        OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10,
+        One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10,
     }
 }
 
@@ -66,7 +65,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         [SerializeField] private Vector3[] m_Positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
-        [SerializeField] private float m_StartWidth = 1f, m_EndWidth = 1f;
 
         public int positionCount
         {
@@ -74,8 +72,6 @@ namespace UnityEngine
             set { Vector3[] a = new Vector3[Math.Max(0, value)]; Array.Copy(m_Positions, a, Math.Min(a.Length, m_Positions.Length)); m_Positions = a; }
         }
         public void SetVertexCount(int count) => positionCount = count;
-        public float startWidth { get => m_StartWidth; set => m_StartWidth = value; }
-        public float endWidth { get => m_EndWidth; set => m_EndWidth = value; }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -191,10 +187,7 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
-        public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInt(string name, int value) => m_Floats[name] = value;
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => m_Colors[name] = value;
         public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : Color.white;
         public void SetVector(string name, Vector4 value) => m_Vectors[name] = value;
@@ -203,7 +196,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => m_Textures[name] = value;
         public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
         public void SetTextureScale(string name, Vector2 value) => m_Scales[name] = value;
-        public Vector2 GetTextureScale(string name) => m_Scales.TryGetValue(name, out Vector2 v) ? v : Vector2.one;
         public void SetTextureOffset(string name, Vector2 value) => m_Offsets[name] = value;
         public Vector2 GetTextureOffset(string name) => m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
     }
@@ -252,7 +244,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
     public class RenderTexture : Texture
     {
@@ -260,28 +252,18 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            this.width = width; this.height = height; this.depth = depth; this.format = format; name = "";
+            this.width = width; this.height = height; name = "";
         }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-
-        // The render target that reads and draws go to (null: the screen).
-        public static RenderTexture active { get; set; }
     }
 
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+    public enum LightShadows { None = 0, Hard = 1 }
 
     public class Light : Behaviour
     {
         [SerializeField] private LightShadows m_Shadows;
-        [SerializeField] private float m_Intensity = 1f;
-        [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private int m_CullingMask = -1;
 
         public LightShadows shadows { get => m_Shadows; set => m_Shadows = value; }
-        public float intensity { get => m_Intensity; set => m_Intensity = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
     }
 

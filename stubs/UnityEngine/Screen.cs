@@ -23,7 +23,7 @@ namespace UnityEngine
         internal static void Reset() => SetResolution(1280, 720, true);
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Handheld = 1 }
 
     public class SystemInfo
     {
@@ -34,7 +34,6 @@ namespace UnityEngine
 
     public class QualitySettings
     {
-        static int level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }
 }

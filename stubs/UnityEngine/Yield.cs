@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): what a coroutine can wait on (the player loop resumes them).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -15,13 +14,9 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal int waitFrame;
