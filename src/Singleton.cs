@@ -15,13 +15,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				instance = Object.FindObjectOfType<T>();
-				if (instance == null)
-				{
-					GameObject go = new GameObject(typeof(T).Name);
-					Object.DontDestroyOnLoad(go);
-					instance = go.AddComponent<T>();
-				}
+				instance = SceneSingleton<T>.FindOrCreate(true);
 			}
 			return instance;
 		}
@@ -41,13 +35,24 @@ public class SceneSingleton<T> : MonoBehaviour where T : MonoBehaviour
 		{
 			if (instance == null)
 			{
-				instance = Object.FindObjectOfType<T>();
-				if (instance == null)
-				{
-					instance = new GameObject(typeof(T).Name).AddComponent<T>();
-				}
+				instance = FindOrCreate(false);
 			}
 			return instance;
 		}
+	}
+
+	internal static T FindOrCreate(bool keepOnLoad)
+	{
+		T found = Object.FindObjectOfType<T>();
+		if (found == null)
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			if (keepOnLoad)
+			{
+				Object.DontDestroyOnLoad(go);
+			}
+			found = go.AddComponent<T>();
+		}
+		return found;
 	}
 }
