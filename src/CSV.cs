@@ -77,13 +77,13 @@ public class CSV
         text = (textass as TextAsset).text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
+        if (!text.EndsWith("\n")) text += "\n";
         string[] rows = text.Split(new char[] { '\n' });
 
-        table = new string[rows.Length - 1][];
-        for (int i = 0; i < rows.Length - 1; i++)
+        table = new string[rows.Length - 2][];
+        for (int i = 0; i < rows.Length - 2; i++)
         {
-            // This overload skips the file's first line, so keys come from the second line and the
-            // element after the final newline is kept as a row.
+            // This overload skips the file's first line, so keys come from the second line.
             table[i] = rows[i + 1].Split(new char[] { ',' });
 
             for (int j = 0; j < table[i].Length; j++)

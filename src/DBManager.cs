@@ -3,8 +3,8 @@ using UnityEngine;
 using SimpleJson;
 
 /// <summary>
-/// The game's saved local values: one JSON object in persistent storage, read by Init and handed
-/// out by GameData.Load.
+/// The game's saved local values: one JSON object in persistent storage (the shipped defaults,
+/// Resources "localData", when nothing is saved yet), read by Init and handed out by GameData.Load.
 /// </summary>
 public class DBManager : Singleton<DBManager>
 {
@@ -14,7 +14,7 @@ public class DBManager : Singleton<DBManager>
 	public void Init()
 	{
 		string path = Application.persistentDataPath + "/" + FileName;
-		values = File.Exists(path) ? ResManager.ReadJson(path) : new JsonObject();
+		values = File.Exists(path) ? ResManager.ReadJson(path) : GameData.StrToJson(((TextAsset)Resources.Load("localData")).text);
 	}
 
 	/// <summary>

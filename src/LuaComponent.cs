@@ -69,6 +69,15 @@ public class LuaComponent : MonoBehaviour
     }
 
     /// <summary>
+    /// 应用获得或失去焦点
+    /// </summary>
+    private void OnApplicationFocus(bool focus)
+    {
+        if (onApplicationFocus != null)
+            onApplicationFocus();
+    }
+
+    /// <summary>
     /// 应用挂起
     /// </summary>
     /// <param name="pause"></param>

@@ -23,7 +23,6 @@ public class HotUpdateTests : ResTest
         Patch(2, Dir("patch2"));
         Write("cdn/android/version.txt", "{\"version\":2,\"1\":1024000,\"2\":1024000}");
         Write("cdn/android/packageVer.txt", "1");
-        Write("StreamingAssets/version.txt", "{\"version\":0}");
         Launch.Script.SetObject("ScriptCalculation", Table());
         GameData.usingLocalRes = false;
         using var cdn = new Cdn(Dir("cdn"));

@@ -28,7 +28,7 @@ public abstract class ResTest : EngineTest
 
     protected static ResManager Res => Singleton<ResManager>.Instance;
 
-    protected static string Assets
+    internal static string Assets
     {
         get
         {
@@ -92,7 +92,6 @@ public abstract class ResTest : EngineTest
         Launch.Script.SetObject("ScriptCalculation", scriptCalculation);
         StaticDataBundles(PlayerLoop.StreamingAssetsPath, "{\"sd\":\"Text_1,Tips_1,Loading_1\",\"ss\":\"ScriptCalculation\"}",
             "ScriptCalculation.txt", "ScriptCalculation = { }");
-        Write("StreamingAssets/version.txt", "{\"version\":0}");
         Write("cdn/android/version.txt", "{\"version\":0}");
         Write("cdn/android/packageVer.txt", packageVer);
         GameData.usingLocalRes = false;

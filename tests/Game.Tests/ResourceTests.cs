@@ -44,6 +44,27 @@ public class ResourceTests : ResTest
     }
 
     [Fact]
+    public void AFreshInstallPlaysTheClickSoundUntilASavedValueTurnsItOff()
+    {
+        Resource("Sound/sound_menu/common_click_feedback.wav", "");
+        RunStart();
+        GameObject btn = new GameObject("Btn");
+        UIEventListener.Get(btn).onClick = go => { };
+        var sounds = Singleton<MusicManager>.Instance.sounds;
+
+        Frames(3);
+        btn.SendMessage("OnClick");
+        Frames(1);
+        Assert.Equal(new[] { "sound_menu/common_click_feedback" }, sounds.Keys);
+        Write("Persistent/" + DBManager.FileName, "{\"sound\":\"1\"}");
+        Singleton<DBManager>.Instance.Init();
+        sounds.Clear();
+        Frames(3);
+        btn.SendMessage("OnClick");
+        Assert.Empty(sounds);
+    }
+
+    [Fact]
     public void BundleModeLoadsAssetsWithTheirDependenciesAndUnloadsThem()
     {
         Bundle(Streaming("unit~ship_01"), "Ship_01.prefab", "{\"name\":\"Ship_01\"}");

@@ -150,22 +150,22 @@ public class SceneTests : ResTest
         object[] confirm = null;
         Launch.Script.SetObject("ConfirmUI", Table("Init", new ScorpioFunction(a => confirm = a)));
         RunStart();
-        Res._InitMessageBox();
-        Res.netLintk = Res._messageBox;
+        Res.SwitchScene("Castle", () => { });
+        SceneLoaded("Castle", "Main Camera");
 
         Res.ShowNetErrorUI("Cannot load cached AssetBundle unit~ship");
-        Assert.False(Res.netLintk.activeSelf);
-        Res.ShowNetErrorUI("Connection refused");
-        Assert.True(Res.netLintk.activeSelf);
-        Res.netLintk.SetActive(false);
         Singleton<UIManager>.Instance.ShowUI("LoginUI");
         Res.ShowNetErrorUI("Connection refused");
         Assert.False(Res.netLintk.activeSelf);
-
-        Res.PreLoadUnit("Monster/Ship_01");
+        Singleton<UIManager>.Instance.CloseUINoAni("LoginUI", true, null);
+        Res.ShowNetErrorUI("Connection refused");
+        Assert.True(GameObject.Find("UI Root/NetLink").activeSelf);
         Res.RestartGame();
         Assert.Equal(new object[] { "160022", "160021", null, "160022" }, confirm.Take(4));
-        ((ResManager.voidDelegate)confirm[4])();
+
+        Res.PreLoadUnit("Monster/Ship_01");
+        Frames(3);
+        GameObject.Find("UI Root/NetLink/RestartBtn").SendMessage("OnClick");
         Frames(1);
 
         Assert.Equal("LoginScene", Application.loadedLevelName);

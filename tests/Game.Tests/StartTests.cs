@@ -20,6 +20,11 @@ public class StartTests : EngineTest
     {
         Object.Instantiate(Resources.Load("Start/Main Camera")).name = "Main Camera";
         Object.Instantiate(Resources.Load("Start/UI Root")).name = "UI Root";
+        // the start scene's ResManager: its net-error panel and the panel's restart button
+        ResManager res = Singleton<ResManager>.Instance;
+        res.netLintk = GameObject.Find("UI Root").transform.Find("NetLink").gameObject;
+        res.onRestart = res.netLintk.transform.Find("RestartBtn").GetComponent<UIButton>();
+        UIEventListener.Get(res.onRestart.gameObject).onClick = res.OnRestartBtn;
         new GameObject("Launch").AddComponent<Launch>();
     }
 
@@ -38,5 +43,6 @@ public class StartTests : EngineTest
         Assert.Equal(660, root.manualHeight);
         Assert.True(root.fitHeight);
         Assert.Equal(1001L, Singleton<WebManager>.Instance.protocol["CS_loadWorldMapMsg"]);
+        Assert.Equal(new[] { "1" }, ((SimpleJson.JsonObject)Singleton<ResManager>.Instance.staticData["url"]).Keys);
     }
 }

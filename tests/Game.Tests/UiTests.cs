@@ -263,14 +263,12 @@ public class UiSetupTests : UiTest
 
 public class UiHelperTests : UiTest
 {
-    const string TipView = "{\"name\":\"{0}\",\"components\":[{\"type\":\"TempTip\"}],\"children\":[{\"name\":\"Label\",\"components\":[{\"type\":\"UILabel\"}]}]}";
-
     [Fact]
     public void U3_IconTextureTipsDelayAndDataText()
     {
         Resource("Icon/hero_1.png", "png");
-        Resource("UI/ErrorTips.prefab", TipView.Replace("{0}", "ErrorTips"));
-        Resource("UI/GetResourceTips.prefab", TipView.Replace("{0}", "GetResourceTips"));
+        foreach (string tip in new[] { "UI/ErrorTips.prefab", "UI/GetResourceTips.prefab" })
+            Resource(tip, System.IO.File.ReadAllText(System.IO.Path.Combine(ResTest.Assets, "Resources", tip)));
         Resource("Data/help.txt", "help text");
         UITexture tex = Child(Root, "Icon").AddComponent<UITexture>();
         int done = 0;
@@ -703,7 +701,7 @@ public class UiLuaComponentTests : UiTest
     const string Behaviour = @"
         log = {}
         ui = { shop = {} }
-        for _, k in ipairs({ 'awake', 'onEnable', 'start', 'update', 'onDisable', 'onDestroy', 'onApplicationQuit' }) do
+        for _, k in ipairs({ 'awake', 'onEnable', 'start', 'update', 'onDisable', 'onDestroy', 'onApplicationQuit', 'onApplicationFocus' }) do
             ui.shop[k] = function() log[#log + 1] = k end
         end
         function ui.shop.onApplicationPause(p) log[#log + 1] = 'pause ' .. tostring(p) end
@@ -723,11 +721,12 @@ public class UiLuaComponentTests : UiTest
         shop.name = "Shop";
         Frames(2);
         shop.SendMessage("OnApplicationPause", true);
+        shop.SendMessage("OnApplicationFocus", false);
         shop.SendMessage("OnApplicationQuit");
         shop.SetActive(false);
         UnityEngine.Object.Destroy(shop);
         Frames(1);
-        Assert.Equal(new[] { "onEnable", "load ShopLua(Clone)", "awake", "onEnable", "start", "update", "update", "pause true", "onApplicationQuit", "onDisable", "onDestroy" }, Log());
+        Assert.Equal(new[] { "onEnable", "load ShopLua(Clone)", "awake", "onEnable", "start", "update", "update", "pause true", "onApplicationFocus", "onApplicationQuit", "onDisable", "onDestroy" }, Log());
     }
 
     [Fact]
