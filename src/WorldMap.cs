@@ -505,12 +505,12 @@ public class WorldMap : MonoBehaviour
                 return 0;
             });
             GameData.resourceListNum = GameData.resourceListNum + 1;
-            // If the list is empty, the index is reset to 0 and the indexing below throws.
+            // If the list is empty, the index is reset to 0 and Vector3.zero answers "none found".
             if (GameData.resourceListNum >= resourceUnits.Count)
             {
                 GameData.resourceListNum = 0;
             }
-            return resourceUnits[GameData.resourceListNum].position;
+            return resourceUnits.Count == 0 ? Vector3.zero : resourceUnits[GameData.resourceListNum].position;
         }
         else if (archiveType == UnitType.monster)
         {
@@ -538,7 +538,7 @@ public class WorldMap : MonoBehaviour
                 GameData.monsterListNum = 0;
             }
 
-            return monsterUnits[GameData.monsterListNum].position;
+            return monsterUnits.Count == 0 ? Vector3.zero : monsterUnits[GameData.monsterListNum].position;
         }
         else if (type == 5)
         {
@@ -564,7 +564,7 @@ public class WorldMap : MonoBehaviour
             {
                 GameData.baoChuanListNum = 0;
             }
-            return baoChuanUnits[GameData.baoChuanListNum].position;
+            return baoChuanUnits.Count == 0 ? Vector3.zero : baoChuanUnits[GameData.baoChuanListNum].position;
         }
         return Vector3.zero;
     }

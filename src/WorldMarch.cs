@@ -98,6 +98,7 @@ public class WorldMarch : MonoBehaviour
         totalTime = float.Parse(marchInfo.TryGet("totalTime").ToString());
         timer = double.Parse(marchInfo.TryGet("timer").ToString());
 
+        modelInited = modelInited && marchState == (MarchState)Convert.ToInt32(marchInfo.TryGet("state"));
         ParsePosAndState();
 
         // This must run after ParsePosAndState, because it depends on the swapped and offset start

@@ -157,17 +157,17 @@ public class WorldMouseEvent : MonoBehaviour
         int minCount = 1;
         if (GameData.usingLocalRes == false)
             minCount = 2;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("NoticeUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("NoticeUI"))
             minCount += 1;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("MessageUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("MessageUI"))
             minCount += 1;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("ItemEffectUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("ItemEffectUI"))
             minCount += 1;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("NewUserUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("NewUserUI"))
             minCount += 1;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("GuideUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("GuideUI"))
             minCount += 1;
-        if (Singleton<UIManager>.Instance.UIs.ContainsKey("MovecityTipsUI"))
+        if (Singleton<UIManager>.Instance.IsOpen("MovecityTipsUI"))
             minCount += 1;
         return (Singleton<UIManager>.Instance.OpenUICount() <= minCount);
     }

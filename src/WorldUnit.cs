@@ -386,9 +386,9 @@ public class WorldUnit : MonoBehaviour
                 break;
         }
 
-        // location holds row then col. Types without a case leave it null and keep the current
-        // position.
-        if (location != null)
+        // location holds row then col. Types without a case leave it null, and an unitid missing
+        // from WorldIsland leaves it empty; both keep the current position.
+        if (location != null && location.Length > 0)
         {
             row = Convert.ToInt32(location[0]);
             col = Convert.ToInt32(location[1]);

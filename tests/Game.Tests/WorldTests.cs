@@ -477,4 +477,55 @@ public class WorldTests : EngineTest
         Vector3[] marks = layout.transform.Cast<Transform>().Where(t => t.name == "Cube(Clone)" && t.gameObject.activeSelf).Select(t => t.localPosition).ToArray();
         Assert.Equal(new[] { new Vector3(10f, 0f, 20f), new Vector3(20f, 0f, 10f), new Vector3(5f, 0f, 5f), new Vector3(15f, 0f, 15f), new Vector3(10f, 0f, 5f) }, marks);
     }
+
+    [Fact]
+    public void AClosedOverlayLetsNoTapThroughAnOpenScreen()
+    {
+        Resource("UI/NoticeUI.prefab", "{\"name\":\"NoticeUI\"}");
+        Build();
+        Frames(5);
+        Singleton<UIManager>.Instance.Push("MarchInfoUI");
+        Singleton<UIManager>.Instance.ShowUI("NoticeUI");
+        Singleton<UIManager>.Instance.CloseUI("NoticeUI", false);
+        Tap(Home);
+        Assert.Equal(0, Count("OnClickBtn"));
+    }
+
+    [Fact]
+    public void FindNextWithNoneInViewAnswersZero()
+    {
+        Assert.Equal(new[] { Vector3.zero, Vector3.zero }, new[] { map.MonsterTypePos(1), map.MonsterTypePos(5) });
+        Build();
+        Frames(3);
+        Assert.Equal(Vector3.zero, map.MonsterTypePos(4));
+        Assert.Equal(UnitAt("4*5", "1*1").position, map.MonsterTypePos(2));
+    }
+
+    [Fact]
+    public void AMarchTakesTheLayoutOfEachNewState()
+    {
+        Build();
+        Frames(3);
+        map.ShowMarchInfo(March(MarchState.goTo, Now() - 1000));
+        Frames(4);
+        Transform line = map.transform.Find("LineRoot/m1"), fleet = line.GetChild(line.childCount - 1);
+        map.ShowMarchInfo(March(MarchState.fight, Now()));
+        Frames(30);
+        Near(To, fleet.Find("Target").position);
+        map.ShowMarchInfo(March(MarchState.back, Now() - 2000));
+        Frames(1);
+        Near(new Vector3(-0.9f, 0f, -0.5f), fleet.Find("7_0").localPosition);
+    }
+
+    [Fact]
+    public void AnUnknownIslandIdLeavesTheRestOfTheTileHandled()
+    {
+        Build();
+        Frames(3);
+        map.ConstructSingle(GameData.StrToJson("{\"worldMapMsg\":" + Tile(5, 5, Unit(UnitType.player, 1, 100, 0, "Me"),
+            Unit(UnitType.monster, 99, 106, 1), Unit(UnitType.monster, 1, 101, 2)) + "}"));
+        Frames(1);
+        Assert.Null(map.transform.Find("5*5/10*2"));
+        Assert.Equal(2, UnitAt("5*5", "10*1").resourceId);
+    }
 }
