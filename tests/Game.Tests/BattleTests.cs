@@ -72,7 +72,7 @@ public abstract class BattleTest : EngineTest
         Resource("Unit/ShipB.prefab", Unit("ShipB"));
         Resource("Unit/ShipR.prefab", Unit("ShipR", "'fireDelay':0"));
         Resource("Unit/ShipF.prefab", Unit("ShipF", "'flyEffect':'@Skill/Bolt','flySpeed':10"));
-        Resource("Unit/Shadow.prefab", J("{'name':'Shadow'}"));
+        Shipped("Unit/Shadow.prefab");
         Resource("Unit/Effect/Bolt.prefab", J("{'name':'Bolt','components':[{'type':'EffectInfo','fields':{'sphereColliderRadius':0.5}}]}"));
         Resource("Unit/Effect/Ring.prefab", J("{'name':'Ring','components':[{'type':'EffectInfo'}]}"));
         foreach (string ui in new[] { "HeroLifeUI", "BattleUI", "DialogueUI", "NewUserUI" })

@@ -44,6 +44,12 @@ public abstract class EngineTest : IDisposable
         return Write(Path.Combine("Resources", path), text);
     }
 
+    /// <summary>Copies files that ship in Assets/Resources into the test's Resources folder.</summary>
+    protected void Shipped(params string[] paths)
+    {
+        foreach (string path in paths) Resource(path, File.ReadAllText(Path.Combine(ResTest.Assets, "Resources", path)));
+    }
+
     protected string Dir(string name)
     {
         return Directory.CreateDirectory(Path.Combine(Temp, name)).FullName;

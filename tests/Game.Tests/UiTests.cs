@@ -267,8 +267,7 @@ public class UiHelperTests : UiTest
     public void U3_IconTextureTipsDelayAndDataText()
     {
         Resource("Icon/hero_1.png", "png");
-        foreach (string tip in new[] { "UI/ErrorTips.prefab", "UI/GetResourceTips.prefab" })
-            Resource(tip, System.IO.File.ReadAllText(System.IO.Path.Combine(ResTest.Assets, "Resources", tip)));
+        Shipped("UI/ErrorTips.prefab", "UI/GetResourceTips.prefab");
         Resource("Data/help.txt", "help text");
         UITexture tex = Child(Root, "Icon").AddComponent<UITexture>();
         int done = 0;
@@ -340,7 +339,7 @@ public class UiHelperTests : UiTest
     {
         Data("Monster", "{\"101\":{\"animation\":\"Crab\"}}");
         Resource("Unit/Crab.prefab", "{\"name\":\"Crab\",\"components\":[{\"type\":\"CapsuleCollider\",\"fields\":{\"height\":2}}],\"children\":[{\"name\":\"Model\",\"components\":[{\"type\":\"Animation\"}]}]}");
-        Resource("Unit/Shadow.prefab", "{\"name\":\"Shadow\"}");
+        Shipped("Unit/Shadow.prefab");
         UITexture tex = Child(Root, "Model").AddComponent<UITexture>();
         int done = 0;
         UI.SetUITexture3D(tex, "101", Fn(a => done++));

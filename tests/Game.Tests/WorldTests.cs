@@ -45,10 +45,9 @@ public class WorldTests : EngineTest
         Data("GameParams", "{\"marchSound\":\"Sail\",\"outScreenSpeed\":1,\"worldBossBattleTime\":2}");
 
         const string model = "\"children\":[{\"name\":\"Model\",\"components\":[{\"type\":\"Animation\"},{\"type\":\"SkinnedMeshRenderer\"}]}]";
-        Resource("Unit/Map/Map01.prefab", "{\"name\":\"Map01\"}");
+        Shipped("Unit/Map/Map01.prefab", "Unit/Shadow.prefab", "Unit/Monster/Monster_Farmer_01_d.prefab", "Unit/Object/Object_Cloud_01.prefab",
+            "Unit/Object/Object_Cloud_02.prefab", "Unit/Object/Object_Cloud_03.prefab", "Unit/Object/Object_Cloud_04.prefab");
         Resource("Unit/Map/Map02.prefab", "{\"name\":\"Map02\"}");
-        Resource("Unit/Shadow.prefab", "{\"name\":\"Shadow\"}");
-        for (int i = 1; i <= 4; i++) Resource("Unit/Object/Object_Cloud_0" + i + ".prefab", "{\"name\":\"Cloud\"}");
         Resource("Unit/WorldBuilding/Building_Player_02.prefab", "{\"name\":\"P\",\"components\":[{\"type\":\"BoxCollider\",\"fields\":{\"size\":[2,2,2]}}]}");
         Resource("Unit/WorldBuilding/Building_Resource_01.prefab", "{\"name\":\"R\",\"components\":[{\"type\":\"BoxCollider\"}]}");
         Resource("Unit/Monster/Monster_Crab_01.prefab", "{\"name\":\"M\"," + model + "}");
@@ -56,7 +55,6 @@ public class WorldTests : EngineTest
         string entity = "\"components\":[{\"type\":\"Entity\"},{\"type\":\"CapsuleCollider\"},{\"type\":\"EntitySkill\",\"fields\":{\"skillInfos\":[" +
             string.Join(",", Enumerable.Range(0, 5).Select(i => "\"@Skill/" + i + "\"")) + "]}}]," + model.Replace("]}]", "]},{\"name\":\"Skill\",\"children\":[" +
             string.Join(",", Enumerable.Range(0, 5).Select(i => "{\"name\":\"" + i + "\",\"components\":[{\"type\":\"SkillInfo\",\"fields\":{\"skillId\":11}}]}")) + "]}]") + "}";
-        Resource("Unit/Monster/Monster_Farmer_01_d.prefab", "{\"name\":\"T\"," + entity);
         Resource("Unit/Monster/Monster_Pirate_01_d.prefab", "{\"name\":\"E\"," + entity);
         Resource("Unit/Ship/Ship_01.prefab", "{\"name\":\"S\"," + entity);
         Resource("Sound/SE/Sail.wav", "");
@@ -424,7 +422,7 @@ public class WorldTests : EngineTest
         Frames(3);
         // Clouds start 10 left of the centre on the March layer, drift right at 0.4 a second and
         // go once 30 right of it.
-        GameObject cloud = map.transform.Cast<Transform>().Single(t => t.name == "Cloud(Clone)").gameObject;
+        GameObject cloud = map.transform.Cast<Transform>().Single(t => t.name.StartsWith("Object_Cloud_0")).gameObject;
         Assert.Equal(LayerMask.NameToLayer("March"), cloud.layer);
         Assert.Equal(Home.x - 10f + 0.12f, cloud.transform.position.x, 3);
         Frames(10, 1f);
