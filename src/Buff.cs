@@ -17,6 +17,7 @@ public class Buff {
 	public int          skillId;
 
 	public bool         limitless;
+	int                 ticks;
 	
 	public Buff() {
 	}
@@ -142,7 +143,7 @@ public class Buff {
 
 	/// <summary>
 	/// A tick fires only when interval crosses from positive to zero or below. Any overshoot is
-	/// dropped on reload.
+	/// dropped on reload. With the tick on add, a buff that runs out ticks intervalCount times in all.
 	/// </summary>
 	public void Update() {
 		float oldLifeTime = lifeTime;
@@ -151,7 +152,7 @@ public class Buff {
 		lifeTime -= Time.deltaTime;
 		interval -= Time.deltaTime;
 
-		if (oldInterval > 0 && interval <= 0) {
+		if (oldInterval > 0 && interval <= 0 && (limitless || ++ticks < intervalCount)) {
 			BuffEffect();
 			dest.BuffInterval(this);
 			interval = Singleton<StaticDataManager>.Instance.GetInt("Buff", buffId, "interval") / 1000f;//还原
@@ -159,12 +160,6 @@ public class Buff {
 	}
 	
 	public void Release() {
-        // Buffs with more than one tick get a final tick on release.
-        if (intervalCount > 1)
-        {
-            BuffEffect();
-            dest.BuffInterval(this);
-        }
 		if (continueEffect != null) {
 			continueEffect.Release();
 		}
@@ -175,7 +170,7 @@ public class Buff {
 	}
 
 	/// <summary>
-	/// Unlike Release, this gives no final tick and does not call dest.RemoveBuff.
+	/// Unlike Release, this does not call dest.RemoveBuff.
 	/// </summary>
 	public void DeadRelease() {
 		if (continueEffect != null) {

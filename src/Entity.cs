@@ -1332,12 +1332,13 @@ public class Entity : MonoBehaviour
     }
     
     /// <summary>
-    /// Undoes the buff's effect and rebuilds the state flags. If the shown effect belonged to this
-    /// buff, it is replaced by the newest remaining buff's effect.
+    /// Undoes the buff's effect, takes it out of BuffManager and rebuilds the state flags. If the
+    /// shown effect belonged to this buff, it is replaced by the newest remaining buff's effect.
     /// </summary>
     public void RemoveBuff(Buff buff)
     {
         buffList.Remove(buff);
+        SceneSingleton<BuffManager>.Instance.RemoveBuff(buff);
         BuffOver(buff);
         BuffState();
 
@@ -1579,6 +1580,10 @@ public class Entity : MonoBehaviour
                     SceneSingleton<FightManager>.Instance.newUserCheckUpdate = false;
                     Invoke("DoNewUserStepDelay", 2.0f);
                 }
+                break;
+            case BuffType.Shield:
+                // A shield broken by a hit keeps its overflow (below 0) for ReduceLife.
+                shield = Math.Min(shield, 0);
                 break;
             case BuffType.TempLife:
                 maxLife = oldMaxLife;

@@ -420,9 +420,8 @@ public class FightManager : SceneSingleton<FightManager>
                 }
             }
         }
-        // Counts down as enemy models finish loading, so passive skills fire once, after the last
-        // of up to five enemies is live. Model loads are asynchronous, and firing earlier would
-        // skip ships that are not yet in the lists.
+        // Counts down as enemy models finish loading; UsePassiveSkill runs after the last of up to
+        // five enemies is live.
         int eCount = Mathf.Min(enemyInfo.Count, 5);
         SimpleJson.JsonObject startPosJson1 = CalculateStartPos(shipLocationArr1.ToArray(), "Enemy");
         for (int i = 0; i < enemyInfo.Count; i++)
@@ -503,14 +502,8 @@ public class FightManager : SceneSingleton<FightManager>
 
     void UsePassiveSkill()
     {
-        for (int i = 0; i < liveFriends.Count; i++)
-        {
-            liveFriends[i].UsePassiveSkill();
-        }
-        for (int i = 0; i < liveEnemies.Count; i++)
-        {
-            liveEnemies[i].UsePassiveSkill();
-        }
+        // Casts nothing: Hero and Monster put their passives in startSkills, and each unit casts
+        // them once through Entity.UseStartSkill.
     }
 
     void EnemyEnterBattleField(SimpleJson.JsonArray infoArray)

@@ -811,6 +811,11 @@ public class ModelManager : SceneSingleton<ModelManager>
 	{
 		if(mrTextures.ContainsKey(name))
 		{
+			// Frees the stage object (with its cameras) and every render texture, as Clean does.
+			UnityEngine.Object.Destroy(mrTextures[name].model);
+			foreach (KeyValuePair<float,UnityEngine.RenderTexture> rt in mrTextures[name].rTexs) {
+				UnityEngine.Object.Destroy(rt.Value);
+			}
 			mrTextures.Remove(name);
 			UpdateGameObject();
 		}

@@ -130,8 +130,13 @@ public class BattlePartsTests : BattleTest
         Assert.Null(models.GetHeroModel("1009"));
         Assert.True(hero == null);
         Assert.NotNull(models.GetHeroModel("1001"));
+        GameObject removed = models.GetHeroModel("1001");
+        Texture texture = second.mainTexture;
         models.Remove("Hero_1001");
+        Frames(1);
         Assert.Null(models.GetHeroModel("1001"));
+        Assert.True(removed == null && texture == null, "the removed preview's model or texture stays");
+        Assert.DoesNotContain(Object.FindObjectsOfType<Camera>(), c => c.targetTexture != null);
     }
 
     Op OpScene()

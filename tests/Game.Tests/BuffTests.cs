@@ -83,4 +83,47 @@ public class BuffTests : BattleTest
         Frames(1);
         Assert.Empty(Object.FindObjectsOfType<EffectInfo>());
     }
+
+    [Fact]
+    public void APurgedBuffStopsWorking()
+    {
+        Start(Fleet("1003"), Fleet("m:2003"));
+        Entity f = Fight.liveFriends[0];
+        Buff(20, f);
+        Frames(12);
+        f.RemoveBuff(new List<Entity> { f }, 1);
+        Frames(40);
+        Assert.Equal(280f, f.life);
+    }
+
+    [Fact]
+    public void DamageOverTimeDealsItsTableValue()
+    {
+        Start(Fleet("1003"), Fleet("m:2003"));
+        Entity f = Fight.liveFriends[0];
+        Buff(20, f);
+        Frames(50);
+        Assert.Equal(260f, f.life);
+        Buff(20, f);      // a frame time that lands exactly on each tick
+        Frames(20, 0.25f);
+        Assert.Equal(220f, f.life);
+    }
+
+    [Fact]
+    public void ShieldsEndWhenTheyExpireOrBreak()
+    {
+        Start(Fleet("1003"), Fleet("m:2003"));
+        Entity s = Fight.liveFriends[0];
+        Buff(10, s);      // 10 for 1 s, 5 left when it runs out
+        s.ReduceLife(new Damage { damage = 5 });
+        Frames(12);
+        s.ReduceLife(new Damage { damage = 30 });
+        Assert.Equal(270f, s.life);
+        Buff(21, s);      // 20 ticking 3 x 1 s: a 50 hit breaks it for good
+        s.ReduceLife(new Damage { damage = 50 });
+        Assert.Equal(240f, s.life);
+        Frames(15);
+        s.ReduceLife(new Damage { damage = 10 });
+        Assert.Equal(230f, s.life);
+    }
 }
