@@ -7,9 +7,7 @@ public class StartTests : EngineTest
     /// <summary>Points the engine at the shipped Assets/ folder, as the host does.</summary>
     public static void UseShippedAssets()
     {
-        var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources", "Start"))) dir = dir.Parent;
-        string assets = Path.Combine(dir.FullName, "Assets");
+        string assets = ResTest.Assets;
         PlayerLoop.ResourcesPath = Path.Combine(assets, "Resources");
         PlayerLoop.DataPath = assets;
         PlayerLoop.StreamingAssetsPath = Path.Combine(assets, "StreamingAssets");
