@@ -59,7 +59,8 @@ public class RemoteSkill : Skill
         // detected on the same frame the base class detects it.
         float temp = fireTime;
         base.Update();
-        maxFireDelay -= Time.deltaTime;
+        if (startUpdate)
+            maxFireDelay -= Time.deltaTime;
         if (temp >= 0 && fireTime < 0)
         {
             GetSkillTargetAndDelay();

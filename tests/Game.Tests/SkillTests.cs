@@ -18,6 +18,19 @@ public class SkillTests : BattleTest
     }
 
     [Fact]
+    public void ARemoteShotThatTakesMoreThanThreeSecondsStillLands()
+    {
+        // Fired 0.6 s after the cast and flying about 3 s, the shot lands after the skill's first 3 s.
+        Resources.Load<GameObject>("Unit/ShipR").transform.Find("Skill/0").GetComponent<SkillInfo>().fireDelay = -0.6f;
+        Start(Fleet("1004"), Fleet("m:2003|'hp':5000"));
+        Entity ship = Fight.liveFriends[0], monster = Fight.liveEnemies[0];
+        Assert.True(FramesUntil(() => ship.state == "Attack", 200), "the ship never attacked");
+        Assert.True(Vector3.Distance(ship.transform.position, monster.transform.position) / 10 + 0.6f > 3, "the shot is not long");
+        Assert.True(FramesUntil(() => monster.life < 5000, 45), "the remote shot never landed");
+        Assert.Equal(5000f - 75, monster.life);
+    }
+
+    [Fact]
     public void HealsPowerAndKnockBackReachTheirTargets()
     {
         Start(Fleet("1001|'life':100", "1001"), Fleet("m:2003|'hp':5000"));
