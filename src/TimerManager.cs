@@ -40,9 +40,13 @@ public class TimerManager : Singleton<TimerManager>
     /// </summary>
     void Update()
     {
-        foreach (string key in timerList.Keys)
+        // A copy of the keys, so a finished timer's removal does not stop the others this frame.
+        foreach (string key in new List<string>(timerList.Keys))
         {
-            TimerItem item = timerList[key];
+            if (!timerList.TryGetValue(key, out TimerItem item))
+            {
+                continue;
+            }
             float leftTime = item.leftTime;
             if (leftTime > 0)
             {
@@ -94,9 +98,6 @@ public class TimerManager : Singleton<TimerManager>
                 {
                     cb(item.table);
                 }
-                // The dictionary changed, so enumeration must stop here. At most one timer
-                // finishes per frame, and the rest finish on later frames.
-                break;
             }
         }
     }

@@ -924,9 +924,9 @@ public static class Util
 		
         Vector3 vPos = cam.WorldToViewportPoint(pos);
 
-        // The camera's pixelRect x offset is added, but no y offset is added.
+        // The camera's pixelRect offset is added on both axes.
         sPos.x = vPos.x * cam.pixelWidth + cam.pixelRect.x;
-        sPos.y = vPos.y * cam.pixelHeight;
+        sPos.y = vPos.y * cam.pixelHeight + cam.pixelRect.y;
 		
         return sPos;
     }
@@ -1098,8 +1098,9 @@ public static class Util
 
     public static void CopyToClipboard(string txt)
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        jc.GetStatic<AndroidJavaObject>("currentActivity").Call("ClipText", txt);
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        activity.Call("ClipText", txt);
     }
 
     public static string StringReverse(string str)
@@ -1343,6 +1344,8 @@ public static class Util
         
         string bgName1 = "CN/UIEditor/" + BgName + "_1";
         string bgName2 = "CN/UIEditor/" + BgName + "_2";
+        // Done runs once, after both background halves have loaded.
+        int halvesLeft = 2;
 
         Singleton<ResManager>.Instance.PreLoadIcon(bgName1, delegate()
         {
@@ -1352,8 +1355,7 @@ public static class Util
                 curBg.transform.Find("Bg_A").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            // This callback runs once per background half, so a supplied Done fires twice.
-            if (temp != null)
+            if (temp != null && --halvesLeft == 0)
             {
                 temp();
             }
@@ -1367,7 +1369,7 @@ public static class Util
                 curBg.transform.Find("Bg_B").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            if (temp != null)
+            if (temp != null && --halvesLeft == 0)
             {
                 temp();
             }

@@ -2,13 +2,17 @@
 // device; an object is a named handle and each Call on it is recorded in SdkLog.
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
         internal readonly string name;
 
         internal AndroidJavaObject(string name)
         {
             this.name = name;
+        }
+
+        public void Dispose()
+        {
         }
 
         public void Call(string methodName, params object[] args)

@@ -125,6 +125,25 @@ public class UtilTests : EngineTest
     }
 
     [Fact]
+    public void BattleBgTakesBothHalvesThenCallsDoneOnce()
+    {
+        Resource("Icon/CN/UIEditor/Reef_1.png", "");
+        Resource("Icon/CN/UIEditor/Reef_2.png", "");
+        var bg = new GameObject("Bg");
+        foreach (string half in new[] { "Bg_A", "Bg_B" })
+        {
+            var renderer = new GameObject(half).AddComponent<MeshRenderer>();
+            renderer.material = new Material(Shader.Find("Unlit/Texture"));
+            Util.AddChild(bg, renderer.gameObject);
+        }
+        int done = 0;
+        Util.SetBattleBg(bg, "Reef.stage01", new ResManager.voidDelegate(() => done++));
+        Frames(1);
+        Assert.Equal(1, done);
+        Assert.Equal("Reef_2", bg.transform.Find("Bg_B").GetComponent<MeshRenderer>().material.mainTexture.name);
+    }
+
+    [Fact]
     public void TablesBecomeHashesAndArraysAndWeekdaysCountFromMonday()
     {
         var hash = Util.TableToHash(Table("x", 1.5f, "time", 2));
