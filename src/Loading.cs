@@ -107,7 +107,7 @@ public class Loading : MonoBehaviour
                 Setpercentage(progress);
                 yield return new WaitForEndOfFrame();
             }
-
+            yield return new WaitForEndOfFrame();
         }
         op.allowSceneActivation = true;
         while (!op.isDone)
@@ -181,8 +181,8 @@ public class Loading : MonoBehaviour
         List<string> randList = new List<string>();
         List<string> prioList = new List<string>();
         int randCount = 0;
-        // The default background is always in the random list, so the random list is never empty
-        // and the prioList branch is never taken.
+        // The default background is always in the random list, so the random list is never empty;
+        // when priority-2 rows match, the pick is made among them instead.
         randList.Add(Loadingstr);
         for (int i = 0; i < _Count; i++)
         {
@@ -274,7 +274,7 @@ public class Loading : MonoBehaviour
                 }
             }
         }
-        if (randList.Count != 0)
+        if (prioList.Count == 0)
         {
             randCount = UnityEngine.Random.Range(0, randList.Count);
             Loadingstr = randList[randCount];

@@ -442,7 +442,7 @@ public class ResManager : Singleton<ResManager>
 			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 			this.UpdateStorage = DFinish;
 		}
-		else
+		else if (DFinish != null)
 		{
 			DFinish();
 		}
@@ -1714,7 +1714,7 @@ public class ResManager : Singleton<ResManager>
 						}
 					}
 					jsonObject6 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-					for (int num9 = 0; num9 < jsonObject6.Count; num9++)
+					for (int num9 = 0; jsonObject6 != null && num9 < jsonObject6.Count; num9++)
 					{
 						if (!this.IsIconLocal(jsonObject6.KeysArray[num9], out num8, out flag8))
 						{
@@ -1806,7 +1806,7 @@ public class ResManager : Singleton<ResManager>
 				}
 			}
 			jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-			for (int j = 0; j < jsonObject.Count; j++)
+			for (int j = 0; jsonObject != null && j < jsonObject.Count; j++)
 			{
 				if (!this.IsIconLocal(jsonObject.KeysArray[j], out num2, out flag2) && flag2)
 				{
@@ -2302,7 +2302,7 @@ public class ResManager : Singleton<ResManager>
 
 	public void writeFile(string path, string fileName, string str)
 	{
-		path = Application.dataPath + "/log/" + fileName;
+		path = Path.Combine(path, fileName);
 		try
 		{
 			using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
@@ -3581,8 +3581,11 @@ public class ResManager : Singleton<ResManager>
 			this._LoadBundle(allDependencies[i]);
 		}
 		AssetBundle assetBundle = AssetBundle.LoadFromFile(this._GetResUrl(abName));
-		this._abMap.Add(abName, assetBundle);
-		if (assetBundle == null)
+		if (assetBundle != null)
+		{
+			this._abMap.Add(abName, assetBundle);
+		}
+		else
 		{
 			Debug.LogError("load " + abName + " error!!!");
 		}
@@ -3985,8 +3988,17 @@ public class ResManager : Singleton<ResManager>
 			int version = GameData.localVersion + 1;
 			this.curWWW = new WWW(this.webResUrl + version + ".zip");
 			yield return this.curWWW;
+			if (this.curWWW.error != null)
+			{
+				this.ShowNetErrorUI(this.curWWW.error);
+				this.curWWW.Dispose();
+				this.curWWW = null;
+				yield break;
+			}
 			this.curDowloadCnt++;
 			File.WriteAllBytes(this._persistentUrl + version + ".zip", this.curWWW.bytes);
+			this.curWWW.Dispose();
+			this.curWWW = null;
 			ArrayList fileNames = Zip.UnpackFiles(this._persistentUrl + version + ".zip", this._persistentUrl);
 			this._localVersionObj.TrySet(new object[]
 			{

@@ -37,7 +37,7 @@ public class Zip
                 Directory.CreateDirectory(dir);
             }
 
-            ZipInputStream s1 = new ZipInputStream(File.OpenRead(file));
+            using ZipInputStream s1 = new ZipInputStream(File.OpenRead(file));
           
             ZipEntry theEntry;
             ArrayList arrFile = new ArrayList();
@@ -59,7 +59,7 @@ public class Zip
                 // A directory-only entry has an empty file name and creates no file.
                 if (fileName != String.Empty)
                 {
-                    FileStream streamWriter = File.Create(dir + theEntry.Name);
+                    using FileStream streamWriter = File.Create(dir + theEntry.Name);
                     int size = 2048;
                     byte[] data = new byte[2048];
                     while (true)

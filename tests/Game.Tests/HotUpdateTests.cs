@@ -50,6 +50,29 @@ public class HotUpdateTests : ResTest
     }
 
     [Fact]
+    public void AMissingPatchShowsTheNetErrorAndKeepsTheVersionReached()
+    {
+        StaticDataBundles(Dir("patch1"), "{\"sd\":\"Text_1\",\"ss\":\"\"}");
+        Patch(1, Dir("patch1"));
+        Write("cdn/android/version.txt", "{\"version\":2,\"1\":1024000,\"2\":1024000}");
+        using var cdn = new Cdn(Dir("cdn"));
+        GameData.usingLocalRes = false;
+        StartTests.CreateStartObjects();
+        var update = GameObject.Find("UI Root/HotUpdateUI").GetComponent<UpdateMethod>();
+        Assert.True(FramesUntil(() => update.UpdateObj != null && update.UpdateObj.activeSelf, 20));
+
+        Frames(2);
+        update.UpdateYesBtn.SendMessage("OnClick");
+        Frames(20);
+
+        Assert.Equal("{\"version\":1}", File.ReadAllText(Persistent("version.txt")).Trim());
+        Assert.True(File.Exists(Persistent("staticdata~text_1")));
+        Assert.False(File.Exists(Persistent("2.zip")));
+        Assert.True(Res.netLintk.activeSelf);
+        Assert.False(Started());
+    }
+
+    [Fact]
     public void FirstStartCopiesTheShippedVersionAndANewerPackageOpensTheUpdateMessage()
     {
         int opened = 0;

@@ -124,6 +124,17 @@ public class ResourceTests : ResTest
     }
 
     [Fact]
+    public void UpdateDataWithNothingNewFinishesWithOrWithoutACallback()
+    {
+        int done = 0;
+
+        Res.UpdateData(() => done++);
+        Res.UpdateData();
+
+        Assert.Equal(1, done);
+    }
+
+    [Fact]
     public void ScriptTextsFromBundlesAreHandedToScorpioByName()
     {
         Bundle(Streaming("textscript~txtscriptlist"), "TxtScriptList.txt", "HomeUIScript\r\nBagUIScript");
