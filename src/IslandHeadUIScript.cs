@@ -89,14 +89,14 @@ public class IslandHeadUIScript : MonoBehaviour
 		bool @bool = GameData.GetBool("ShowCircle");
 		if (_CircleState != @bool)
 		{
-			_CircleState = @bool;
 			ScriptTable scriptTxtInfo = GetScorpioTxtInfo();
-			// _CircleState is already updated here, so a missing table means this change is
-			// skipped until the flag flips again.
+			// _CircleState is updated only once the table is there, so a change made before it
+			// is set still hides or shows the info then.
 			if (scriptTxtInfo == null)
 			{
 				return;
 			}
+			_CircleState = @bool;
 			// Hides the island info while circles show, and shows it again when they are turned
 			// off.
 			if (@bool)

@@ -49,9 +49,10 @@ public class LuaComponent : MonoBehaviour
         onApplicationFocus = GameData.scriptEnv.GetInPath<System.Action>(luaScript + ".onApplicationFocus");
         onApplicationPause = GameData.scriptEnv.GetInPath<LuaLoadBool>(luaScript + ".onApplicationPause");
 
-        // Initialize is called from Awake, so OnEnable runs here and then again when Unity calls
-        // OnEnable, and the script's onEnable runs twice on first enable.
-        OnEnable();
+        // Called from Awake (not yet inited), Unity's own OnEnable follows; a caller's later
+        // Initialize comes after that call, so OnEnable runs here.
+        if (inited)
+            OnEnable();
         LuaLoadGameObject luaLoad = GameData.scriptEnv.GetInPath<LuaLoadGameObject>(luaScript + ".loadObject");
         // loadObject is optional; the component's own object is passed to the script.
         if(luaLoad!=null)

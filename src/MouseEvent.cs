@@ -198,10 +198,11 @@ using Scorpio;
 			if(moveCnt <= 0){
 				GameData.SetBool("OnCamMove", false);
 				if (onMoveDone != null) {
-					// The callback runs before it is cleared, so a callback that starts a new
-					// MoveBy has its own onMoveDone cleared straight after.
-					onMoveDone();
+					// Cleared before the callback runs, so a callback that starts a new MoveBy
+					// keeps its own onMoveDone.
+					ResManager.voidDelegate done = onMoveDone;
 					onMoveDone = null;
+					done();
 					GameData.SetBool("OnCamSpring", false);
 				} else {
 					GameData.SetBool("OnCamSpring", false);

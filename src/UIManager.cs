@@ -416,14 +416,14 @@ public class UIManager : Singleton<UIManager>
         {
             GameData.cameraMain.enabled = true;
         }
-        // Pops until HomeUI or NewUserUI is on top. Pop(bool, object) refuses to remove those two,
-        // so the loop ends there.
-        string ss = uiQueue[uiQueue.Count - 1];
+        // Pops until HomeUI or NewUserUI is on top or the queue is empty. Pop(bool, object) refuses
+        // to remove those two, so the loop ends there.
+        string ss = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
         
-        while (ss != "HomeUI" && ss != "NewUserUI")
+        while (ss != null && ss != "HomeUI" && ss != "NewUserUI")
         {
             Pop();
-            ss = uiQueue[uiQueue.Count - 1];
+            ss = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
         }
     }
 
@@ -1419,9 +1419,13 @@ public class UIManager : Singleton<UIManager>
             return;
         }
         
-        // Renders the camera once into a new texture. uvRect is in 0..1 units, so (0, 0, 0.5, 0.5)
-        // shows the lower-left quarter.
-        RenderTexture rt = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16);
+        // Renders the camera once into a new texture, freeing an earlier screenshot on uiTex. uvRect
+        // is in 0..1 units, so (0, 0, 0.5, 0.5) shows the lower-left quarter.
+        if (uiTex.mainTexture is RenderTexture old && old.name == "ScreenShot")
+        {
+            GameObject.Destroy(old);
+        }
+        RenderTexture rt = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16) { name = "ScreenShot" };
         cam.targetTexture = rt;
         cam.Render();
         cam.targetTexture = null;
@@ -1455,7 +1459,11 @@ public class UIManager : Singleton<UIManager>
         float width = Mathf.Abs(crystalMax.x - crystalMin.x) / Screen.width;
         float height = Mathf.Abs(crystalMax.y - crystalMin.y) / Screen.height;
 
-        RenderTexture rt = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16);
+        if (uiTex.mainTexture is RenderTexture old && old.name == "ScreenShot")
+        {
+            GameObject.Destroy(old);
+        }
+        RenderTexture rt = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 16) { name = "ScreenShot" };
         cam.targetTexture = rt;
         cam.Render();
         cam.targetTexture = null;

@@ -100,7 +100,12 @@ public class UISortBehavior : MonoBehaviour
 						}
 						else
 						{
-							// This material is created here, so OnDestroy must destroy it.
+							// This material is created here, so the one it replaces and, in OnDestroy,
+							// the last one must be destroyed.
+							if (dyMat != null)
+							{
+								Destroy(dyMat);
+							}
 							dyMat = new Material(dyShader)
 							{
 								renderQueue = queue,

@@ -23,9 +23,17 @@ public class UVAniUITexture : MonoBehaviour
         {
             x--;
         }
+        if(x<-1)
+        {
+            x++;
+        }
         if(y>1)
         {
             y--;
+        }
+        if(y<-1)
+        {
+            y++;
         }
         // Only x and y move; width and height are kept.
         tex.uvRect = new Rect(x, y, tex.uvRect.width, tex.uvRect.height);

@@ -139,6 +139,9 @@ public class UiStackTests : UiTest
         UI.Push("ShopUI");
         UI.Cut("ShopUI");
         Assert.Equal(new[] { "LoginUI" }, OpenNames());
+        UI.PopAllExceptHomeUI();
+        Assert.Empty(OpenNames());
+        UI.PopAllExceptHomeUI();
     }
 
     [Fact]
@@ -355,12 +358,15 @@ public class UiHelperTests : UiTest
         UI.ScreenShot(0f, 0f, 0.5f, 0.5f, shot, MainCam);
         Assert.Equal((1280, 720), (shot.mainTexture.width, shot.mainTexture.height));
         Assert.Equal(new Rect(0f, 0f, 0.5f, 0.5f), shot.uvRect);
+        Texture first = shot.mainTexture;
         GameObject ball = new GameObject("Ball");
         ball.transform.position = new Vector3(0, 0, 10);
         ball.AddComponent<SphereCollider>().radius = 1f;
         UI.ScreenShot(ball, shot, MainCam);
         Rect r = shot.uvRect;
         Assert.Equal((0.44375f, 0.4f, 0.1125f, 0.2f), (MathF.Round(r.x, 5), MathF.Round(r.y, 5), MathF.Round(r.width, 5), MathF.Round(r.height, 5)));
+        Texture second = shot.mainTexture;
+        UI.ScreenShot(0f, 0f, 1f, 1f, shot, MainCam);
 
         GameObject panel = Child(Root, "Panel");
         panel.AddComponent<UIPanel>();
@@ -373,6 +379,7 @@ public class UiHelperTests : UiTest
         Assert.Same(sprite, sort.widgetInFrontOfMe);
         Frames(1);
         Assert.Contains(sort, panel.GetComponent<UIPanel>().uiSorts);
+        Assert.True(first == null && second == null && shot.mainTexture != null);
         Assert.Equal(sprite.drawCall.renderQueue + 1, hero.GetComponent<MeshRenderer>().material.renderQueue);
         UI.UseCharacterShader(hero, "Character");
         Assert.Equal("Character", hero.GetComponent<MeshRenderer>().material.shader.name);
@@ -725,7 +732,7 @@ public class UiLuaComponentTests : UiTest
         shop.SetActive(false);
         UnityEngine.Object.Destroy(shop);
         Frames(1);
-        Assert.Equal(new[] { "onEnable", "load ShopLua(Clone)", "awake", "onEnable", "start", "update", "update", "pause true", "onApplicationFocus", "onApplicationQuit", "onDisable", "onDestroy" }, Log());
+        Assert.Equal(new[] { "load ShopLua(Clone)", "awake", "onEnable", "start", "update", "update", "pause true", "onApplicationFocus", "onApplicationQuit", "onDisable", "onDestroy" }, Log());
     }
 
     [Fact]
@@ -875,6 +882,10 @@ public class UiCastleCameraTests : UiTest
         Assert.Equal(start + new Vector3(9, 0, -15), cam.position);
         Assert.Equal(1, done);
         Assert.False(GameData.GetBool("OnCamMove"));
+        mouse.MoveBy(new Vector3(3, 0, 0), 0.1f, Fn(a => mouse.MoveBy(new Vector3(0, 0, 6), 0.1f, Fn(b => done++))));
+        Frames(10);
+        Assert.Equal(start + new Vector3(12, 0, -9), cam.position);
+        Assert.Equal(2, done);
 
         mouse.MoveCamera(-10, 40, -120);
         Assert.Equal(new Vector3(-10, 40, -120), cam.localPosition);
