@@ -886,7 +886,7 @@ public class WorldMap : MonoBehaviour
         // The row is decremented before the range check. When false is returned, moveToRow still
         // holds the stepped value and MoveMap goes on to use it.
         moveToRow--;
-        if (moveToRow <= 1)
+        if (moveToRow <= 0)
         {
             return false;
         }
@@ -917,10 +917,10 @@ public class WorldMap : MonoBehaviour
 
     private bool OnBottomBoundaryEnd()
     {
-        // The lower limit here is tested with < 0. OnLeftBoundaryEnd tests its lower limit with <=
-        // 1.
+        // The lower limit here is tested with <= 0, as in OnLeftBoundaryEnd: tiles run from 1 to
+        // GRID_NUM.
         moveToCol--;
-        if (moveToCol < 0)
+        if (moveToCol <= 0)
         {
             return false;
         }

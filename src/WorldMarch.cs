@@ -690,7 +690,8 @@ public class WorldMarch : MonoBehaviour
                                     if (targetEntity == null)
                                     {
                                         WorldUnit wu = world.GetUnit(marchInfo.TryGet("mapId").ToString(), Convert.ToInt32(marchInfo.TryGet("islandId")));
-                                        targetEntity = wu.GetMonsterEntity();
+                                        if (wu != null)
+                                            targetEntity = wu.GetMonsterEntity();
                                     }
                                     if (targetEntity != null)
                                     {

@@ -43,9 +43,10 @@ public class WorldMouseEvent : MonoBehaviour
         if (Physics.Raycast(ray, out hit))
         {
             // Unit colliders sit one level below the WorldUnit. March "Box" colliders sit one
-            // level below the WorldMarch, and other march parts sit two levels below.
+            // level below the WorldMarch, and other march parts sit two levels below. A collider
+            // at the scene root has no parent and is no unit.
             Transform item = hit.transform.parent;
-            WorldUnit unit = item.GetComponent<WorldUnit>();
+            WorldUnit unit = item != null ? item.GetComponent<WorldUnit>() : null;
             if (unit != null)
             {
                 unit.TouchMe();

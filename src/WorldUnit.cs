@@ -221,7 +221,8 @@ public class WorldUnit : MonoBehaviour
             }
         }
         // A monster with resourceNum at or below 0 loses its model and icon every frame, inside or
-        // outside the box. modelInited stays set, so the in-view branch does not load it again.
+        // outside the box. modelInited stays set, so the in-view branch does not load it again
+        // until InitByJson brings resources back.
         if (type == UnitType.monster)
         {
             if (resourceNum <= 0)
@@ -269,6 +270,9 @@ public class WorldUnit : MonoBehaviour
         info.TrySet("timer", GameTime.GetCurServerScecond());
         ScriptTable ScriptPlayer = Singleton<ResManager>.Instance.GetStaticScript("ScriptPlayer");
         ScriptTable ScriptGameInfo1 = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
+        // A monster's model dropped at zero resources in Update loads again once they come back.
+        if (type == UnitType.monster && resourceNum <= 0 && Convert.ToInt32(json.TryGet("resourceNum")) > 0)
+            modelInited = false;
         // Convert.ToInt32 turns a null value into 0.
         type = (UnitType)Convert.ToInt32(json.TryGet("type"));
         id = Convert.ToInt32(json.TryGet("id"));

@@ -526,4 +526,65 @@ public class WorldTests : EngineTest
         Assert.Null(map.transform.Find("5*5/10*2"));
         Assert.Equal(2, UnitAt("5*5", "10*1").resourceId);
     }
+
+    /// <summary>What the engine logs to the error console while run goes (a handler's exception is logged, not thrown).</summary>
+    protected static string Errors(Action run)
+    {
+        TextWriter console = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try { run(); } finally { Console.SetError(console); }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void ATapOnARootColliderAndAFightWithItsIslandGoneThrowNothing()
+    {
+        Build();
+        Frames(3);
+        new GameObject("Ground", typeof(BoxCollider)).transform.position = new Vector3(161f, 0f, 150f);
+        Assert.DoesNotContain("Exception", Errors(() => Tap(new Vector3(161f, 0.5f, 150f))));
+        JsonObject march = March(MarchState.fight, Now());
+        march.TrySet("islandId", 999);
+        map.ShowMarchInfo(march);
+        Assert.DoesNotContain("Exception", Errors(() => Frames(5)));
+    }
+
+    [Fact]
+    public void AScrollLeftFromRowTwoAsksForRowOne()
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        try
+        {
+            WebManager.host = "127.0.0.1";
+            WebManager.port = ((IPEndPoint)server.LocalEndpoint).Port;
+            Build(1);
+            Frames(3);
+            map.SetCenter(new Vector3(61f, 0f, 155f));
+            map.MoveCenter(new Vector3(-2f, 0f, 0f));
+            Assert.True(server.Pending(), "no tile request");
+            using TcpClient client = server.AcceptTcpClient();
+            client.GetStream().ReadTimeout = 5000;
+            Assert.Equal("{\"cmd\":\"CS_loadWorldMapMsg\",\"data\":{\"row\":1,\"col\":5,\"direction\":0,\"countyId\":3}}", new StreamReader(client.GetStream()).ReadLine());
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void AMonsterEmptiedAndRefilledShowsItsModelAgain()
+    {
+        Build();
+        Frames(3);
+        string player = Unit(UnitType.player, 1, 100, 0, "Me");
+        map.ConstructSingle(GameData.StrToJson("{\"worldMapMsg\":" + Tile(5, 5, player, Unit(UnitType.monster, 1, 101, 1, num: 0)) + "}"));
+        Frames(2);
+        Assert.Empty(UnitAt("5*5", "10*1").transform.Cast<Transform>());
+        map.ConstructSingle(GameData.StrToJson("{\"worldMapMsg\":" + Tile(5, 5, player, Unit(UnitType.monster, 1, 101, 1)) + "}"));
+        Frames(2);
+        Assert.NotNull(Child(UnitAt("5*5", "10*1"), "Monster/Monster_Crab_01"));
+    }
 }
