@@ -62,8 +62,10 @@ public class CameraShake : MonoBehaviour
                 shakeDelta += 0.05f * Time.deltaTime * temp * amplitude;
                 shakeDelta = shakeDelta > 0.05f ? 0.05f : shakeDelta;
                 shakeTime -= Time.deltaTime;
-                // frameTime is set to 0 here and not advanced in this class.
-                if (frameTime < 1 / fps)
+                // The jitter moves at most fps times a second; frameTime counts the time since it
+                // last moved.
+                frameTime += Time.deltaTime;
+                if (frameTime >= 1 / fps)
                 {
                     frameTime = 0;
                     cam.transform.position = new Vector3(startPosition.x + shakeDelta * (-1 + 2 * Random.value),
@@ -82,9 +84,11 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeCamera()
     {
+        // A shake already running keeps its rest position, so the jittered one is not taken.
+        if (!isShakeCamera)
+            startPosition = cam.transform.position;
         isShakeCamera = true;
         shakeTime = duration;
-        startPosition = cam.transform.position;
     }
 
     /// <summary>

@@ -68,12 +68,16 @@ public class CameraSpring : MonoBehaviour
     {
         // The camera is re-read on every call so the latest GameData.cameraMain is used.
         cam = GameData.cameraMain;
-        isShakeCamera = true;
         shakeTime = 0;
         // The shake lasts duration seconds. A zero duration makes speed infinite, so the shake
         // ends on the next frame.
         speed = 1 / duration;
-        originPosition = cam.transform.position;
-        originFieldOfView = cam.fieldOfView;
+        // A shake already running keeps its origin, so the displaced one is not taken.
+        if (!isShakeCamera)
+        {
+            originPosition = cam.transform.position;
+            originFieldOfView = cam.fieldOfView;
+        }
+        isShakeCamera = true;
     }
 }

@@ -710,7 +710,7 @@ public class Entity : MonoBehaviour
     {
         // Covers calls from outside Update, such as passive and start skills, before the lists
         // were resolved.
-        if (liveEnemies.Count == 0 || liveFriends.Count == 0)
+        if (liveEnemies == null || liveFriends == null || liveEnemies.Count == 0 || liveFriends.Count == 0)
         {
             ChooseFriendsAndEnemies();
         }
@@ -823,13 +823,14 @@ public class Entity : MonoBehaviour
             case 8:
                 // 射程最远的
                 float range = 0;
-                // range starts at 0 and the first entity is accepted without setting it, so the
-                // comparison is against 0 rather than the first entity's range.
+                // The first entity and its range are taken, and a later one replaces it only with
+                // a longer range.
                 for (int i = 0; i < targetEntitys.Count; i++)
                 {
                     if (target == null)
                     {
                         target = targetEntitys[i];
+                        range = targetEntitys[i].range;
                     }
                     else
                     {
@@ -896,8 +897,8 @@ public class Entity : MonoBehaviour
 
     /// <summary>
     /// Start skills fire once, as soon as each finds a target. If one has no target, the loop stops
-    /// and the list is kept to try again next frame, which repeats any skills earlier in the list
-    /// that already fired.
+    /// and it and the skills after it are kept to try again next frame; those that fired leave the
+    /// list.
     /// </summary>
     private void UseStartSkill()
     {
@@ -911,6 +912,7 @@ public class Entity : MonoBehaviour
                 return;
 
             entitySkill.UseSkill(startSkills[i], targetList[0], targetList);
+            startSkills.RemoveAt(i--);
         }
 
         startSkills.Clear();
@@ -1716,8 +1718,11 @@ public class Entity : MonoBehaviour
         if (type == "Friend")
         {
             GameObject battleUIGO = Singleton<UIManager>.Instance.GetUI("BattleUI");
-            ScriptComponent scriptCom = battleUIGO.GetComponent<ScriptComponent>();
-            scriptCom.CallScorpioScriptFunction("UpdateHeroHP", id, life, maxLife);
+            if (battleUIGO != null)
+            {
+                ScriptComponent scriptCom = battleUIGO.GetComponent<ScriptComponent>();
+                scriptCom.CallScorpioScriptFunction("UpdateHeroHP", id, life, maxLife);
+            }
         }
     }
 
@@ -2219,8 +2224,8 @@ public class Entity : MonoBehaviour
 
     public void UsePassiveSkill()
     {
-        // Casts every skill of table type 2 with level above 0 once, using GetSkillTarget. An
-        // empty target list makes targetList[0] throw.
+        // Casts every skill of table type 2 with level above 0 once, using GetSkillTarget. A skill
+        // that finds no target is passed over.
         List<JsonObject> skillList = (List<JsonObject>)fightInfo.TryGet("skillMsg");
         if (skillList == null)
         {
@@ -2243,6 +2248,8 @@ public class Entity : MonoBehaviour
                 }
 
                 List<Entity> targetList = GetSkillTarget(skillId);
+                if (targetList.Count == 0)
+                    continue;
                 entitySkill.UseSkill(skillId, targetList[0], targetList);
             }
         }

@@ -158,8 +158,9 @@ public class EntityAnimation : MonoBehaviour
 	{
 		this.InitComponent();
 		AnimationClip clip = this.aniCom.GetClip(aniName);
-		// Throws if the model has no clip with this name, because clip is not null-checked here.
-		if (!clip.isLooping)
+		// A name with no clip, such as Dizzy or Transformer, goes to DoAnimationOnce, which plays
+		// its stand-in clip or nothing.
+		if (clip == null || !clip.isLooping)
 		{
 			this.DoAnimationOnce(aniName);
 		}

@@ -783,8 +783,8 @@ public class FightManager : SceneSingleton<FightManager>
             {
                 return;
             }
-            cameraTargetPosition = currCamPos;
             currCamPos.x = 0.0f;
+            cameraTargetPosition = currCamPos;
         }
         else
         {

@@ -457,9 +457,13 @@ public class Op : MonoBehaviour
     private void Skip(GameObject go)
     {
         // time is 0, which is not below zero. On the next frame deltaTime makes it negative, and
-        // step 15 leaves for character creation.
+        // step 15 leaves for character creation. The caption and the step 9 fade stop, so
+        // neither sets time again afterwards.
         time = 0;
         stepsId = 15;
+        isEnd = false;
+        animationString.Clear();
+        animationTime = 99999;
 
     }
 

@@ -107,7 +107,12 @@ namespace Engine {
         private IEnumerator Loading (CharacterTemplate template) {
             // This runs on a background thread. The random pause of 1 to loadingWaitTime-1 ms
             // spreads out loads that start together. Next throws if loadingWaitTime is below 1.
-            System.Threading.Thread.Sleep (m_rand.Next (1, loadingWaitTime));
+            // The generator is shared by every load, so one thread draws from it at a time.
+            int wait;
+            lock (m_rand) {
+                wait = m_rand.Next (1, loadingWaitTime);
+            }
+            System.Threading.Thread.Sleep (wait);
             if (GameData.usingLocalRes) {
                 template.LoadMeshAsyncLocal ();
             }

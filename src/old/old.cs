@@ -883,7 +883,12 @@ public class ModelManager : SceneSingleton<ModelManager>
 				float time = delayActive[ model];
 				time-=UnityEngine.Time.deltaTime;
 				delayActive[model]=time;
-				if(time<0)
+				// A preview destroyed by Clean or Remove before its delay ends is dropped.
+				if(model == null)
+				{
+					delayActive.Remove(model);
+				}
+				else if(time<0)
 				{
 					model.SetActive(true);
 					delayActive.Remove(model);

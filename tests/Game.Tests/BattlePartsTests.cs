@@ -60,6 +60,12 @@ public class BattlePartsTests : BattleTest
         Assert.True(Vector3.Distance(new Vector3(1, 2, 3), cam.transform.position) < 0.1f);
         Frames(4);
         Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
+        // A shake started during another settles back to the same rest.
+        shake.ShakeCamera();
+        Frames(1);
+        shake.ShakeCamera();
+        Frames(5);
+        Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
 
         GameObject ui = new GameObject("UICam");
         ui.AddComponent<Camera>();
@@ -78,6 +84,11 @@ public class BattlePartsTests : BattleTest
         Assert.NotEqual(1f, cam.transform.position.x);
         Assert.Equal(2f, cam.transform.position.y);
         Frames(6);
+        Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
+        spring.ShakeCamera();
+        Frames(2);
+        spring.ShakeCamera();
+        Frames(7);
         Assert.Equal(new Vector3(1, 2, 3), cam.transform.position);
         spring.shakeType = ShakeType.ViewScale;
         float fov = cam.fieldOfView;
@@ -105,6 +116,7 @@ public class BattlePartsTests : BattleTest
         Assert.Equal(1, done);
         Assert.Equal("Unlit/Transparent Colored ax2", first.shader.name);
         GameObject hero = models.GetHeroModel("1009");
+        Assert.Empty(hero.GetComponent<Entity>().GetSkillTarget(1));
         Assert.Equal(new Vector3(0, 1000, 0), hero.transform.parent.position);
         Assert.True(FramesUntil(() => hero.transform.Find("Model").GetComponent<Animation>().IsPlaying("Stand"), 2));
 
@@ -193,7 +205,26 @@ public class BattlePartsTests : BattleTest
         GameObject skip = Singleton<UIManager>.Instance.GetUI("OpUI").transform.Find("Skip").gameObject;
         UIEventListener.Get(skip).onClick(skip);
         Frames(2);
-        Assert.NotNull(Singleton<UIManager>.Instance.GetUI("CreateRoleUI"));
+        GameObject role = Singleton<UIManager>.Instance.GetUI("CreateRoleUI");
+        Assert.NotNull(role);
         Assert.Null(Singleton<UIManager>.Instance.GetUI("OpUI"));
+        // The opening caption was still fading: its end does not open role creation again.
+        Frames(250);
+        Assert.True(role != null && Singleton<UIManager>.Instance.GetUI("CreateRoleUI") == role, "role creation was opened again");
+    }
+
+    [Fact]
+    public void SkippingDuringTheFadeOutShowsNoFurtherLine()
+    {
+        OpScene();
+        Frames(2);
+        GameObject ui = Singleton<UIManager>.Instance.GetUI("OpUI"), skip = ui.transform.Find("Skip").gameObject;
+        UISprite cover = ui.transform.Find("Bg").GetComponent<UISprite>();
+        UILabel line = ui.transform.Find("BgSpriteL/Label").GetComponent<UILabel>();
+        Assert.True(FramesUntil(() => cover.color.a > 0 && cover.color.a < 1, 3000), "no step 9 fade-out");
+        string shown = line.text;
+        UIEventListener.Get(skip).onClick(skip);
+        Frames(60);
+        Assert.Equal(shown, line.text);
     }
 }

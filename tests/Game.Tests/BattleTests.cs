@@ -20,10 +20,11 @@ public abstract class BattleTest : EngineTest
     protected static string J(string s) => s.Replace('\'', '"');
 
     // Ships: 1001 plain, 1002 armoured, 1003 weak and still, 1004 remote, 1005 flying, 1006 healer, 1007 reviver,
-    // 1008 fast and precise, 1009 a preview model, 1010 with a passive.
+    // 1008 fast and precise, 1009 a preview model, 1010 with a passive, 1011 with a passive after a start skill that finds
+    // no target.
     // Monsters: 2001 weak, 2002 strong, 2003 still, armoured and harmless, 10007 the tutorial's own.
-    // Skills: 1 attack, 2 rage, 3 heal, 4 remote, 5 knock-back with a buff, 7 passive power up, 8 mass revive, 9 power up,
-    // 10 flying.
+    // Skills: 1 attack, 2 rage, 3 heal, 4 remote, 5 knock-back with a buff, 6 passive with no target choice, 7 passive power up,
+    // 8 mass revive, 9 power up, 10 flying, 11 the longest-range enemy.
     // Buff n has effectType n; 20 damage 40 over 4 s, 21 shield 20 ticking 3 x 1 s.
     const string ShipRow = "'shipLocationType':100,'armor':0,'attack':100,'attackSpeed':0,'crit':0,'precision':0,'dodge':0,"
         + "'range':2,'attackPower':20,'beAttackPower':10,'maxPower':100,'killGainPower':30,'skillsorder':'0','skills':1,'skills1':2,"
@@ -58,12 +59,12 @@ public abstract class BattleTest : EngineTest
             + "'Combat_parameters':1,'worldBossMoveTime':5,'animation':'op'}"));
         Data("Ship", Rows(ShipRow, "'1001':'attack':100", "'1002':'shipLocationType':150,'armor':100", "'1003':'attack':10,'speed':0",
             "'1004':'skills':4,'animation':'ShipR'", "'1005':'skills':10,'animation':'ShipF','attack':70", "'1006':'skills':3", "'1007':'skills':8",
-            "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100", "'1009':'animation':'ShipP'", "'1010':'skills3':7"));
+            "'1008':'attackSpeed':50,'crit':50,'precision':100,'dodge':100", "'1009':'animation':'ShipP'", "'1010':'skills3':7", "'1011':'skills3':7,'skills4':6"));
         Data("Monster", Rows(MonsterRow, "'2001':'_ap':10", "'2002':'_ap':500", "'2003':'_ap':0,'_armor':100,'speed':0", "'10007':'_ap':0,'speed':0"));
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
-            "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10','buffId':'1','buffTarget':'2','buffProbability':'10000'",
+            "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10','buffId':'1','buffTarget':'2','buffProbability':'10000'", "'6':'type':2,'targetChoose':0",
             "'7':'type':2,'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'8':'specialType':9,'damageType':4,'damage':50,'targetType':1,'targetChoose':1",
-            "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8"));
+            "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8", "'11':'targetChoose':8"));
         Data("Buff", Rows(BuffRow, Enumerable.Range(1, 19).Select(i => "'" + i + "':'effectType':" + i + (i == 10 ? ",'effect':'Ring'" : i == 4 ? ",'effectRate':10000,'effectValue':0" : ""))
             .Append("'20':'effectType':9,'effectValue':40,'lifeTime':4000,'interval':1000").Append("'21':'effectType':10,'effectValue':20,'lifeTime':3000,'interval':1000").ToArray()));
         Data("Instance", J("{'1':{'instancePower':1000,'instancePowerCoefficient':1},'2':{'instancePower':500}}"));
@@ -372,5 +373,32 @@ public class BattleTests : BattleTest
         Start(Fleet("1010"), Fleet("m:2003"));
         Frames(4);
         Assert.Equal(30f, Fight.liveFriends[0].power);
+    }
+
+    [Fact]
+    public void SkillsThatFindNoTargetArePassedOverAndTheLongestRangeIsChosen()
+    {
+        Start(Fleet("1011"), Fleet("m:2003", "m:2003"));
+        Entity ship = Fight.liveFriends[0];
+        // The start skill with a target is cast once, though the one after it finds none.
+        Frames(4);
+        Assert.Equal(30f, ship.power);
+        ship.UsePassiveSkill();
+        Assert.True(FramesUntil(() => ship.power == 60, 10), "the passive after the one with no target was not cast");
+        Fight.liveEnemies[0].range = 5;
+        Fight.liveEnemies[1].range = 3;
+        Assert.Same(Fight.liveEnemies[0], ship.GetSkillTarget(11)[0]);
+    }
+
+    [Fact]
+    public void AFriendIsHealedWithoutTheBattleScreen()
+    {
+        Fight.fightPower = 1000;
+        Fight.StartFight(1, Fleet("1001"), Fleet("m:2003"), 540, 1);
+        Assert.True(FramesUntil(() => Fight.liveFriends.Count == 1, 10));
+        Entity ship = Fight.liveFriends[0];
+        ship.ReduceLife(new Damage { damage = 50 });
+        ship.AddLife(new Damage { damage = 20 });
+        Assert.Equal(270f, ship.life);
     }
 }

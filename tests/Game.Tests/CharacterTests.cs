@@ -32,6 +32,12 @@ public class CharacterTests : BattleTest
         Assert.Equal(12f, sent.baseAttr.critRate);
         Assert.Equal(new[] { 0.667f, 33.333f, 50, 50, 0 }, new[] { table.curAttr.atkRate, table.curAttr.critRate, table.curAttr.precisionRate,
             table.curAttr.dodgeRate, table.curAttr.ignoreDamageRate }.Select(v => (float)System.Math.Round(v, 3)));
+
+        // A state with no clip of its own plays Idle; a name with no clip changes nothing.
+        sent.entityAni.DoAnimation("Dizzy");
+        Assert.True(anim.IsPlaying("Idle"));
+        sent.entityAni.DoAnimation("Stun");
+        Assert.True(anim.IsPlaying("Idle"));
     }
 
     const string Template = "{'texture':'tex/hero','actions':[{'name':'Idle','fps':10,'frames':[{'vertices':[0,0,0,1,0,0,0,1,0],'uv':[0,0,1,0,0,1],'triangles':[0,1,2]}]},"
