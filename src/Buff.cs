@@ -35,9 +35,9 @@ public class Buff {
 		interval = Singleton<StaticDataManager>.Instance.GetInt("Buff", buffId, "interval") / 1000f;
 		intervalCount = 1;
 		// Interval 0 keeps intervalCount at 1. ToInt32 rounds half to even, so 2.5 s over 1 s
-		// gives 2 ticks.
+		// gives 2 ticks; a limitless (zero) lifetime, or one under half an interval, still gives 1.
 		if (interval != 0) {
-			intervalCount = System.Convert.ToInt32(lifeTime / interval);
+			intervalCount = System.Math.Max(1, System.Convert.ToInt32(lifeTime / interval));
 		}
 
 

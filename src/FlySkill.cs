@@ -142,7 +142,7 @@ public class FlySkill : Skill
         CreateFlyEffect();
         for (int i = 0; i < flyEffList.Count; i++)
         {
-            if (flyEffList[i].effGo == null)
+            if (flyEffList[i] == null || flyEffList[i].effGo == null)
             {
                 continue;
             }
@@ -162,36 +162,36 @@ public class FlySkill : Skill
                 {
                     targetPos = point1.position;
                 }
-                Vector3 dir = Vector3.Normalize(targetPos - nowPos);
-                if (skillData.flyType == "Track")
+            }
+            Vector3 dir = Vector3.Normalize(targetPos - nowPos);
+            if (skillData.flyType == "Track")
+            {
+                // Moves speed units per second straight at the target and faces along that
+                // direction.
+                effectObj.transform.localPosition += dir * Time.deltaTime * speed;
+                effectObj.transform.forward = dir;
+            }
+            else if (skillData.flyType == "ParabolaTrack")
+            {
+                upSpeedList[i] -= skillData.flyAcc * Time.deltaTime;
+                // After the vertical speed falls below -0.7 of its start value, the effect
+                // homes straight in so it lands on the target. For example, a start of 8
+                // switches below -5.6.
+                if (upSpeedList[i] < startUpSpeedList[i] * -0.7f)
                 {
-                    // Moves speed units per second straight at the target and faces along that
-                    // direction.
-                    effectObj.transform.localPosition += dir * Time.deltaTime * speed;
+                    effectObj.transform.localPosition = Vector3.MoveTowards(effectObj.transform.localPosition, targetPos, speed * Time.deltaTime);
                     effectObj.transform.forward = dir;
                 }
-                else if (skillData.flyType == "ParabolaTrack")
+                else
                 {
-                    upSpeedList[i] -= skillData.flyAcc * Time.deltaTime;
-                    // After the vertical speed falls below -0.7 of its start value, the effect
-                    // homes straight in so it lands on the target. For example, a start of 8
-                    // switches below -5.6.
-                    if (upSpeedList[i] < startUpSpeedList[i] * -0.7f)
-                    {
-                        effectObj.transform.localPosition = Vector3.MoveTowards(effectObj.transform.localPosition, targetPos, speed * Time.deltaTime);
-                        effectObj.transform.forward = dir;
-                    }
-                    else
-                    {
-                        // During the arc, horizontal motion comes from dir and vertical motion
-                        // from the decaying upSpeedList value.
-                        dir.y = 0;
-                        dir = Vector3.Normalize(dir);
-                        Vector3 resultDir = dir * speed;
-                        resultDir.y = upSpeedList[i];
-                        effectObj.transform.localPosition += resultDir * Time.deltaTime;
-                        effectObj.transform.forward = Vector3.Normalize(resultDir);
-                    }
+                    // During the arc, horizontal motion comes from dir and vertical motion
+                    // from the decaying upSpeedList value.
+                    dir.y = 0;
+                    dir = Vector3.Normalize(dir);
+                    Vector3 resultDir = dir * speed;
+                    resultDir.y = upSpeedList[i];
+                    effectObj.transform.localPosition += resultDir * Time.deltaTime;
+                    effectObj.transform.forward = Vector3.Normalize(resultDir);
                 }
             }
         }

@@ -79,7 +79,7 @@ public class RemoteSkill : Skill
             float temp = fireDelays[i];
             fireDelays[i] -= Time.deltaTime;
             // 远程武器飞行延迟
-            if (temp > 0 && fireDelays[i] < 0)
+            if (temp >= 0 && fireDelays[i] < 0)
             {
                 if (!src.HasSpacialState("Dizzy") && !src.HasSpacialState("Transformer"))
                 {

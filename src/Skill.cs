@@ -78,7 +78,7 @@ public class Skill
         float levelUpDamage = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "levelUpDamage");
         float realDamage = src.curAttr.attack * damagePercent + fixDamage + (skillData.skillLv - 1) * levelUpDamage;
 
-        // Rebuilt from scratch, one entry per handled slot, so index i lines up with destList[i].
+        // Rebuilt from scratch, one entry per slot, so index i lines up with destList[i].
         damageList.Clear();
         for (int i = 0; i < destList.Count; ++i)
         {
@@ -108,6 +108,7 @@ public class Skill
                     damageList.Add(damageInfo);
                     break;
                 default:
+                    damageList.Add(damageInfo);
                     break;
             }
         }
@@ -309,8 +310,8 @@ public class Skill
         HitEffect();
         CatchEffect();
 
-        // Runs once, on the frame fireTime crosses zero.
-        if (temp > 0 && fireTime <= 0)
+        // Runs once, on the frame fireTime crosses from >= 0 to below 0, as the hit does.
+        if (temp >= 0 && fireTime < 0)
         {
             if (mainDest != null)
             {
@@ -361,10 +362,11 @@ public class Skill
             int buffTarget = System.Convert.ToInt32(bufftargetlist[i]);
             int buffProbability = System.Convert.ToInt32(buffprobabilitylist[i]);
 
-            if (buffTarget == 1)
+            if (buffTarget == 1 && index == 0)
             {
                 // Probability is out of 10000, so 2500 gives about a 25% chance. Target 1 buffs
-                // the caster; target 2 rolls separately for each hit target.
+                // the caster once a cast, on the first slot; target 2 rolls separately for each
+                // hit target.
                 if (buffProbability >= Mathf.FloorToInt(Random.Range(0f, 10000f))) // 随机做随机数
                     SceneSingleton<BuffManager>.Instance.AddBuff(buffId, src, src, this);
             }

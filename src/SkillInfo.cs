@@ -151,14 +151,14 @@ public class SkillInfo : MonoBehaviour {
 
 		
 		string buffs = StaticDataManager.Instance.GetString("Skill", skillId, "buffId");
-		// buffId holds buff ids joined by '$'. An empty value or 0 means no buffs.
-		if (buffs == string.Empty || buffs == "0") return;
+		// buffId holds buff ids joined by '$'. An empty value counts as 0, and a 0 id ends the list.
+		if (buffs == string.Empty) buffs = "0";
 		string[] strBuffIds = buffs.Split('$');
 		for (int i = 0; i < strBuffIds.Length; i++)
 		{
 			int buffId = System.Convert.ToInt32(strBuffIds[i]);
-			// A zero id ends preloading of all later buffs and skips BeginLoad below.
-			if (buffId == 0) return;
+			// A zero id ends preloading of all later buffs.
+			if (buffId == 0) break;
 			string effect = StaticDataManager.Instance.GetString("Buff", buffId, "effect");
 			// An effect name of 0 means the buff has no such effect.
 			if (effect != "0") 

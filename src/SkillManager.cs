@@ -143,8 +143,8 @@ public class SkillManager : SceneSingleton<SkillManager>
             }
 
             // Zero pending hits across all targets releases the effects and starts the removal
-            // countdown.
-            if (totalHitCount == 0)
+            // countdown, once.
+            if (totalHitCount == 0 && skill.destroyTime > 3)
             {
                 skill.Release();
                 skill.destroyTime = 3;
@@ -170,7 +170,7 @@ public class SkillManager : SceneSingleton<SkillManager>
             {
                 // An effect counts only when it meets the target at its own index. The break stops
                 // at the first match per skill, but other skills are still checked.
-                if (skill.flyEffList[k].effGo == effect && skill.destList[k].gameObject == obj)
+                if (skill.flyEffList[k] != null && skill.flyEffList[k].effGo == effect && skill.destList[k].gameObject == obj)
                 {
                     skill.GetSkillDamage();
                     skill.HitTarget(k);

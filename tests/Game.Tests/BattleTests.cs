@@ -23,8 +23,8 @@ public abstract class BattleTest : EngineTest
     // 1008 fast and precise, 1009 a preview model, 1010 with a passive.
     // Monsters: 2001 weak, 2002 strong, 2003 still, armoured and harmless, 10007 the tutorial's own.
     // Skills: 1 attack, 2 rage, 3 heal, 4 remote, 5 knock-back with a buff, 7 passive power up, 8 mass revive, 9 power up,
-    // 10 flying.
-    // Buff n has effectType n; 20 damage 40 over 4 s, 21 shield 20 ticking 3 x 1 s.
+    // 10 flying, 11 a buff with no damage type, 12 a dash of the caster at its target.
+    // Buff n has effectType n; 20 damage 40 over 4 s, 21 shield 20 ticking 3 x 1 s, 22 damage 10 each second without end.
     const string ShipRow = "'shipLocationType':100,'armor':0,'attack':100,'attackSpeed':0,'crit':0,'precision':0,'dodge':0,"
         + "'range':2,'attackPower':20,'beAttackPower':10,'maxPower':100,'killGainPower':30,'skillsorder':'0','skills':1,'skills1':2,"
         + "'skills2':3,'skills3':9,'skills4':5,'skillEffect':'0$0$0$0$0','speed':10,'animation':'ShipA','sound1':[]";
@@ -63,9 +63,11 @@ public abstract class BattleTest : EngineTest
         Data("Skill", Rows(SkillRow, "'1':'fireSound':''", "'2':'damagePercent':30000", "'3':'damageType':3,'damagePercent':0,'damage':40,'targetType':1,'targetChoose':5",
             "'4':'skillRange':30", "'5':'pushTarget':'2','pushDist':'5','pushSpeed':'10','buffId':'1','buffTarget':'2','buffProbability':'10000'",
             "'7':'type':2,'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'8':'specialType':9,'damageType':4,'damage':50,'targetType':1,'targetChoose':1",
-            "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8"));
+            "'9':'damageType':4,'damage':30,'targetType':1,'targetChoose':1", "'10':'skillRange':8",
+            "'11':'damageType':0,'buffId':'1','buffTarget':'2','buffProbability':'10000'", "'12':'pushTarget':'1','pushDist':'5','pushSpeed':'10'"));
         Data("Buff", Rows(BuffRow, Enumerable.Range(1, 19).Select(i => "'" + i + "':'effectType':" + i + (i == 10 ? ",'effect':'Ring'" : i == 4 ? ",'effectRate':10000,'effectValue':0" : ""))
-            .Append("'20':'effectType':9,'effectValue':40,'lifeTime':4000,'interval':1000").Append("'21':'effectType':10,'effectValue':20,'lifeTime':3000,'interval':1000").ToArray()));
+            .Append("'20':'effectType':9,'effectValue':40,'lifeTime':4000,'interval':1000").Append("'21':'effectType':10,'effectValue':20,'lifeTime':3000,'interval':1000")
+            .Append("'22':'effectType':9,'effectValue':10,'lifeTime':0,'interval':1000").ToArray()));
         Data("Instance", J("{'1':{'instancePower':1000,'instancePowerCoefficient':1},'2':{'instancePower':500}}"));
         Data("EndlessTask", J("{'7':{'power':1000,'powerCoefficient':1}}"));
         Data("Text", J("{'10001101':{'text':'miss'},'10001102':{'text':'crit'}}"));

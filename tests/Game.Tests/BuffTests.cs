@@ -126,4 +126,15 @@ public class BuffTests : BattleTest
         s.ReduceLife(new Damage { damage = 10 });
         Assert.Equal(230f, s.life);
     }
+
+    [Fact]
+    public void ALimitlessBuffTicksItsWholeValue()
+    {
+        Start(Fleet("1003"), Fleet("m:2003"));
+        Entity f = Fight.liveFriends[0];
+        Buff(22, f);
+        Assert.Equal(290f, f.life);
+        Frames(25);
+        Assert.Equal(270f, f.life);
+    }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -84,9 +85,12 @@ public class SkillTests : BattleTest
         info.skillId = 6;
         info.fireEffects[0] = Resources.Load<GameObject>("Unit/Effect/Ring");
         info.flyEffect = Resources.Load<GameObject>("Unit/Effect/Bolt");
+        int loaded = 0;
+        Singleton<ResManager>.Instance.PreLoadUnit("Effect/Ring", () => loaded++);
         info.PreLoadRes();
         Frames(1);
         Assert.Equal(2, Object.FindObjectsOfType<EffectInfo>().Count(e => e.transform.position == Vector3.one * 9999));
+        Assert.Equal(1, loaded);  // a skill without buffs still starts the load
         Frames(4);
         Assert.Empty(Object.FindObjectsOfType<EffectInfo>());
 
@@ -95,5 +99,66 @@ public class SkillTests : BattleTest
         ship.entitySkill.EditorUseSkill(0, monster.gameObject);
         Frames(4);
         Assert.Equal(5000f - 75, monster.life);
+    }
+
+    [Fact]
+    public void SkillsWithNoFireDelayOrNoDamageTypeStillLand()
+    {
+        Start(Fleet("1003"), Fleet("m:2003|'hp':5000"));
+        Entity ship = Fight.liveFriends[0], monster = Fight.liveEnemies[0];
+        SkillInfo slot = new GameObject("slot").AddComponent<SkillInfo>();
+        slot.skillLv = 1;
+        slot.fireDelay = 0;
+        slot.skillId = 9;     // with no fire delay: a power up on the caster itself (nothing to fly), then a dash
+        float power = ship.power;
+        SceneSingleton<SkillManager>.Instance.UseSkill(slot, ship, ship, new List<Entity> { ship });
+        Frames(2);
+        Assert.Equal(power + 30, ship.power);
+        slot.skillId = 12;
+        Vector3 before = ship.transform.position;
+        SceneSingleton<SkillManager>.Instance.UseSkill(slot, ship, monster, new List<Entity> { monster });
+        Frames(6);
+        Assert.Equal(5f, Vector3.Distance(before, ship.transform.position), 3);
+
+        slot.fireDelay = 0.2f;
+        slot.skillId = 11;    // no damage type: the buff still lands
+        SceneSingleton<SkillManager>.Instance.UseSkill(slot, ship, monster, new List<Entity> { monster });
+        Frames(4);
+        Assert.Equal(10f, monster.curAttr.atkSpeed);
+    }
+
+    [Fact]
+    public void ABoltFliesOnPastAGoneTargetAndItsSkillEndsAfterItsHit()
+    {
+        Start(Fleet("1003", "1003"), Fleet("m:2003|'hp':5000", "m:2003"));
+        Entity ship = Fight.liveFriends[0], monster = Fight.liveEnemies[0], gone = Fight.liveEnemies[1];
+        SkillInfo slot = new GameObject("slot").AddComponent<SkillInfo>();
+        slot.skillId = 10;
+        slot.flyEffect = Resources.Load<GameObject>("Unit/Effect/Bolt");
+        SkillManager skills = SceneSingleton<SkillManager>.Instance;
+        var flying = (System.Collections.IList)typeof(SkillManager).GetField("flySkills", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(skills);
+        skills.UseSkill(slot, ship, monster, new List<Entity> { monster });
+        Assert.True(FramesUntil(() => monster.life < 5000, 100), "the bolt never hit");
+        Frames(32);
+        Assert.Empty(flying);  // dropped 3 s after its hit
+
+        // A bolt whose target is gone flies on.
+        skills.UseSkill(slot, ship, monster, new List<Entity> { gone });
+        Frames(4);
+        Transform bolt = Object.FindObjectsOfType<EffectInfo>().Single().transform;
+        Object.Destroy(gone.gameObject);
+        Frames(1);
+        Vector3 at = bolt.position;
+        Frames(1);
+        Assert.NotEqual(at, bolt.position);
+
+        // Run by hand, a bolt whose caster is gone before it is launched is skipped.
+        FlySkill fly = new FlySkill();
+        slot.fireDelay = 0;
+        fly.Init(slot, Fight.liveFriends[1], monster, new List<Entity> { monster });
+        fly.InitFly();
+        Object.Destroy(Fight.liveFriends[1].gameObject);
+        Frames(1);
+        fly.Update();
     }
 }
