@@ -28,9 +28,17 @@ public class UVAniTexture : MonoBehaviour
         {
             temp.x--;
         }
+        if(temp.x<-1)
+        {
+            temp.x++;
+        }
         if(temp.y>1)
         {
             temp.y--;
+        }
+        if(temp.y<-1)
+        {
+            temp.y++;
         }
         mat.mainTextureOffset = temp;
     }
