@@ -563,7 +563,7 @@ public class WorldTests : EngineTest
             Frames(3);
             map.SetCenter(new Vector3(61f, 0f, 155f));
             map.MoveCenter(new Vector3(-2f, 0f, 0f));
-            Assert.True(server.Pending(), "no tile request");
+            Assert.True(server.Server.Poll(5000000, SelectMode.SelectRead), "no tile request");
             using TcpClient client = server.AcceptTcpClient();
             client.GetStream().ReadTimeout = 5000;
             Assert.Equal("{\"cmd\":\"CS_loadWorldMapMsg\",\"data\":{\"row\":1,\"col\":5,\"direction\":0,\"countyId\":3}}", new StreamReader(client.GetStream()).ReadLine());
