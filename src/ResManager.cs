@@ -958,9 +958,9 @@ public class ResManager : Singleton<ResManager>
 			break;
 		case 1:
 			flag = this.IsStaticDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._loadList.ContainsKey(name))
+			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
-				this._loadList.Add(name, (ResType)resType);
+				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
 				this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 				{
@@ -1090,9 +1090,9 @@ public class ResManager : Singleton<ResManager>
 			break;
 		case 7:
 			flag = this.IsScriptDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._loadList.ContainsKey(name))
+			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
-				this._loadList.Add(name, (ResType)resType);
+				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
 				this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 				{

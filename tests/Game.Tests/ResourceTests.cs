@@ -118,7 +118,7 @@ public class ResourceTests : ResTest
         Res.PreLoadRes("script", 7);
         Res.PreLoadRes("script", 7);
 
-        Assert.Equal(2, Res.loadCnt);
+        Assert.Equal(2, Res.downloadCnt);
         Assert.Equal(2, Res.loadMaxCnt);
         Assert.Equal(150, Res.loadSize);
     }
