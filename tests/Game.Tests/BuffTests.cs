@@ -107,6 +107,10 @@ public class BuffTests : BattleTest
         Buff(20, f);      // a frame time that lands exactly on each tick
         Frames(20, 0.25f);
         Assert.Equal(220f, f.life);
+        Buff(22, f);      // without end: 10 each second, never a division by no ticks
+        Assert.Equal(210f, f.life);
+        Frames(25);
+        Assert.Equal(190f, f.life);
     }
 
     [Fact]
@@ -125,16 +129,5 @@ public class BuffTests : BattleTest
         Frames(15);
         s.ReduceLife(new Damage { damage = 10 });
         Assert.Equal(230f, s.life);
-    }
-
-    [Fact]
-    public void ALimitlessBuffTicksItsWholeValue()
-    {
-        Start(Fleet("1003"), Fleet("m:2003"));
-        Entity f = Fight.liveFriends[0];
-        Buff(22, f);
-        Assert.Equal(290f, f.life);
-        Frames(25);
-        Assert.Equal(270f, f.life);
     }
 }
