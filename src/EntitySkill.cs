@@ -58,23 +58,23 @@ public class EntitySkill : MonoBehaviour
 	private void InitSkillInfo()
 	{
 		// Skill slot objects go under a child named "Skill", which is created if missing.
-		Transform transform = base.transform.Find("Skill");
-		if (transform == null)
+		Transform skillRoot = base.transform.Find("Skill");
+		if (skillRoot == null)
 		{
-			GameObject gameObject = new GameObject();
-			gameObject.name = "Skill";
-			gameObject.transform.parent = base.transform;
-			transform = gameObject.transform;
+			GameObject skillRootObject = new GameObject();
+			skillRootObject.name = "Skill";
+			skillRootObject.transform.parent = base.transform;
+			skillRoot = skillRootObject.transform;
 		}
 		for (int i = 0; i < this.skillInfos.Length; i++)
 		{
 			if (this.skillInfos[i] == null)
 			{
-				GameObject gameObject2 = new GameObject();
-				SkillInfo skillInfo = gameObject2.AddComponent<SkillInfo>();
-				gameObject2.transform.parent = transform;
+				GameObject slotObject = new GameObject();
+				SkillInfo skillInfo = slotObject.AddComponent<SkillInfo>();
+				slotObject.transform.parent = skillRoot;
 				this.skillInfos[i] = skillInfo;
-				gameObject2.name = i.ToString();
+				slotObject.name = i.ToString();
 			}
 			// Skill ids are copied only when the unit has exactly five skills. If not, slots keep
 			// whatever values they had.
@@ -141,14 +141,14 @@ public class EntitySkill : MonoBehaviour
 	public void EditorUseSkill(int index, GameObject targetGo)
 	{
 		SkillInfo skillInfo = this.skillInfos[index];
-		Entity component = targetGo.GetComponent<Entity>();
+		Entity mainTarget = targetGo.GetComponent<Entity>();
 		List<Entity> list = new List<Entity>();
-		list.Add(component);
-		RunSkillEditor component2 = GameObject.Find("SkillEditor").GetComponent<RunSkillEditor>();
-		// Replaces the one-item list with the editor's chosen targets. component is still the main
+		list.Add(mainTarget);
+		RunSkillEditor editor = GameObject.Find("SkillEditor").GetComponent<RunSkillEditor>();
+		// Replaces the one-item list with the editor's chosen targets. mainTarget is still the main
 		// target.
-		list = component2.GetDests(base.gameObject);
-		SceneSingleton<SkillManager>.Instance.UseSkill(skillInfo, this.entity, component, list, true);
+		list = editor.GetDests(base.gameObject);
+		SceneSingleton<SkillManager>.Instance.UseSkill(skillInfo, this.entity, mainTarget, list, true);
 		this.entity.SetTransformDir(targetGo.transform.localPosition - base.transform.localPosition, false);
 	}
 
@@ -156,23 +156,23 @@ public class EntitySkill : MonoBehaviour
 	{
 		if (mainTarget != null)
 		{
-			int num = 0;
-			int num2 = 0;
-			// The slot index is the skill's position in skillList. If skillId is not found, num
-			// reaches Count (5), so skillInfos[num] goes out of range.
+			int slot = 0;
+			int skillLv = 0;
+			// The slot index is the skill's position in skillList. If skillId is not found, slot
+			// reaches Count (5), so skillInfos[slot] goes out of range.
 			for (int i = 0; i < this.entity.skillList.Count; i++)
 			{
 				if (this.entity.skillList[i].skillId == skillId)
 				{
-					num2 = this.entity.skillList[i].skillLv;
+					skillLv = this.entity.skillList[i].skillLv;
 					break;
 				}
-				num++;
+				slot++;
 			}
-			SkillInfo skillInfo = this.skillInfos[num];
+			SkillInfo skillInfo = this.skillInfos[slot];
 			skillInfo.skillId = skillId;
-			skillInfo.skillLv = num2;
-			skillInfo.index = num;
+			skillInfo.skillLv = skillLv;
+			skillInfo.index = slot;
 			// SkillSound type 1 plays only if the unit's name is a key in the Ship table, so
 			// monsters make no sound here.
 			SceneSingleton<SkillManager>.Instance.UseSkill(skillInfo, this.entity, mainTarget, targetList, true);
@@ -199,20 +199,20 @@ public class EntitySkill : MonoBehaviour
 	{
 		// Roughly one time in three (remainder 0) it casts slot 1; otherwise it picks any slot at
 		// random. The unit targets itself, for previews.
-		int num = UnityEngine.Random.Range(0, 1000) % 3;
-		int num2 = 1;
-		if (num != 0)
+		int roll = UnityEngine.Random.Range(0, 1000) % 3;
+		int slot = 1;
+		if (roll != 0)
 		{
-			num2 = UnityEngine.Random.Range(0, this.skillInfos.Length);
+			slot = UnityEngine.Random.Range(0, this.skillInfos.Length);
 		}
-		Debug.Log("skill:" + num2.ToString());
-		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[num2], this.entity, this.entity, new List<Entity>
+		Debug.Log("skill:" + slot.ToString());
+		SceneSingleton<SkillManager>.Instance.UseSkill(this.skillInfos[slot], this.entity, this.entity, new List<Entity>
 		{
 			this.entity
 		}, true);
 		// Returns the fire clip's length, or 0 if there is no such clip, so the caller knows how
 		// long to wait.
-		return this.entityAnimation.GetAnimationLength(this.skillInfos[num2].fireAnim);
+		return this.entityAnimation.GetAnimationLength(this.skillInfos[slot].fireAnim);
 	}
 
 	public float UseSkillDisplay(int index)
