@@ -231,39 +231,17 @@ public class EntitySkill : MonoBehaviour
 		{
 			// Type 0 reads the ship id from the second "_" part of the object name. A name with no
 			// "_" throws.
-			string[] array = this.entity.name.Split(new char[]
-			{
-				'_'
-			});
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
-			{
-				"Ship",
-				array[1],
-				"skills" + skillId
-			});
-			text = Singleton<StaticDataManager>.Instance.GetString(new object[]
-			{
-				"Skill",
-				@int,
-				"fireSound"
-			});
+			string[] array = this.entity.name.Split('_');
+			int @int = Singleton<StaticDataManager>.Instance.GetInt("Ship", array[1], "skills" + skillId);
+			text = Singleton<StaticDataManager>.Instance.GetString("Skill", @int, "fireSound");
 			Singleton<MusicManager>.Instance.PlayRoar(text);
 		}
 		else
 		{
-			object obj = Singleton<StaticDataManager>.Instance.Get(new object[]
-			{
-				"Ship",
-				this.entity.name
-			});
+			object obj = Singleton<StaticDataManager>.Instance.Get("Ship", this.entity.name);
 			if (obj != null)
 			{
-				text = Singleton<StaticDataManager>.Instance.GetString(new object[]
-				{
-					"Skill",
-					skillId,
-					"fireSound"
-				});
+				text = Singleton<StaticDataManager>.Instance.GetString("Skill", skillId, "fireSound");
 				Singleton<MusicManager>.Instance.PlaySound(text);
 			}
 		}
@@ -271,12 +249,7 @@ public class EntitySkill : MonoBehaviour
 
 	public void ClickSound(string heroId, int index)
 	{
-		object[] array = Singleton<StaticDataManager>.Instance.GetArray(new object[]
-		{
-			"Ship",
-			heroId,
-			"sound1"
-		});
+		object[] array = Singleton<StaticDataManager>.Instance.GetArray("Ship", heroId, "sound1");
 		// When the list is empty, nothing plays.
 		if (array.Length > 0)
 		{
