@@ -226,35 +226,35 @@ public class EntitySkill : MonoBehaviour
 
 	public void SkillSound(int type, int skillId)
 	{
-		string text = string.Empty;
+		string sound = string.Empty;
 		if (type == 0)
 		{
 			// Type 0 reads the ship id from the second "_" part of the object name. A name with no
 			// "_" throws.
-			string[] array = this.entity.name.Split('_');
-			int @int = Singleton<StaticDataManager>.Instance.GetInt("Ship", array[1], "skills" + skillId);
-			text = Singleton<StaticDataManager>.Instance.GetString("Skill", @int, "fireSound");
-			Singleton<MusicManager>.Instance.PlayRoar(text);
+			string[] nameParts = this.entity.name.Split('_');
+			int shipSkillId = Singleton<StaticDataManager>.Instance.GetInt("Ship", nameParts[1], "skills" + skillId);
+			sound = Singleton<StaticDataManager>.Instance.GetString("Skill", shipSkillId, "fireSound");
+			Singleton<MusicManager>.Instance.PlayRoar(sound);
 		}
 		else
 		{
-			object obj = Singleton<StaticDataManager>.Instance.Get("Ship", this.entity.name);
-			if (obj != null)
+			object ship = Singleton<StaticDataManager>.Instance.Get("Ship", this.entity.name);
+			if (ship != null)
 			{
-				text = Singleton<StaticDataManager>.Instance.GetString("Skill", skillId, "fireSound");
-				Singleton<MusicManager>.Instance.PlaySound(text);
+				sound = Singleton<StaticDataManager>.Instance.GetString("Skill", skillId, "fireSound");
+				Singleton<MusicManager>.Instance.PlaySound(sound);
 			}
 		}
 	}
 
 	public void ClickSound(string heroId, int index)
 	{
-		object[] array = Singleton<StaticDataManager>.Instance.GetArray("Ship", heroId, "sound1");
+		object[] sounds = Singleton<StaticDataManager>.Instance.GetArray("Ship", heroId, "sound1");
 		// When the list is empty, nothing plays.
-		if (array.Length > 0)
+		if (sounds.Length > 0)
 		{
-			string text = array[UnityEngine.Random.Range(0, array.Length)].ToString();
-			Singleton<MusicManager>.Instance.PlayCV(text);
+			string sound = sounds[UnityEngine.Random.Range(0, sounds.Length)].ToString();
+			Singleton<MusicManager>.Instance.PlayCV(sound);
 		}
 	}
 }
