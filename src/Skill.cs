@@ -74,8 +74,8 @@ public class Skill
         // damagePercent is stored in units of 1/10000, so 5000 means 50%. With attack 200, damage
         // 30, skill level 3 and levelUpDamage 10, realDamage is 200*0.5 + 30 + 2*10 = 150.
         float damagePercent = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damagePercent") / 10000;
-        float fixDamage = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damage");
-        float levelUpDamage = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "levelUpDamage");
+        float fixDamage = Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damage");
+        float levelUpDamage = Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "levelUpDamage");
         float realDamage = src.curAttr.attack * damagePercent + fixDamage + (skillData.skillLv - 1) * levelUpDamage;
 
         // Rebuilt from scratch, one entry per slot, so index i lines up with destList[i].
@@ -130,7 +130,7 @@ public class Skill
 
         int damageType = Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damageType");
         float damagePercent = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damagePercent") / 10000;
-        float fixDamage = (float)Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damage");
+        float fixDamage = Singleton<StaticDataManager>.Instance.GetInt("Skill", id, "damage");
         float realDamage = src.curAttr.attack * damagePercent + fixDamage;
 
         switch (damageType)
