@@ -234,7 +234,6 @@ public class Skill
                                 effectBelongToSpecialSkillId = Singleton<StaticDataManager>.Instance.GetInt ("Skill",this.skillData.skillId, "specialType");
                             }
                             Transform tmpSrc = Util.FindChildRecursively (this.src.transform, "HP_Body");
-                            Transform tmpDes = parent;
                             // For specialType 4, each beam after the first starts from the
                             // previous target, chaining A to B to C instead of fanning out from
                             // the caster.
@@ -249,7 +248,7 @@ public class Skill
                                     }
                                 }
                             }
-                            tmpEffect.SetLineRendererInfo(tmpSrc, tmpDes);
+                            tmpEffect.SetLineRendererInfo(tmpSrc, parent);
                         }
                     }
                 }
@@ -279,7 +278,7 @@ public class Skill
             if (parent == null)
                 parent = Util.FindChildRecursively(mainDest.transform, "HP_Body");
 
-            Effect effect = SceneSingleton<EffectManager>.Instance.PlayEffect(effectName, parent);
+            SceneSingleton<EffectManager>.Instance.PlayEffect(effectName, parent);
         }
     }
 
