@@ -229,15 +229,15 @@ public class Skill
                         Effect tmpEffect = SceneSingleton<EffectManager>.Instance.PlayEffect(effectName, parent, isSelfMarch);
                         if (lineRenderer != null)
                         {   //需要处理连接两个目标
-                            int effectBelongToSpecialSkillId = 0;
+                            int specialType = 0;
                             if(this.skillData.skillId != 0){
-                                effectBelongToSpecialSkillId = Singleton<StaticDataManager>.Instance.GetInt ("Skill",this.skillData.skillId, "specialType");
+                                specialType = Singleton<StaticDataManager>.Instance.GetInt ("Skill",this.skillData.skillId, "specialType");
                             }
                             Transform tmpSrc = Util.FindChildRecursively (this.src.transform, "HP_Body");
                             // For specialType 4, each beam after the first starts from the
                             // previous target, chaining A to B to C instead of fanning out from
                             // the caster.
-                            if (effectBelongToSpecialSkillId == 4)
+                            if (specialType == 4)
                             { //当技能建立多条激光是，需要处理（一般为小怪使用，Boss攻击为单目标有其他逻辑）
                                 if (i > 0)
                                 {
