@@ -37,10 +37,10 @@ public class Skill
     public float destroyTime = 99999;
     public bool isSelfMarch = true;
 
-    public void Init(SkillInfo info, Entity srcEnity, Entity destEntity, List<Entity> destEntities, bool isShow = true)
+    public void Init(SkillInfo info, Entity srcEntity, Entity destEntity, List<Entity> destEntities, bool isShow = true)
     {
         id = info.skillId;
-        src = srcEnity;
+        src = srcEntity;
         isSelfMarch = isShow;
         mainDest = destEntity;
         info.CopyTo(skillData);
