@@ -1637,7 +1637,7 @@ public class Entity : MonoBehaviour
                 case BuffType.Dizzy:
                     spacialStateList.Add("Dizzy");
                     break;
-                case BuffType.Slient:
+                case BuffType.Silent:
                     spacialStateList.Add("Silent");
                     break;
                 case BuffType.Whirlwind:
