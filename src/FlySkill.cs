@@ -101,10 +101,10 @@ public class FlySkill : Skill
                     {
                         Vector3 targetPos = destList[i].transform.position + Vector3.up;
                         string point = skillData.flyEndPoint;
-                        Transform point1 = Util.FindChildRecursively(destList[i].transform, point);
-                        if (point1 != null)
+                        Transform endPoint = Util.FindChildRecursively(destList[i].transform, point);
+                        if (endPoint != null)
                         {
-                            targetPos = point1.position;
+                            targetPos = endPoint.position;
                         }
                         //忽略y轴距离
                         pos.y = targetPos.y = 0;
@@ -157,10 +157,10 @@ public class FlySkill : Skill
             {
                 targetPos = destList[i].transform.position + Vector3.up;
                 string point = skillData.flyEndPoint;
-                Transform point1 = Util.FindChildRecursively(destList[i].transform, point);
-                if (point1 != null)
+                Transform endPoint = Util.FindChildRecursively(destList[i].transform, point);
+                if (endPoint != null)
                 {
-                    targetPos = point1.position;
+                    targetPos = endPoint.position;
                 }
             }
             Vector3 dir = Vector3.Normalize(targetPos - nowPos);
