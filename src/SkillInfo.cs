@@ -166,10 +166,10 @@ public class SkillInfo : MonoBehaviour {
 				Effect e = SceneSingleton<EffectManager>.Instance.PlayEffect(effect, Vector3.one*9999);
 				e.SetEffectParams(jobj);
 			}
-			string effect2 = StaticDataManager.Instance.GetString("Buff", buffId, "intervalEffect");
-			if (effect2 != "0") 
+			string intervalEffect = StaticDataManager.Instance.GetString("Buff", buffId, "intervalEffect");
+			if (intervalEffect != "0") 
 			{
-				Effect e = SceneSingleton<EffectManager>.Instance.PlayEffect(effect2, Vector3.one*9999);
+				Effect e = SceneSingleton<EffectManager>.Instance.PlayEffect(intervalEffect, Vector3.one*9999);
 				e.SetEffectParams(jobj);
 			}
 		}
