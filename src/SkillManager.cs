@@ -101,9 +101,9 @@ public class SkillManager : SceneSingleton<SkillManager>
             }
 
             // Same one-frame crossing check, on maxFireDelay.
-            float oFireTime = skill.maxFireDelay;
+            float oMaxFireDelay = skill.maxFireDelay;
             skill.Update();
-            if (skill.maxFireDelay < 0 && oFireTime >= 0)
+            if (skill.maxFireDelay < 0 && oMaxFireDelay >= 0)
             {
                 skill.destroyTime = 3;
             }
