@@ -1637,7 +1637,7 @@ public class Entity : MonoBehaviour
                 case BuffType.Dizzy:
                     spacialStateList.Add("Dizzy");
                     break;
-                case BuffType.Silent:
+                case BuffType.Slient:
                     spacialStateList.Add("Silent");
                     break;
                 case BuffType.Whirlwind:

@@ -133,7 +133,7 @@ public enum BuffType
 	Transformer,
 	ModelScale,
 	Dizzy,
-	Silent,
+	Slient,
 	StoneGaze,
 	Invincible,
 }
