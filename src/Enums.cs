@@ -157,7 +157,7 @@ public enum DamageType
 	FixPhysical = 1,
 	Physical = 2,
 	Heal = 3,
-	FixSinglePhysical = 4,
-	FixSingleMagic = 5,
+	FixSinglaPhysical = 4,
+	FixSinglaMagic = 5,
 	TrueHeal = 6,
 }

@@ -102,8 +102,8 @@ public class Skill
                     damageInfo.damage = realDamage / skillData.flyCount; // 伤害可以多次叠加
                     damageList.Add(damageInfo);
                     break;
-                case (int)DamageType.FixSinglePhysical:  // 单次固定物理
-                case (int)DamageType.FixSingleMagic:  // 单次固定魔法
+                case (int)DamageType.FixSinglaPhysical:  // 单次固定物理
+                case (int)DamageType.FixSinglaMagic:  // 单次固定魔法
                     damageInfo.damage = fixDamage / skillData.flyCount; // 伤害可以多次叠加
                     damageList.Add(damageInfo);
                     break;
@@ -143,8 +143,8 @@ public class Skill
                 damageInfo = Util.CalculateDamage(realDamage, src.curAttr, destList[index].curAttr);
                 damageInfo.damage /= skillData.flyCount; // 伤害可以多次叠加
                 break;
-            case (int)DamageType.FixSinglePhysical: // 单次固定物理
-            case (int)DamageType.FixSingleMagic:  // 单次固定魔法
+            case (int)DamageType.FixSinglaPhysical: // 单次固定物理
+            case (int)DamageType.FixSinglaMagic:  // 单次固定魔法
                 damageInfo.damage = fixDamage / skillData.flyCount; // 伤害可以多次叠加
                 break;
             default:
