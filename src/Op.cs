@@ -30,7 +30,7 @@ public class Op : MonoBehaviour
     private readonly float npcTime = 2.3f;
     private readonly float[] mobileCamera = { 1.5f, 2f, 4f };
     private readonly float[] cameraDepth = { 20f, 15f, 20f };
-    private float colorR;
+    private float captionAlpha;
     private Camera camera;
     private bool isEnd;
     private bool isOne;
@@ -355,7 +355,7 @@ public class Op : MonoBehaviour
         {
             bgLabel.text = animationString[0];
             bgLabel.color = new Color(1, 1, 1, 0);
-            colorR = 0;
+            captionAlpha = 0;
             animationBool = true;
             animationTime = 1;
         }
@@ -364,16 +364,16 @@ public class Op : MonoBehaviour
             if (animationBool)
             {
                 // The step is per frame, not per second, so a full fade takes about 84 frames.
-                colorR += 0.012f;
-                if (colorR > 1.0f)
+                captionAlpha += 0.012f;
+                if (captionAlpha > 1.0f)
                 {
-                    colorR = 1.0f;
+                    captionAlpha = 1.0f;
                     animationBool = false;
                     animationTime = 1;
                 }
                 // Setting effectObj to null makes this a one-shot activation the first time the
                 // alpha passes 0.3.
-                if (colorR > 0.3f&& effectObj!=null)
+                if (captionAlpha > 0.3f&& effectObj!=null)
                 {
                     Util.SetActive(effectObj, true);
                     effectObj = null;
@@ -381,8 +381,8 @@ public class Op : MonoBehaviour
             }
             else
             {
-                colorR -= 0.012f;
-                if (colorR < 0)
+                captionAlpha -= 0.012f;
+                if (captionAlpha < 0)
                 {
                     animationTime = 99999;
                     // Once the last caption has faded, setting time to 1 lets the state machine
@@ -394,7 +394,7 @@ public class Op : MonoBehaviour
                     }
                 }
             }
-            bgLabel.color = new Color(1, 1, 1, colorR);
+            bgLabel.color = new Color(1, 1, 1, captionAlpha);
         }
 
     }
