@@ -185,7 +185,7 @@ public class Op : MonoBehaviour
             obj.transform.localPosition = pos;
             if (isAnimation)
             {
-                IsSkill(obj, "Attack");
+                PlayAnimation(obj, "Attack");
             }
             else
             {
@@ -291,7 +291,7 @@ public class Op : MonoBehaviour
                     }
                     // Step 9 indexes heroList directly, so both units must have finished
                     // preloading before this step.
-                    IsSkill(heroList[key], "Walk");
+                    PlayAnimation(heroList[key], "Walk");
                     Vector3 pos1 = heroList[key].transform.position;
                     // When i is 1, the Lich walks to pos[0]. When i is 2, Balanar walks to pos[1].
                     MarchSpeed(heroList[key], pos1, this.pos[i - 1], 3);
@@ -431,22 +431,22 @@ public class Op : MonoBehaviour
         obj.transform.position = Vector3.MoveTowards(start, end, speed * Time.deltaTime);
     }
 
-    private void IsSkill(GameObject heroObj, string skillId)
+    private void PlayAnimation(GameObject heroObj, string aniName)
     {
-        EntityAnimation aa = heroObj.GetComponent<EntityAnimation>();
+        EntityAnimation entityAnimation = heroObj.GetComponent<EntityAnimation>();
         // The playing check uses the name as passed, before it is mapped to "Move" or "Attack".
         // This stops the state from being resent while the clip runs.
-        if (!aa.aniCom.IsPlaying(skillId))
+        if (!entityAnimation.aniCom.IsPlaying(aniName))
         {
-            if (skillId == "Walk")
+            if (aniName == "Walk")
             {
-                skillId = "Move";
+                aniName = "Move";
             }
-            else if (skillId == "Idle")
+            else if (aniName == "Idle")
             {
-                skillId = "Attack";
+                aniName = "Attack";
             }
-            aa.SyncState(skillId);
+            entityAnimation.SyncState(aniName);
         }
     }
 
