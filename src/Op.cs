@@ -66,7 +66,7 @@ public class Op : MonoBehaviour
     /// </summary>
     private UITexture plotTexture;
 
-    private string OldString = string.Empty;
+    private string oldTexture = string.Empty;
 
     /// <summary>
     /// Bg.Label
@@ -526,12 +526,12 @@ public class Op : MonoBehaviour
         }
 
         // The old portrait is cleared only when the speaker changes.
-        if (OldString != texture)
+        if (oldTexture != texture)
         {
             Singleton<UIManager>.Instance.SetUITexture(plotTexture, "", null);
         }
 
-        OldString = texture;
+        oldTexture = texture;
         // The step numbers skip the non-dialogue steps 2, 8 and 9, so the offset maps each step to
         // a line with no gaps. For example, step 3 shows str[2] and step 10 shows str[7].
         if (stepsId < 2)
