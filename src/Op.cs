@@ -547,11 +547,9 @@ public class Op : MonoBehaviour
             plotLabel02.text = str[stepsId - 3];
         }
 
-        Vector3 loclTexturet;
         float localPosy = plotTexture.transform.localPosition.y;
         if (isLeft)
         {
-            loclTexturet = new Vector3(0, -30, 0);
             plotLabel01.transform.localPosition = new Vector3(-158, 17, 0);
             plotLabel02.transform.localPosition = new Vector3(-40, 102, 0);
             plotTexture.transform.localPosition = new Vector3(-200, localPosy, 0);
@@ -560,7 +558,6 @@ public class Op : MonoBehaviour
         }
         else
         {
-            loclTexturet = new Vector3(0, 30, 0);
             plotLabel01.transform.localPosition = new Vector3(-280, 17, 0);
             plotLabel02.transform.localPosition = new Vector3(-320, 102, 0);
             plotTexture.transform.localPosition = new Vector3(215, localPosy, 0);
