@@ -212,7 +212,7 @@ public class Op : MonoBehaviour
 
     Vector3 Pos(int i)
     {
-        // The grid has 5 units per row, 3 apart. For example, i = 7 gives (6, 0, 6).
+        // The grid has 5 units per row, 3 apart. For example, i = 7 gives (3, 0, 6).
         int xIndex = i / 5;
         int zIndex = i % 5;
         return new Vector3(xIndex * 3, 0, zIndex * 3);
