@@ -55,11 +55,11 @@ public class CameraShake : MonoBehaviour
         {
             if (shakeTime > 0)
             {
-                // temp is +1 during the first half of the duration and -1 after, so the jitter
+                // sign is +1 during the first half of the duration and -1 after, so the jitter
                 // grows and then shrinks, capped at 0.05.
-                float temp = shakeTime - duration / 2;
-                temp = temp / Mathf.Abs(temp);
-                shakeDelta += 0.05f * Time.deltaTime * temp * amplitude;
+                float sign = shakeTime - duration / 2;
+                sign = sign / Mathf.Abs(sign);
+                shakeDelta += 0.05f * Time.deltaTime * sign * amplitude;
                 shakeDelta = shakeDelta > 0.05f ? 0.05f : shakeDelta;
                 shakeTime -= Time.deltaTime;
                 // The jitter moves at most fps times a second; frameTime counts the time since it
