@@ -95,13 +95,13 @@ public class CameraShake : MonoBehaviour
     /// Switches cam to the UI camera for later shakes and returns it to a fixed (0,0,-20) instead
     /// of reading its position.
     /// </summary>
-    public void ShakeUICamera(float f, float a)
+    public void ShakeUICamera(float fps, float amplitude)
     {
         cam = UICamera.mainCamera;
         isShakeCamera = true;
         shakeTime = duration;
-        amplitude = a;
-        fps = f;
+        this.amplitude = amplitude;
+        this.fps = fps;
         startPosition = new Vector3(0, 0, -20);
     }
 }
