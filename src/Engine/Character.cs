@@ -152,14 +152,14 @@ namespace Engine
             // "Character", and that fallback is cached under the requested name.
             if (!Singleton<CharacterManager>.Instance.m_Shader.ContainsKey(name))
             {
-                Shader tplMat = Shader.Find(name);
-                if (tplMat == null)
+                Shader shader = Shader.Find(name);
+                if (shader == null)
                 {
                     m_material.shader = Shader.Find("Character");
                 }
                 else
                 {
-                    m_material.shader = tplMat;
+                    m_material.shader = shader;
                 }
                 Singleton<CharacterManager>.Instance.m_Shader.Add(name, m_material.shader);
             }
