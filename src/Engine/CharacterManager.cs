@@ -67,7 +67,7 @@ namespace Engine {
                 m_templatesCount [name] += 1;
             }
 
-            CharacterTemplate t = new CharacterTemplate ();
+            CharacterTemplate t;
             // The UI-effect cache is checked first, so a name held in both caches is built from
             // the UI-effect template.
             if (m_effectUITemplates.ContainsKey (name)) {
