@@ -102,7 +102,6 @@ namespace old{
 		{
 			if(_OnEvents.ContainsKey(eventName))
 			{
-				List<EventInfo> tmp = new List<EventInfo>();
 				List<EventInfo> onevents = _OnEvents[eventName];
 				for(int i=0;i<onevents.Count;i++)
 				{
