@@ -55,11 +55,11 @@ public class CameraShake : MonoBehaviour
         {
             if (shakeTime > 0)
             {
-                // temp is +1 during the first half of the duration and -1 after, so the jitter
+                // sign is +1 during the first half of the duration and -1 after, so the jitter
                 // grows and then shrinks, capped at 0.05.
-                float temp = shakeTime - duration / 2;
-                temp = temp / Mathf.Abs(temp);
-                shakeDelta += 0.05f * Time.deltaTime * temp * amplitude;
+                float sign = shakeTime - duration / 2;
+                sign = sign / Mathf.Abs(sign);
+                shakeDelta += 0.05f * Time.deltaTime * sign * amplitude;
                 shakeDelta = shakeDelta > 0.05f ? 0.05f : shakeDelta;
                 shakeTime -= Time.deltaTime;
                 // The jitter moves at most fps times a second; frameTime counts the time since it
@@ -95,13 +95,13 @@ public class CameraShake : MonoBehaviour
     /// Switches cam to the UI camera for later shakes and returns it to a fixed (0,0,-20) instead
     /// of reading its position.
     /// </summary>
-    public void ShakeUICamera(float f, float a)
+    public void ShakeUICamera(float fps, float amplitude)
     {
         cam = UICamera.mainCamera;
         isShakeCamera = true;
         shakeTime = duration;
-        amplitude = a;
-        fps = f;
+        this.amplitude = amplitude;
+        this.fps = fps;
         startPosition = new Vector3(0, 0, -20);
     }
 }

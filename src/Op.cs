@@ -30,7 +30,7 @@ public class Op : MonoBehaviour
     private readonly float npcTime = 2.3f;
     private readonly float[] mobileCamera = { 1.5f, 2f, 4f };
     private readonly float[] cameraDepth = { 20f, 15f, 20f };
-    private float colorR;
+    private float captionAlpha;
     private Camera camera;
     private bool isEnd;
     private bool isOne;
@@ -66,7 +66,7 @@ public class Op : MonoBehaviour
     /// </summary>
     private UITexture plotTexture;
 
-    private string OldString = string.Empty;
+    private string oldTexture = string.Empty;
 
     /// <summary>
     /// Bg.Label
@@ -185,7 +185,7 @@ public class Op : MonoBehaviour
             obj.transform.localPosition = pos;
             if (isAnimation)
             {
-                IsSkill(obj, "Attack");
+                PlayAnimation(obj, "Attack");
             }
             else
             {
@@ -212,7 +212,7 @@ public class Op : MonoBehaviour
 
     Vector3 Pos(int i)
     {
-        // The grid has 5 units per row, 3 apart. For example, i = 7 gives (6, 0, 6).
+        // The grid has 5 units per row, 3 apart. For example, i = 7 gives (3, 0, 6).
         int xIndex = i / 5;
         int zIndex = i % 5;
         return new Vector3(xIndex * 3, 0, zIndex * 3);
@@ -291,7 +291,7 @@ public class Op : MonoBehaviour
                     }
                     // Step 9 indexes heroList directly, so both units must have finished
                     // preloading before this step.
-                    IsSkill(heroList[key], "Walk");
+                    PlayAnimation(heroList[key], "Walk");
                     Vector3 pos1 = heroList[key].transform.position;
                     // When i is 1, the Lich walks to pos[0]. When i is 2, Balanar walks to pos[1].
                     MarchSpeed(heroList[key], pos1, this.pos[i - 1], 3);
@@ -355,7 +355,7 @@ public class Op : MonoBehaviour
         {
             bgLabel.text = animationString[0];
             bgLabel.color = new Color(1, 1, 1, 0);
-            colorR = 0;
+            captionAlpha = 0;
             animationBool = true;
             animationTime = 1;
         }
@@ -364,16 +364,16 @@ public class Op : MonoBehaviour
             if (animationBool)
             {
                 // The step is per frame, not per second, so a full fade takes about 84 frames.
-                colorR += 0.012f;
-                if (colorR > 1.0f)
+                captionAlpha += 0.012f;
+                if (captionAlpha > 1.0f)
                 {
-                    colorR = 1.0f;
+                    captionAlpha = 1.0f;
                     animationBool = false;
                     animationTime = 1;
                 }
                 // Setting effectObj to null makes this a one-shot activation the first time the
                 // alpha passes 0.3.
-                if (colorR > 0.3f&& effectObj!=null)
+                if (captionAlpha > 0.3f&& effectObj!=null)
                 {
                     Util.SetActive(effectObj, true);
                     effectObj = null;
@@ -381,8 +381,8 @@ public class Op : MonoBehaviour
             }
             else
             {
-                colorR -= 0.012f;
-                if (colorR < 0)
+                captionAlpha -= 0.012f;
+                if (captionAlpha < 0)
                 {
                     animationTime = 99999;
                     // Once the last caption has faded, setting time to 1 lets the state machine
@@ -394,7 +394,7 @@ public class Op : MonoBehaviour
                     }
                 }
             }
-            bgLabel.color = new Color(1, 1, 1, colorR);
+            bgLabel.color = new Color(1, 1, 1, captionAlpha);
         }
 
     }
@@ -431,22 +431,22 @@ public class Op : MonoBehaviour
         obj.transform.position = Vector3.MoveTowards(start, end, speed * Time.deltaTime);
     }
 
-    private void IsSkill(GameObject heroObj, string skillId)
+    private void PlayAnimation(GameObject heroObj, string aniName)
     {
-        EntityAnimation aa = heroObj.GetComponent<EntityAnimation>();
+        EntityAnimation entityAnimation = heroObj.GetComponent<EntityAnimation>();
         // The playing check uses the name as passed, before it is mapped to "Move" or "Attack".
         // This stops the state from being resent while the clip runs.
-        if (!aa.aniCom.IsPlaying(skillId))
+        if (!entityAnimation.aniCom.IsPlaying(aniName))
         {
-            if (skillId == "Walk")
+            if (aniName == "Walk")
             {
-                skillId = "Move";
+                aniName = "Move";
             }
-            else if (skillId == "Idle")
+            else if (aniName == "Idle")
             {
-                skillId = "Attack";
+                aniName = "Attack";
             }
-            aa.SyncState(skillId);
+            entityAnimation.SyncState(aniName);
         }
     }
 
@@ -526,12 +526,12 @@ public class Op : MonoBehaviour
         }
 
         // The old portrait is cleared only when the speaker changes.
-        if (OldString != texture)
+        if (oldTexture != texture)
         {
             Singleton<UIManager>.Instance.SetUITexture(plotTexture, "", null);
         }
 
-        OldString = texture;
+        oldTexture = texture;
         // The step numbers skip the non-dialogue steps 2, 8 and 9, so the offset maps each step to
         // a line with no gaps. For example, step 3 shows str[2] and step 10 shows str[7].
         if (stepsId < 2)
@@ -547,11 +547,9 @@ public class Op : MonoBehaviour
             plotLabel02.text = str[stepsId - 3];
         }
 
-        Vector3 loclTexturet;
         float localPosy = plotTexture.transform.localPosition.y;
         if (isLeft)
         {
-            loclTexturet = new Vector3(0, -30, 0);
             plotLabel01.transform.localPosition = new Vector3(-158, 17, 0);
             plotLabel02.transform.localPosition = new Vector3(-40, 102, 0);
             plotTexture.transform.localPosition = new Vector3(-200, localPosy, 0);
@@ -560,7 +558,6 @@ public class Op : MonoBehaviour
         }
         else
         {
-            loclTexturet = new Vector3(0, 30, 0);
             plotLabel01.transform.localPosition = new Vector3(-280, 17, 0);
             plotLabel02.transform.localPosition = new Vector3(-320, 102, 0);
             plotTexture.transform.localPosition = new Vector3(215, localPosy, 0);
