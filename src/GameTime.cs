@@ -8,7 +8,7 @@ public static class GameTime
 {
     private static DateTime DateTime_1970 = DateTime.Parse("1970-1-1");
     //此处存储的是时间误差
-    private static double _Ping = 0;
+    private static double _serverTimeOffset = 0;
 
     /// <summary>
     /// 设置时间刻度
@@ -26,12 +26,12 @@ public static class GameTime
     public static void UpdateServerTime(SimpleJson.JsonObject ret)
     {
         object result = ret.TryGet("curServerTime");
-        if (result != null && _Ping == 0)
+        if (result != null && _serverTimeOffset == 0)
         {
             double time = Convert.ToDouble(result);
             // Offset = server time in ms minus the device's UTC time in ms, so UTC time plus this
             // offset gives server time.
-            _Ping = (time * 1000) - (DateTime.UtcNow - DateTime_1970).TotalMilliseconds;
+            _serverTimeOffset = (time * 1000) - (DateTime.UtcNow - DateTime_1970).TotalMilliseconds;
         }
     }
 
@@ -42,7 +42,7 @@ public static class GameTime
     public static double GetCurServerScecond()
     {
         // Example: with an offset of 1500 ms, a local time of 1000.0 s reads as 1001.5 s.
-        double serverTimer = (DateTime.UtcNow - DateTime_1970).TotalMilliseconds + _Ping;
+        double serverTimer = (DateTime.UtcNow - DateTime_1970).TotalMilliseconds + _serverTimeOffset;
         double GetServerTimer = serverTimer / 1000.0f;
 		return GetServerTimer;
     }
@@ -53,7 +53,7 @@ public static class GameTime
     /// <returns></returns>
     public static double GetCurServerMillisecond()
     {
-        double serverTimer = (DateTime.UtcNow - DateTime_1970).TotalMilliseconds + _Ping;
+        double serverTimer = (DateTime.UtcNow - DateTime_1970).TotalMilliseconds + _serverTimeOffset;
         return serverTimer;
     }
 

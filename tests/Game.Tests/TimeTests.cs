@@ -9,15 +9,15 @@ public class TimeTests : EngineTest
     /// <summary>Runs body with the device in the given time zone and a fresh server-time offset.</summary>
     static void InZone(string zone, Action body)
     {
-        var ping = typeof(GameTime).GetField("_Ping", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var offset = typeof(GameTime).GetField("_serverTimeOffset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
         string tz = Environment.GetEnvironmentVariable("TZ");
         Environment.SetEnvironmentVariable("TZ", zone);
         TimeZoneInfo.ClearCachedData();
-        ping.SetValue(null, 0.0);
+        offset.SetValue(null, 0.0);
         try { body(); }
         finally
         {
-            ping.SetValue(null, 0.0);
+            offset.SetValue(null, 0.0);
             Environment.SetEnvironmentVariable("TZ", tz);
             TimeZoneInfo.ClearCachedData();
         }
