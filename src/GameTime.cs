@@ -43,8 +43,7 @@ public static class GameTime
     {
         // Example: with an offset of 1500 ms, a local time of 1000.0 s reads as 1001.5 s.
         double serverTimer = (DateTime.UtcNow - DateTime_1970).TotalMilliseconds + _serverTimeOffset;
-        double GetServerTimer = serverTimer / 1000.0f;
-		return GetServerTimer;
+        return serverTimer / 1000.0f;
     }
 
     /// <summary>
@@ -300,13 +299,11 @@ public static class GameTime
 
     public static string GetCurrentTime()
     {
-        DateTime BakTime;
-        BakTime = new DateTime();
-        BakTime = DateTime.Now;
-        int hour = BakTime.Hour;
-        int minute = BakTime.Minute;
+        DateTime now = DateTime.Now;
+        int hour = now.Hour;
+        int minute = now.Minute;
         // The hour has no padding but the minute does. Example: 9:05 gives "905".
-        return hour.ToString() + string.Format("{0:D2}", minute).ToString();
+        return hour.ToString() + string.Format("{0:D2}", minute);
     }
 
     /// <summary>
@@ -373,8 +370,7 @@ public static class GameTime
 
         TimeSpan timeSpan = toTime - nowTime;
 
-        double tDay = timeSpan.TotalMilliseconds / 1000d;
-        return tDay;
+        return timeSpan.TotalMilliseconds / 1000d;
     }
 
     public static bool checkTwoDateod(float ltTime, float ntTime)
