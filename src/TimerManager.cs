@@ -21,7 +21,6 @@ public class TimerItem
     {
         this.leftTime = time;
         this.totalTime = totaltime;
-        this.delayTime = delayTime;
         this.callback = callback;
         this.slider = slider;
         this.table = table;
@@ -47,8 +46,7 @@ public class TimerManager : Singleton<TimerManager>
             {
                 continue;
             }
-            float leftTime = item.leftTime;
-            if (leftTime > 0)
+            if (item.leftTime > 0)
             {
                 item.leftTime -= Time.deltaTime;
                 if (item.islandLabel != null)
