@@ -19,7 +19,7 @@ public class CSV
     {
         name = csvName;
         TextAsset textass = bundle.LoadAsset(csvName, typeof(TextAsset)) as TextAsset;
-        string text = (textass as TextAsset).text;
+        string text = textass.text;
         // CR becomes LF and each doubled LF collapses once, so CRLF yields one break. Three or
         // more breaks in a row still leave empty rows.
         text = text.Replace("\r", "\n");
@@ -74,7 +74,7 @@ public class CSV
         string text = null;
 
         TextAsset textass = Resources.Load("StaticData" + "/" + csv, typeof(TextAsset)) as TextAsset;
-        text = (textass as TextAsset).text;
+        text = textass.text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
         if (!text.EndsWith("\n")) text += "\n";
@@ -104,7 +104,7 @@ public class CSV
         // Reads from Data rather than StaticData. oldSeparator is replaced before the comma split,
         // so a tab-separated file loads with '\t' and ','.
         TextAsset textass = Resources.Load("Data" + "/" + csv, typeof(TextAsset)) as TextAsset;
-        text = (textass as TextAsset).text;
+        text = textass.text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
         if (!text.EndsWith("\n")) text += "\n";
@@ -338,10 +338,9 @@ public class CSV
     public JsonObject ToJson(string id, int rows)
     {
 
-        int temp = rows;
         bool isValid = false;
 
-        if (table[temp][0] == id)
+        if (table[rows][0] == id)
         {
             isValid = true;
         }
@@ -352,7 +351,7 @@ public class CSV
         JsonObject result = new JsonObject();
         for (int i = 0; i < keys.Length; i++)
         {
-            result.TrySet(new object[] { keys[i], table[temp][i] });
+            result.TrySet(new object[] { keys[i], table[rows][i] });
         }
         return result;
     }
