@@ -203,7 +203,7 @@ public class CSV
         }
     }
 
-    public string GetId(string key, string _string)
+    public string GetId(string key, string value)
     {
         if (table != null && keys != null)
         {
@@ -220,7 +220,7 @@ public class CSV
             // With an unknown key, keyCol stays 0 and column 0 is searched.
             for (int rows = 0; rows < table.Length; rows++)
             {
-                if (table[rows][keyCol] == _string)
+                if (table[rows][keyCol] == value)
                 {
                     rowId = rows;
                     break;
@@ -271,14 +271,14 @@ public class CSV
     /// </summary>
     public JsonObject ToJson()
     {
-        bool flag = false;
-        int num = 0;
+        bool hasSNum = false;
+        int sNumCol = 0;
         for (int i = 0; i < keys.Length; i++)
         {
             if (keys[i] == "SNum")
             {
-                flag = true;
-                num = i;
+                hasSNum = true;
+                sNumCol = i;
                 break;
             }
         }
@@ -287,11 +287,11 @@ public class CSV
         {
             for (int j = 0; j < table[i].Length; j++)
             {
-                if (flag)
+                if (hasSNum)
                 {
                     result.TrySet(new object[]{
                         table[i][0],
-                        table[i][num],
+                        table[i][sNumCol],
                         table[0][j],
                         table[i][j]
                     });
