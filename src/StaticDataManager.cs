@@ -20,18 +20,18 @@ public class StaticDataManager : Singleton<StaticDataManager>
 
     }
 
-    int gcCnt = 0;
+    int parsedChars = 0;
     void Update()
     {
         if (sdRes.Count >= 2)
         {
             // Whole tables are parsed until the text handled this frame reaches 50 * 16000 =
             // 800000 characters. A single larger table is still parsed in one go.
-            while (gcCnt < 50 * 16000 && sdRes.Count >= 2)
+            while (parsedChars < 50 * 16000 && sdRes.Count >= 2)
             {
-                gcCnt += ParseStaticData();
+                parsedChars += ParseStaticData();
             }
-            gcCnt = 0;
+            parsedChars = 0;
         }
     }
 
