@@ -50,49 +50,48 @@ public class MusicManager : Singleton<MusicManager>
 	public void InitSettings()
 	{
 		// Every channel defaults to volume 1 when no saved value exists.
-		float single = 1f;
-		float single1 = single;
-		float single2 = single1;
-		float single3 = single2;
-		float single4 = single3;
+		float bgm = 1f;
+		float se = 1f;
+		float voice = 1f;
+		float roar = 1f;
 		if (PlayerPrefs.HasKey("BGM"))
 		{
-			single4 = PlayerPrefs.GetFloat("BGM");
+			bgm = PlayerPrefs.GetFloat("BGM");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("BGM", single4);
+			PlayerPrefs.SetFloat("BGM", bgm);
 		}
 		if (PlayerPrefs.HasKey("Sound"))
 		{
-			single3 = PlayerPrefs.GetFloat("Sound");
+			se = PlayerPrefs.GetFloat("Sound");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Sound", single3);
+			PlayerPrefs.SetFloat("Sound", se);
 		}
 		if (PlayerPrefs.HasKey("Voice"))
 		{
-			single2 = PlayerPrefs.GetFloat("Voice");
+			voice = PlayerPrefs.GetFloat("Voice");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Voice", single2);
+			PlayerPrefs.SetFloat("Voice", voice);
 		}
 		if (PlayerPrefs.HasKey("Roar"))
 		{
-			single1 = PlayerPrefs.GetFloat("Roar");
+			roar = PlayerPrefs.GetFloat("Roar");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Roar", single1);
+			PlayerPrefs.SetFloat("Roar", roar);
 		}
 		// Each setter also writes its value back to PlayerPrefs, so applying settings always
 		// persists them too.
-		this.BGMVolume(single4);
-		this.SoundVolume(single3);
-		this.VoiceVolume(single2);
-		this.RoarVolume(single1);
+		this.BGMVolume(bgm);
+		this.SoundVolume(se);
+		this.VoiceVolume(voice);
+		this.RoarVolume(roar);
 	}
 
 	public void LoadRes()
