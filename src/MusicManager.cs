@@ -149,14 +149,14 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		this.bgmVolume = v;
 		PlayerPrefs.SetFloat("BGM", v);
-		this.music.volume = v * 1f;
+		this.music.volume = v;
 	}
 
 	public void SoundVolume(float v)
 	{
 		this.soundVolume = v;
 		PlayerPrefs.SetFloat("Sound", v);
-		this.sound.volume = v * 1f;
+		this.sound.volume = v;
 	}
 
 	public void VoiceVolume(float v)
@@ -164,7 +164,7 @@ public class MusicManager : Singleton<MusicManager>
 		this.voiceVolume = v;
 		PlayerPrefs.SetFloat("Voice", v);
 		this.sound2.loop = false;
-		this.sound2.volume = v * 1f;
+		this.sound2.volume = v;
 	}
 
 	public void RoarVolume(float v)
@@ -172,7 +172,7 @@ public class MusicManager : Singleton<MusicManager>
 		this.roarVolume = v;
 		PlayerPrefs.SetFloat("Roar", v);
 		this.sound3.loop = false;
-		this.sound3.volume = v * 1f;
+		this.sound3.volume = v;
 	}
 
 	private void FadeIn(AudioSource music, float time, bool loop = true)
@@ -367,8 +367,7 @@ public class MusicManager : Singleton<MusicManager>
 			string str1 = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", str, eventName });
 			if (!string.IsNullOrEmpty(str1))
 			{
-				string[] strArrays = new string[] { "CV/", str1 };
-				Singleton<ResManager>.Instance.PreLoadSound(string.Concat(strArrays), null);
+				Singleton<ResManager>.Instance.PreLoadSound(string.Concat("CV/", str1), null);
 				Singleton<ResManager>.Instance.BeginLoad(true);
 			}
 		}
@@ -478,7 +477,7 @@ public class MusicManager : Singleton<MusicManager>
 		}
 		// The positional source is switched on only while the effects volume is nonzero, so muting
 		// effects also silences every 3D sound started here.
-		component.enabled = ((double)this.sound.volume != 0 ? true : false);
+		component.enabled = this.sound.volume != 0;
 		component.volume = volume;
 		component.loop = isLoop;
 		// Fully 3D. With linear rolloff the sound fades to silence at maxDistance.
