@@ -346,11 +346,11 @@ public class MusicManager : Singleton<MusicManager>
 		{
 			// This is a two-step lookup: the girl id gives an audio key, and the audio key plus
 			// the event name give the clip name. An empty result plays nothing.
-			string str = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
-			string str1 = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", str, eventName });
-			if (!string.IsNullOrEmpty(str1))
+			string audioKey = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
+			string clipName = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", audioKey, eventName });
+			if (!string.IsNullOrEmpty(clipName))
 			{
-				this.StopAndPlaySound(string.Concat("CV/", str1));
+				this.StopAndPlaySound(string.Concat("CV/", clipName));
 			}
 		}
 	}
@@ -363,11 +363,11 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		if (Singleton<StaticDataManager>.Instance != null)
 		{
-			string str = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
-			string str1 = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", str, eventName });
-			if (!string.IsNullOrEmpty(str1))
+			string audioKey = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
+			string clipName = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", audioKey, eventName });
+			if (!string.IsNullOrEmpty(clipName))
 			{
-				Singleton<ResManager>.Instance.PreLoadSound(string.Concat("CV/", str1), null);
+				Singleton<ResManager>.Instance.PreLoadSound(string.Concat("CV/", clipName), null);
 				Singleton<ResManager>.Instance.BeginLoad(true);
 			}
 		}
@@ -450,14 +450,14 @@ public class MusicManager : Singleton<MusicManager>
 		}
 	}
 
-	public void StereoArray(bool isTrue)
+	public void StereoArray(bool enabled)
 	{
 		// The keys are copied into a list so the loop does not walk the dictionary directly.
 		List<string> strs = new List<string>(this.stereoSounds.Keys);
 		for (int i = 0; i < strs.Count; i++)
 		{
 			AudioSource item = this.stereoSounds[strs[i]];
-			item.enabled = isTrue;
+			item.enabled = enabled;
 		}
 	}
 
@@ -486,8 +486,8 @@ public class MusicManager : Singleton<MusicManager>
 		component.rolloffMode = AudioRolloffMode.Linear;
 		if (Singleton<ResManager>.Instance.GetSound(musicName) != null)
 		{
-			AudioClip sound = Singleton<ResManager>.Instance.GetSound(musicName);
-			component.clip = sound;
+			AudioClip audioClip = Singleton<ResManager>.Instance.GetSound(musicName);
+			component.clip = audioClip;
 			component.Play();
 		}
 		else
