@@ -160,7 +160,7 @@ public static class GameSettings
 
             // Example: samples summing to 250 average 25, which is below 30, so the confirm dialog
             // is shown.
-            if (all / (float)fpsList.Count < 30)
+            if (all / fpsList.Count < 30)
             {
                 ResManager.comDelegate FPSCheck = (GameObject go, Scorpio.ScriptObject com) =>
                 {
