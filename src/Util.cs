@@ -35,7 +35,7 @@ public static class Util
 		{
 			return;
 		}
-		ScriptComponent com = obj.AddComponent<ScriptComponent>() as ScriptComponent;
+		ScriptComponent com = obj.AddComponent<ScriptComponent>();
 		com.Initialize(Launch.Script, table);
 	}
 
@@ -665,7 +665,7 @@ public static class Util
 		if(x1 || x2 || y1 || y2)
 		{
 			// calculate k.
-			float k = pos.y / (float)pos.x;
+			float k = pos.y / pos.x;
 			// There are four candidate points where the ray from the origin through pos meets the
 			// left, right, bottom and top edges. Entries 0 and 1 are fixed-x points, and entries 2
 			// and 3 are fixed-y points.
@@ -1296,13 +1296,13 @@ public static class Util
 				// A critical hit deals double damage. For example, with attack 1000, ignoreRate
 				// 0.2 and combatParam 2, the result is 1000*0.8/2*2 = 800. If ignoreRate is 1 or
 				// more, the damage is zero or negative.
-				damage = (float)(attack * (1 - ignoreRate) / combatParam * 2);
+				damage = attack * (1 - ignoreRate) / combatParam * 2;
 				damageReturn.text = GameData.GetTextById(10001102);
 				damageReturn.crit = true;
 			}
 			else
 			{
-				damage = (float)(attack * (1 - ignoreRate) / combatParam);
+				damage = attack * (1 - ignoreRate) / combatParam;
 				damageReturn.text = string.Empty;
 			}
 			
