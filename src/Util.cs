@@ -565,8 +565,8 @@ public static class Util
 		{
 			return;
 		}
-		Vector3 scale = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, z);
-		obj.transform.localPosition = scale;
+		Vector3 pos = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, z);
+		obj.transform.localPosition = pos;
 	}
 
     public static void SetLocalScale(GameObject obj, Vector3 scale)
@@ -1118,15 +1118,15 @@ public static class Util
 
     public static Transform GetParent(Transform t, string parentName)
     {
-        Transform temail = t;
+        Transform current = t;
         // This walks up from t itself. It returns null when no ancestor has the given name.
-        while (temail != null)
+        while (current != null)
         {
-            if (temail.name == parentName)
+            if (current.name == parentName)
                 break;
-            temail = temail.parent;
+            current = current.parent;
         }
-        return temail;
+        return current;
 
     }
 
@@ -1328,19 +1328,19 @@ public static class Util
     /// <param name="Done">加载完了回调</param>
     public static void SetBattleBg(GameObject curBg, string BgName, object Done = null)
     {
-        ResManager.voidDelegate temp;
+        ResManager.voidDelegate onDone;
         // This strips the ".stage01" suffix so the name maps to the "_1"/"_2" icon pair.
         BgName = BgName.Replace(".stage01", string.Empty);
         // Done may be a C# ResManager.voidDelegate or a Scorpio ScriptFunction. Any other type is
         // ignored, and no callback runs.
         if (Done == null)
-            temp = null;
+            onDone = null;
         else if (Done.GetType() == typeof(ResManager.voidDelegate))
-            temp = Done as ResManager.voidDelegate;
+            onDone = Done as ResManager.voidDelegate;
         else if (Done.GetType() == typeof(ScriptFunction))
-            temp = delegate () { (Done as ScriptFunction).call(); };
+            onDone = delegate () { (Done as ScriptFunction).call(); };
         else
-            temp = null;
+            onDone = null;
         
         string bgName1 = "CN/UIEditor/" + BgName + "_1";
         string bgName2 = "CN/UIEditor/" + BgName + "_2";
@@ -1355,9 +1355,9 @@ public static class Util
                 curBg.transform.Find("Bg_A").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            if (temp != null && --halvesLeft == 0)
+            if (onDone != null && --halvesLeft == 0)
             {
-                temp();
+                onDone();
             }
         });
 
@@ -1369,9 +1369,9 @@ public static class Util
                 curBg.transform.Find("Bg_B").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            if (temp != null && --halvesLeft == 0)
+            if (onDone != null && --halvesLeft == 0)
             {
-                temp();
+                onDone();
             }
         });
         
