@@ -899,21 +899,20 @@ public static class Util
 
     public static Vector3 ScreenToWorldPoint(object pos)
 	{
-		Vector3 WPos = Vector3.zero;
+		Vector3 screenPos = Vector3.zero;
 		// Only Vector2 and Vector3 are accepted. Any other type leaves the position at zero, and a
 		// null argument throws.
 		if( pos.GetType() == typeof(UnityEngine.Vector2) )
 		{
-			WPos.x = ((Vector2)pos).x;
-			WPos.y = ((Vector2)pos).y;
+			screenPos.x = ((Vector2)pos).x;
+			screenPos.y = ((Vector2)pos).y;
 		}
 		else if( pos.GetType() == typeof(UnityEngine.Vector3) )
 		{
-			WPos = (Vector3)pos;
+			screenPos = (Vector3)pos;
 		}
 
-		Vector3 wPos = GameData.cameraMain.ScreenToWorldPoint(WPos);
-		return wPos;
+		return GameData.cameraMain.ScreenToWorldPoint(screenPos);
     }
 
     public static Vector2 WorldToScreenPoint(Vector3 pos)
