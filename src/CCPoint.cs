@@ -69,7 +69,6 @@ public static class CCPointUtil
     }
     public static double GetLength(CCPoint v)
     {
-        double value = Math.Sqrt(v.x * v.x + v.y * v.y);
-        return value;
+        return Math.Sqrt(v.x * v.x + v.y * v.y);
     }
 }
