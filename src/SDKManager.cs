@@ -79,13 +79,13 @@ public class SDKManager : Singleton<SDKManager>
         _level = lv;
 
         var parameters = new Dictionary<string, object>();
-        parameters.Add("character", (object)characterId);
+        parameters.Add("character", characterId);
         parameters.Add("level", lv);
         var jsonString = JsonWriter.Serialize(parameters);
         Kochava.Tracker.SendEvent("level_up", jsonString);
 
         var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("character", (object)characterId);
+        parameters1.Add("character", characterId);
         parameters1.Add(AppEventParameterName.Level, lv);
 
         FB.LogAppEvent(
@@ -302,7 +302,7 @@ public class SDKManager : Singleton<SDKManager>
             1);
 
         var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("character", (object)_accountId);
+        parameters1.Add("character", _accountId);
         parameters1.Add("VIP_level", level);
 
         FB.LogAppEvent(
