@@ -301,25 +301,25 @@ public class SDKManager : Singleton<SDKManager>
             "VIP" + level,
             1);
 
-        var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("character", _accountId);
-        parameters1.Add("VIP_level", level);
+        var parameters = new Dictionary<string, object>();
+        parameters.Add("character", _accountId);
+        parameters.Add("VIP_level", level);
 
         FB.LogAppEvent(
             AppEventName.UnlockedAchievement,
             null,
-            parameters1
+            parameters
         );
     }
     public void SDKOnEvent(string eventStr)
     {
-        var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("event", eventStr);
+        var parameters = new Dictionary<string, object>();
+        parameters.Add("event", eventStr);
 
         FB.LogAppEvent(
             AppEventName.ViewedContent,
             null,
-            parameters1
+            parameters
         );
     }
 
