@@ -19,7 +19,7 @@ public class CSV
     {
         name = csvName;
         TextAsset textass = bundle.LoadAsset(csvName, typeof(TextAsset)) as TextAsset;
-        string text = (textass as TextAsset).text;
+        string text = textass.text;
         // CR becomes LF and each doubled LF collapses once, so CRLF yields one break. Three or
         // more breaks in a row still leave empty rows.
         text = text.Replace("\r", "\n");
@@ -74,7 +74,7 @@ public class CSV
         string text = null;
 
         TextAsset textass = Resources.Load("StaticData" + "/" + csv, typeof(TextAsset)) as TextAsset;
-        text = (textass as TextAsset).text;
+        text = textass.text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
         if (!text.EndsWith("\n")) text += "\n";
@@ -104,7 +104,7 @@ public class CSV
         // Reads from Data rather than StaticData. oldSeparator is replaced before the comma split,
         // so a tab-separated file loads with '\t' and ','.
         TextAsset textass = Resources.Load("Data" + "/" + csv, typeof(TextAsset)) as TextAsset;
-        text = (textass as TextAsset).text;
+        text = textass.text;
         text = text.Replace("\r", "\n");
         text = text.Replace("\n\n", "\n");
         if (!text.EndsWith("\n")) text += "\n";
@@ -203,7 +203,7 @@ public class CSV
         }
     }
 
-    public string GetId(string key, string _string)
+    public string GetId(string key, string value)
     {
         if (table != null && keys != null)
         {
@@ -220,7 +220,7 @@ public class CSV
             // With an unknown key, keyCol stays 0 and column 0 is searched.
             for (int rows = 0; rows < table.Length; rows++)
             {
-                if (table[rows][keyCol] == _string)
+                if (table[rows][keyCol] == value)
                 {
                     rowId = rows;
                     break;
@@ -271,14 +271,14 @@ public class CSV
     /// </summary>
     public JsonObject ToJson()
     {
-        bool flag = false;
-        int num = 0;
+        bool hasSNum = false;
+        int sNumCol = 0;
         for (int i = 0; i < keys.Length; i++)
         {
             if (keys[i] == "SNum")
             {
-                flag = true;
-                num = i;
+                hasSNum = true;
+                sNumCol = i;
                 break;
             }
         }
@@ -287,11 +287,11 @@ public class CSV
         {
             for (int j = 0; j < table[i].Length; j++)
             {
-                if (flag)
+                if (hasSNum)
                 {
                     result.TrySet(new object[]{
                         table[i][0],
-                        table[i][num],
+                        table[i][sNumCol],
                         table[0][j],
                         table[i][j]
                     });
@@ -338,10 +338,9 @@ public class CSV
     public JsonObject ToJson(string id, int rows)
     {
 
-        int temp = rows;
         bool isValid = false;
 
-        if (table[temp][0] == id)
+        if (table[rows][0] == id)
         {
             isValid = true;
         }
@@ -352,7 +351,7 @@ public class CSV
         JsonObject result = new JsonObject();
         for (int i = 0; i < keys.Length; i++)
         {
-            result.TrySet(new object[] { keys[i], table[temp][i] });
+            result.TrySet(new object[] { keys[i], table[rows][i] });
         }
         return result;
     }

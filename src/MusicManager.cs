@@ -50,49 +50,48 @@ public class MusicManager : Singleton<MusicManager>
 	public void InitSettings()
 	{
 		// Every channel defaults to volume 1 when no saved value exists.
-		float single = 1f;
-		float single1 = single;
-		float single2 = single1;
-		float single3 = single2;
-		float single4 = single3;
+		float bgm = 1f;
+		float se = 1f;
+		float voice = 1f;
+		float roar = 1f;
 		if (PlayerPrefs.HasKey("BGM"))
 		{
-			single4 = PlayerPrefs.GetFloat("BGM");
+			bgm = PlayerPrefs.GetFloat("BGM");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("BGM", single4);
+			PlayerPrefs.SetFloat("BGM", bgm);
 		}
 		if (PlayerPrefs.HasKey("Sound"))
 		{
-			single3 = PlayerPrefs.GetFloat("Sound");
+			se = PlayerPrefs.GetFloat("Sound");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Sound", single3);
+			PlayerPrefs.SetFloat("Sound", se);
 		}
 		if (PlayerPrefs.HasKey("Voice"))
 		{
-			single2 = PlayerPrefs.GetFloat("Voice");
+			voice = PlayerPrefs.GetFloat("Voice");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Voice", single2);
+			PlayerPrefs.SetFloat("Voice", voice);
 		}
 		if (PlayerPrefs.HasKey("Roar"))
 		{
-			single1 = PlayerPrefs.GetFloat("Roar");
+			roar = PlayerPrefs.GetFloat("Roar");
 		}
 		else
 		{
-			PlayerPrefs.SetFloat("Roar", single1);
+			PlayerPrefs.SetFloat("Roar", roar);
 		}
 		// Each setter also writes its value back to PlayerPrefs, so applying settings always
 		// persists them too.
-		this.BGMVolume(single4);
-		this.SoundVolume(single3);
-		this.VoiceVolume(single2);
-		this.RoarVolume(single1);
+		this.BGMVolume(bgm);
+		this.SoundVolume(se);
+		this.VoiceVolume(voice);
+		this.RoarVolume(roar);
 	}
 
 	public void LoadRes()
@@ -150,14 +149,14 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		this.bgmVolume = v;
 		PlayerPrefs.SetFloat("BGM", v);
-		this.music.volume = v * 1f;
+		this.music.volume = v;
 	}
 
 	public void SoundVolume(float v)
 	{
 		this.soundVolume = v;
 		PlayerPrefs.SetFloat("Sound", v);
-		this.sound.volume = v * 1f;
+		this.sound.volume = v;
 	}
 
 	public void VoiceVolume(float v)
@@ -165,7 +164,7 @@ public class MusicManager : Singleton<MusicManager>
 		this.voiceVolume = v;
 		PlayerPrefs.SetFloat("Voice", v);
 		this.sound2.loop = false;
-		this.sound2.volume = v * 1f;
+		this.sound2.volume = v;
 	}
 
 	public void RoarVolume(float v)
@@ -173,7 +172,7 @@ public class MusicManager : Singleton<MusicManager>
 		this.roarVolume = v;
 		PlayerPrefs.SetFloat("Roar", v);
 		this.sound3.loop = false;
-		this.sound3.volume = v * 1f;
+		this.sound3.volume = v;
 	}
 
 	private void FadeIn(AudioSource music, float time, bool loop = true)
@@ -347,11 +346,11 @@ public class MusicManager : Singleton<MusicManager>
 		{
 			// This is a two-step lookup: the girl id gives an audio key, and the audio key plus
 			// the event name give the clip name. An empty result plays nothing.
-			string str = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
-			string str1 = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", str, eventName });
-			if (!string.IsNullOrEmpty(str1))
+			string audioKey = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
+			string clipName = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", audioKey, eventName });
+			if (!string.IsNullOrEmpty(clipName))
 			{
-				this.StopAndPlaySound(string.Concat("CV/", str1));
+				this.StopAndPlaySound(string.Concat("CV/", clipName));
 			}
 		}
 	}
@@ -364,12 +363,11 @@ public class MusicManager : Singleton<MusicManager>
 	{
 		if (Singleton<StaticDataManager>.Instance != null)
 		{
-			string str = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
-			string str1 = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", str, eventName });
-			if (!string.IsNullOrEmpty(str1))
+			string audioKey = Singleton<StaticDataManager>.Instance.GetString(new object[] { "girl", girlId, "Audio" });
+			string clipName = Singleton<StaticDataManager>.Instance.GetString(new object[] { "voice", audioKey, eventName });
+			if (!string.IsNullOrEmpty(clipName))
 			{
-				string[] strArrays = new string[] { "CV/", str1 };
-				Singleton<ResManager>.Instance.PreLoadSound(string.Concat(strArrays), null);
+				Singleton<ResManager>.Instance.PreLoadSound(string.Concat("CV/", clipName), null);
 				Singleton<ResManager>.Instance.BeginLoad(true);
 			}
 		}
@@ -452,14 +450,14 @@ public class MusicManager : Singleton<MusicManager>
 		}
 	}
 
-	public void StereoArray(bool isTrue)
+	public void StereoArray(bool enabled)
 	{
 		// The keys are copied into a list so the loop does not walk the dictionary directly.
 		List<string> strs = new List<string>(this.stereoSounds.Keys);
 		for (int i = 0; i < strs.Count; i++)
 		{
 			AudioSource item = this.stereoSounds[strs[i]];
-			item.enabled = isTrue;
+			item.enabled = enabled;
 		}
 	}
 
@@ -479,7 +477,7 @@ public class MusicManager : Singleton<MusicManager>
 		}
 		// The positional source is switched on only while the effects volume is nonzero, so muting
 		// effects also silences every 3D sound started here.
-		component.enabled = ((double)this.sound.volume != 0 ? true : false);
+		component.enabled = this.sound.volume != 0;
 		component.volume = volume;
 		component.loop = isLoop;
 		// Fully 3D. With linear rolloff the sound fades to silence at maxDistance.
@@ -488,8 +486,8 @@ public class MusicManager : Singleton<MusicManager>
 		component.rolloffMode = AudioRolloffMode.Linear;
 		if (Singleton<ResManager>.Instance.GetSound(musicName) != null)
 		{
-			AudioClip sound = Singleton<ResManager>.Instance.GetSound(musicName);
-			component.clip = sound;
+			AudioClip audioClip = Singleton<ResManager>.Instance.GetSound(musicName);
+			component.clip = audioClip;
 			component.Play();
 		}
 		else

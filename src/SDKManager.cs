@@ -79,13 +79,13 @@ public class SDKManager : Singleton<SDKManager>
         _level = lv;
 
         var parameters = new Dictionary<string, object>();
-        parameters.Add("character", (object)characterId);
+        parameters.Add("character", characterId);
         parameters.Add("level", lv);
         var jsonString = JsonWriter.Serialize(parameters);
         Kochava.Tracker.SendEvent("level_up", jsonString);
 
         var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("character", (object)characterId);
+        parameters1.Add("character", characterId);
         parameters1.Add(AppEventParameterName.Level, lv);
 
         FB.LogAppEvent(
@@ -301,25 +301,25 @@ public class SDKManager : Singleton<SDKManager>
             "VIP" + level,
             1);
 
-        var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("character", (object)_accountId);
-        parameters1.Add("VIP_level", level);
+        var parameters = new Dictionary<string, object>();
+        parameters.Add("character", _accountId);
+        parameters.Add("VIP_level", level);
 
         FB.LogAppEvent(
             AppEventName.UnlockedAchievement,
             null,
-            parameters1
+            parameters
         );
     }
     public void SDKOnEvent(string eventStr)
     {
-        var parameters1 = new Dictionary<string, object>();
-        parameters1.Add("event", eventStr);
+        var parameters = new Dictionary<string, object>();
+        parameters.Add("event", eventStr);
 
         FB.LogAppEvent(
             AppEventName.ViewedContent,
             null,
-            parameters1
+            parameters
         );
     }
 

@@ -35,7 +35,7 @@ public static class Util
 		{
 			return;
 		}
-		ScriptComponent com = obj.AddComponent<ScriptComponent>() as ScriptComponent;
+		ScriptComponent com = obj.AddComponent<ScriptComponent>();
 		com.Initialize(Launch.Script, table);
 	}
 
@@ -565,8 +565,8 @@ public static class Util
 		{
 			return;
 		}
-		Vector3 scale = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, z);
-		obj.transform.localPosition = scale;
+		Vector3 pos = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, z);
+		obj.transform.localPosition = pos;
 	}
 
     public static void SetLocalScale(GameObject obj, Vector3 scale)
@@ -665,7 +665,7 @@ public static class Util
 		if(x1 || x2 || y1 || y2)
 		{
 			// calculate k.
-			float k = pos.y / (float)pos.x;
+			float k = pos.y / pos.x;
 			// There are four candidate points where the ray from the origin through pos meets the
 			// left, right, bottom and top edges. Entries 0 and 1 are fixed-x points, and entries 2
 			// and 3 are fixed-y points.
@@ -899,21 +899,20 @@ public static class Util
 
     public static Vector3 ScreenToWorldPoint(object pos)
 	{
-		Vector3 WPos = Vector3.zero;
+		Vector3 screenPos = Vector3.zero;
 		// Only Vector2 and Vector3 are accepted. Any other type leaves the position at zero, and a
 		// null argument throws.
 		if( pos.GetType() == typeof(UnityEngine.Vector2) )
 		{
-			WPos.x = ((Vector2)pos).x;
-			WPos.y = ((Vector2)pos).y;
+			screenPos.x = ((Vector2)pos).x;
+			screenPos.y = ((Vector2)pos).y;
 		}
 		else if( pos.GetType() == typeof(UnityEngine.Vector3) )
 		{
-			WPos = (Vector3)pos;
+			screenPos = (Vector3)pos;
 		}
 
-		Vector3 wPos = GameData.cameraMain.ScreenToWorldPoint(WPos);
-		return wPos;
+		return GameData.cameraMain.ScreenToWorldPoint(screenPos);
     }
 
     public static Vector2 WorldToScreenPoint(Vector3 pos)
@@ -1118,15 +1117,15 @@ public static class Util
 
     public static Transform GetParent(Transform t, string parentName)
     {
-        Transform temail = t;
+        Transform current = t;
         // This walks up from t itself. It returns null when no ancestor has the given name.
-        while (temail != null)
+        while (current != null)
         {
-            if (temail.name == parentName)
+            if (current.name == parentName)
                 break;
-            temail = temail.parent;
+            current = current.parent;
         }
-        return temail;
+        return current;
 
     }
 
@@ -1296,13 +1295,13 @@ public static class Util
 				// A critical hit deals double damage. For example, with attack 1000, ignoreRate
 				// 0.2 and combatParam 2, the result is 1000*0.8/2*2 = 800. If ignoreRate is 1 or
 				// more, the damage is zero or negative.
-				damage = (float)(attack * (1 - ignoreRate) / combatParam * 2);
+				damage = attack * (1 - ignoreRate) / combatParam * 2;
 				damageReturn.text = GameData.GetTextById(10001102);
 				damageReturn.crit = true;
 			}
 			else
 			{
-				damage = (float)(attack * (1 - ignoreRate) / combatParam);
+				damage = attack * (1 - ignoreRate) / combatParam;
 				damageReturn.text = string.Empty;
 			}
 			
@@ -1328,19 +1327,19 @@ public static class Util
     /// <param name="Done">加载完了回调</param>
     public static void SetBattleBg(GameObject curBg, string BgName, object Done = null)
     {
-        ResManager.voidDelegate temp;
+        ResManager.voidDelegate onDone;
         // This strips the ".stage01" suffix so the name maps to the "_1"/"_2" icon pair.
         BgName = BgName.Replace(".stage01", string.Empty);
         // Done may be a C# ResManager.voidDelegate or a Scorpio ScriptFunction. Any other type is
         // ignored, and no callback runs.
         if (Done == null)
-            temp = null;
+            onDone = null;
         else if (Done.GetType() == typeof(ResManager.voidDelegate))
-            temp = Done as ResManager.voidDelegate;
+            onDone = Done as ResManager.voidDelegate;
         else if (Done.GetType() == typeof(ScriptFunction))
-            temp = delegate () { (Done as ScriptFunction).call(); };
+            onDone = delegate () { (Done as ScriptFunction).call(); };
         else
-            temp = null;
+            onDone = null;
         
         string bgName1 = "CN/UIEditor/" + BgName + "_1";
         string bgName2 = "CN/UIEditor/" + BgName + "_2";
@@ -1355,9 +1354,9 @@ public static class Util
                 curBg.transform.Find("Bg_A").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            if (temp != null && --halvesLeft == 0)
+            if (onDone != null && --halvesLeft == 0)
             {
-                temp();
+                onDone();
             }
         });
 
@@ -1369,9 +1368,9 @@ public static class Util
                 curBg.transform.Find("Bg_B").GetComponent<MeshRenderer>().material.mainTexture = bgTex;
             }
 
-            if (temp != null && --halvesLeft == 0)
+            if (onDone != null && --halvesLeft == 0)
             {
-                temp();
+                onDone();
             }
         });
         
