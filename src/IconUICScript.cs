@@ -10,21 +10,12 @@ using SimpleJson;
 /// </summary>
 public class IconUICScript : MonoBehaviour
 {
-    public IconUICScript()
-    {
-        return;
-    }
-
-    // Methods
-
     private void Start()
     {
-        return;
     }
 
     private void Update()
     {
-        return;
     }
 
     public void ItemInit(string itemId, int count)
@@ -48,8 +39,6 @@ public class IconUICScript : MonoBehaviour
                 itemId,
                 count
             });
-
-            return;
         }
     }
 
@@ -69,8 +58,6 @@ public class IconUICScript : MonoBehaviour
                 itemId,
                 starCount
             });
-
-            return;
         }
     }
 
@@ -89,8 +76,6 @@ public class IconUICScript : MonoBehaviour
                 heroId,
                 heroInfo
             });
-
-            return;
         }
     }
 
@@ -110,8 +95,6 @@ public class IconUICScript : MonoBehaviour
                 heroInfo,
                 isStatus
             });
-
-            return;
         }
     }
 
@@ -131,12 +114,9 @@ public class IconUICScript : MonoBehaviour
                 base.gameObject,
                 enemyId
             });
-
-            return;
         }
     }
 
-    // Fields
     private int    count;
 
     /// <summary>
