@@ -97,32 +97,32 @@ public class BuildingHeadUIScript : MonoBehaviour
 				component.CallScorpioScriptFunction("SetShowCircle", _NoCircle);
 			}
 		}
-		bool @bool = GameData.GetBool("OnDrag");
-		if (_ShowName != @bool)
+		bool onDrag = GameData.GetBool("OnDrag");
+		if (_ShowName != onDrag)
 		{
-			_ShowName = @bool;
+			_ShowName = onDrag;
 			// The name label shows only while dragging and when the circle button is switched off.
-			bool isShow = @bool && _NoCircle;
+			bool isShow = onDrag && _NoCircle;
 			ScriptTable buildingMessage = (ScriptTable)_ParamsJson.TryGet(_BuildingID);
-			ScriptComponent component2 = base.gameObject.GetComponent<ScriptComponent>();
-			if (component2 != null)
+			ScriptComponent component = base.gameObject.GetComponent<ScriptComponent>();
+			if (component != null)
 			{
 				// Throws if this building has no entry in _ParamsJson, because buildingMessage is
 				// used without a null check.
-				component2.CallScorpioScriptFunction("SetObjActive", buildingMessage.GetValue("_NameLabel"), isShow, _BuildingID);
+				component.CallScorpioScriptFunction("SetObjActive", buildingMessage.GetValue("_NameLabel"), isShow, _BuildingID);
 			}
 		}
 		// Compares the string "True" because the script table value comes back as an object.
-		bool flag = _BuildingTable.GetValue("_IsProduce").ToString() == "True" && _NoCircle;
+		bool showBtn = _BuildingTable.GetValue("_IsProduce").ToString() == "True" && _NoCircle;
 		// lastDirty starts true, so the first frame with a false flag still sends SetBtnShow once.
-		if (lastDirty != flag)
+		if (lastDirty != showBtn)
 		{
-			lastDirty = flag;
-			ScriptTable buildingMessage2 = (ScriptTable)_ParamsJson.TryGet(_BuildingID);
-			ScriptComponent component3 = base.gameObject.GetComponent<ScriptComponent>();
-			if (component3 != null)
+			lastDirty = showBtn;
+			ScriptTable buildingMessage = (ScriptTable)_ParamsJson.TryGet(_BuildingID);
+			ScriptComponent component = base.gameObject.GetComponent<ScriptComponent>();
+			if (component != null)
 			{
-				component3.CallScorpioScriptFunction("SetBtnShow", buildingMessage2, flag);
+				component.CallScorpioScriptFunction("SetBtnShow", buildingMessage, showBtn);
 			}
 		}
 	}
@@ -135,14 +135,14 @@ public class BuildingHeadUIScript : MonoBehaviour
 
 	public void UpdateScale()
 	{
-		float num = Vector3.Distance(_BuildingGo.transform.position, GameData.cameraMain.transform.position);
+		float distance = Vector3.Distance(_BuildingGo.transform.position, GameData.cameraMain.transform.position);
 		// Scale falls off linearly with distance: 50 units gives 1, 250 gives 0, and anything
 		// farther goes negative.
-		float num2 = (250f - num) / 200f;
+		float distanceScale = (250f - distance) / 200f;
 		// Field of view 60 gives 1 and 90 gives 0.5; for example, at distance 150 and FOV 60 the
 		// scale is 0.5 × 1 × 1.5 = 0.75.
-		float num3 = (120f - GameData.cameraMain.fieldOfView) / 60f;
-		base.transform.localScale = Vector3.one * num2 * num3 * 1.5f;
+		float fovScale = (120f - GameData.cameraMain.fieldOfView) / 60f;
+		base.transform.localScale = Vector3.one * distanceScale * fovScale * 1.5f;
 	}
 
 	public static void SetDicData(string buildingId, ScriptTable value)

@@ -86,8 +86,8 @@ public class IslandHeadUIScript : MonoBehaviour
 
 	private void Update()
 	{
-		bool @bool = GameData.GetBool("ShowCircle");
-		if (_CircleState != @bool)
+		bool showCircle = GameData.GetBool("ShowCircle");
+		if (_CircleState != showCircle)
 		{
 			ScriptTable scriptTxtInfo = GetScorpioTxtInfo();
 			// _CircleState is updated only once the table is there, so a change made before it
@@ -96,10 +96,10 @@ public class IslandHeadUIScript : MonoBehaviour
 			{
 				return;
 			}
-			_CircleState = @bool;
+			_CircleState = showCircle;
 			// Hides the island info while circles show, and shows it again when they are turned
 			// off.
-			if (@bool)
+			if (showCircle)
 			{
 				ScriptComponent component = base.gameObject.GetComponent<ScriptComponent>();
 				if (component != null)
@@ -109,10 +109,10 @@ public class IslandHeadUIScript : MonoBehaviour
 			}
 			else
 			{
-				ScriptComponent component2 = base.gameObject.GetComponent<ScriptComponent>();
-				if (component2 != null)
+				ScriptComponent component = base.gameObject.GetComponent<ScriptComponent>();
+				if (component != null)
 				{
-					component2.CallScorpioScriptFunction("ShowInfo", scriptTxtInfo);
+					component.CallScorpioScriptFunction("ShowInfo", scriptTxtInfo);
 				}
 			}
 		}
