@@ -221,7 +221,6 @@ public class BuildingHeadUIScript : MonoBehaviour
 
 	public ScriptTable GetScorpioTxtInfo()
 	{
-		ScriptTable result = (ScriptTable)_ParamsJson.TryGet(_BuildingID);
-		return result;
+		return (ScriptTable)_ParamsJson.TryGet(_BuildingID);
 	}
 }

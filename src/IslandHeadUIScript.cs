@@ -80,8 +80,7 @@ public class IslandHeadUIScript : MonoBehaviour
 
 	public ScriptTable GetScorpioTxtInfo()
 	{
-		ScriptTable result = (ScriptTable)_ParamsJson.TryGet(_KeyID);
-		return result;
+		return (ScriptTable)_ParamsJson.TryGet(_KeyID);
 	}
 
 	private void Update()
