@@ -260,12 +260,12 @@ public class UIManager : Singleton<UIManager>
         GameObject rootObj = GameObject.Find("UI Root");
         uiRoot = rootObj.GetComponent<UIRoot>();
 
-        Vector2 vv = NGUITools.screenSize;
-        float ratio = vv.x / vv.y;
+        Vector2 screenSize = NGUITools.screenSize;
+        float ratio = screenSize.x / screenSize.y;
         float ratioSelf = 1.6666666f;
         // These screen-size values are always overwritten by the branch below.
-        Singleton<UIManager>.Instance.uiRoot.manualWidth = (int)vv.x;
-        Singleton<UIManager>.Instance.uiRoot.manualHeight = (int)vv.y;
+        Singleton<UIManager>.Instance.uiRoot.manualWidth = (int)screenSize.x;
+        Singleton<UIManager>.Instance.uiRoot.manualHeight = (int)screenSize.y;
 
         // A screen wider than 5:3 fixes the height at 660 and widens the canvas; at 2:1 that is
         // 1320x660. A narrower screen fixes the width at 1066 and grows the height; at 1.5 that is
@@ -296,11 +296,11 @@ public class UIManager : Singleton<UIManager>
         GameObject rootObj = GameObject.Find("UI Root");
         uiRoot = rootObj.GetComponent<UIRoot>();
 
-        Vector2 vv = NGUITools.screenSize;
-        float ratio = vv.x / vv.y;
+        Vector2 screenSize = NGUITools.screenSize;
+        float ratio = screenSize.x / screenSize.y;
         float ratioSelf = 1.6666666f;
-        Singleton<UIManager>.Instance.uiRoot.manualWidth = (int)vv.x;
-        Singleton<UIManager>.Instance.uiRoot.manualHeight = (int)vv.y;
+        Singleton<UIManager>.Instance.uiRoot.manualWidth = (int)screenSize.x;
+        Singleton<UIManager>.Instance.uiRoot.manualHeight = (int)screenSize.y;
 
         if(ratio > ratioSelf)
         {
@@ -418,12 +418,12 @@ public class UIManager : Singleton<UIManager>
         }
         // Pops until HomeUI or NewUserUI is on top or the queue is empty. Pop(bool, object) refuses
         // to remove those two, so the loop ends there.
-        string ss = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
+        string topName = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
         
-        while (ss != null && ss != "HomeUI" && ss != "NewUserUI")
+        while (topName != null && topName != "HomeUI" && topName != "NewUserUI")
         {
             Pop();
-            ss = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
+            topName = uiQueue.Count > 0 ? uiQueue[uiQueue.Count - 1] : null;
         }
     }
 
@@ -498,11 +498,11 @@ public class UIManager : Singleton<UIManager>
     /// </summary>
     public TweenPosition SetTweenPositionAnim(GameObject obj, float x, float y)
     {
-        Vector3 golocalPos = obj.transform.localPosition;
-        Vector3 endolocalPos = new Vector3(obj.transform.localPosition.x + x, obj.transform.localPosition.y + y, obj.transform.localPosition.z);
-        TweenPosition tp = TweenPosition.Begin(obj, 0.15f, endolocalPos);
-        tp.from = golocalPos;
-        tp.to = endolocalPos;
+        Vector3 fromPos = obj.transform.localPosition;
+        Vector3 toPos = new Vector3(obj.transform.localPosition.x + x, obj.transform.localPosition.y + y, obj.transform.localPosition.z);
+        TweenPosition tp = TweenPosition.Begin(obj, 0.15f, toPos);
+        tp.from = fromPos;
+        tp.to = toPos;
 
         tp.method = UITweener.Method.BounceIn;
         tp.style = UITweener.Style.Once;
@@ -514,11 +514,11 @@ public class UIManager : Singleton<UIManager>
     /// </summary>
     public void SetTweenPositionAnim(GameObject obj, float x, float y, float _time, int type = 1)
     {
-        Vector3 golocalPos = obj.transform.localPosition;
-        Vector3 endolocalPos = new Vector3(obj.transform.localPosition.x + x, obj.transform.localPosition.y + y, obj.transform.localPosition.z);
-        TweenPosition tp = TweenPosition.Begin(obj, _time, endolocalPos);
-        tp.from = golocalPos;
-        tp.to = endolocalPos;
+        Vector3 fromPos = obj.transform.localPosition;
+        Vector3 toPos = new Vector3(obj.transform.localPosition.x + x, obj.transform.localPosition.y + y, obj.transform.localPosition.z);
+        TweenPosition tp = TweenPosition.Begin(obj, _time, toPos);
+        tp.from = fromPos;
+        tp.to = toPos;
         tp.method = UITweener.Method.Linear;
         if (type == 3)
         {
@@ -535,11 +535,11 @@ public class UIManager : Singleton<UIManager>
     /// </summary>
     public void SetTweenPositionAnim(float x, float y, float _time, GameObject obj)
     {
-        Vector3 golocalPos = obj.transform.localPosition;
-        Vector3 endolocalPos = new Vector3(x, y, obj.transform.localPosition.z);
-        TweenPosition tp = TweenPosition.Begin(obj, _time, endolocalPos);
-        tp.from = golocalPos;
-        tp.to = endolocalPos;
+        Vector3 fromPos = obj.transform.localPosition;
+        Vector3 toPos = new Vector3(x, y, obj.transform.localPosition.z);
+        TweenPosition tp = TweenPosition.Begin(obj, _time, toPos);
+        tp.from = fromPos;
+        tp.to = toPos;
         tp.method = UITweener.Method.Linear;
         tp.style = UITweener.Style.Once;
     }
@@ -563,11 +563,11 @@ public class UIManager : Singleton<UIManager>
     //创建物体的缩放
     public void SetTweenScaleAnim(GameObject obj, float x, float y, float z, float _time)
     {
-        Vector3 golocalScale = obj.transform.localScale;
-        Vector3 endolocalScale = new Vector3(x, y, z);
-        TweenScale ts = TweenScale.Begin(obj, _time, endolocalScale);
-        ts.from = golocalScale;
-        ts.to = endolocalScale;
+        Vector3 fromScale = obj.transform.localScale;
+        Vector3 toScale = new Vector3(x, y, z);
+        TweenScale ts = TweenScale.Begin(obj, _time, toScale);
+        ts.from = fromScale;
+        ts.to = toScale;
         ts.method = UITweener.Method.Linear;
         ts.style = UITweener.Style.Once;
     }
@@ -593,14 +593,14 @@ public class UIManager : Singleton<UIManager>
 
         if (uiQueue.Count == 0)
             return;
-        string ss = uiQueue[uiQueue.Count - 1];
-        if (ss == "HomeUI" || ss == "NewUserUI")
+        string topName = uiQueue[uiQueue.Count - 1];
+        if (topName == "HomeUI" || topName == "NewUserUI")
             return;
         uiQueue.RemoveAt(uiQueue.Count - 1);
 
         // Popping a marker re-shows everything beneath it, because the marker hid those screens
         // when pushed.
-        if (ss == "hideall" || ss == "destroyall")
+        if (topName == "hideall" || topName == "destroyall")
         {
             for (int i = 0; i < uiQueue.Count; i++)
             {
@@ -610,7 +610,7 @@ public class UIManager : Singleton<UIManager>
         }
         else
         {
-            CloseUI(ss, isDestroy, func);
+            CloseUI(topName, isDestroy, func);
         }
 
         // If a marker is now on top, it is popped too. This shows the screens under it, so one Pop
@@ -627,10 +627,10 @@ public class UIManager : Singleton<UIManager>
         // defines it.
         if (uiQueue.Count == 1)
         {
-            Action testTmp;
-            GameData.scriptEnv.Get("refreshTag", out testTmp);
-            if(testTmp != null)
-                testTmp.Invoke();
+            Action refreshTag;
+            GameData.scriptEnv.Get("refreshTag", out refreshTag);
+            if(refreshTag != null)
+                refreshTag.Invoke();
         }
     }
 
@@ -1094,10 +1094,10 @@ public class UIManager : Singleton<UIManager>
         {
             return m_dataPath[path];
         }
-        string tmp = Resources.Load<TextAsset>(path).text;
+        string text = Resources.Load<TextAsset>(path).text;
 
-        m_dataPath[path] = tmp;
-        return tmp;
+        m_dataPath[path] = text;
+        return text;
     }
 
     public void ShowUI(string name)
@@ -1219,7 +1219,7 @@ public class UIManager : Singleton<UIManager>
 
         // The texture is set only after ResManager reports the icon as loaded. BeginLoad starts
         // the queued loads.
-        ResManager.voidDelegate tmp = delegate()
+        ResManager.voidDelegate onLoaded = delegate()
         {
             if (texUI != null)
             {
@@ -1231,7 +1231,7 @@ public class UIManager : Singleton<UIManager>
             }
         };
 
-        Singleton<ResManager>.Instance.PreLoadIcon(iconName, tmp);
+        Singleton<ResManager>.Instance.PreLoadIcon(iconName, onLoaded);
         Singleton<ResManager>.Instance.BeginLoad(true);
     }
 
@@ -1289,10 +1289,10 @@ public class UIManager : Singleton<UIManager>
     /// </summary>
     public GameObject InitUI(string name)
     {
-        GameObject go1 = Singleton<ResManager>.Instance.GetUIObj(name);
-        if (uiRoot != null && go1 != null)
+        GameObject prefab = Singleton<ResManager>.Instance.GetUIObj(name);
+        if (uiRoot != null && prefab != null)
         {
-            GameObject go = GameObject.Instantiate(go1);
+            GameObject go = GameObject.Instantiate(prefab);
             go.transform.parent = uiRoot.transform;
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = Vector3.zero;
@@ -1483,22 +1483,22 @@ public class UIManager : Singleton<UIManager>
             objcharacter.transform.parent = parentObj.transform;
             // The sort component draws the model against the parent's sprite, the nearest sprite
             // above it, or else the parent's UITexture.
-            UISortBehavior uixh = objcharacter.AddComponent<UISortBehavior>();
-            UISprite uip = parentObj.GetComponent<UISprite>();
-            if (uip == null)
+            UISortBehavior sortBehavior = objcharacter.AddComponent<UISortBehavior>();
+            UISprite sprite = parentObj.GetComponent<UISprite>();
+            if (sprite == null)
             {
-                uip = objcharacter.GetComponentInParent<UISprite>();
+                sprite = objcharacter.GetComponentInParent<UISprite>();
             }
-            if (uip == null)
+            if (sprite == null)
             {
-                UITexture uit = parentObj.GetComponent<UITexture>();
+                UITexture texture = parentObj.GetComponent<UITexture>();
                 if (parentObj != null) 
-                    uixh.widgetInFrontOfMe = uit;
+                    sortBehavior.widgetInFrontOfMe = texture;
             }
             else
             {
                 if (parentObj != null) 
-                    uixh.widgetInFrontOfMe = uip;
+                    sortBehavior.widgetInFrontOfMe = sprite;
             }
         }
         return objcharacter;
