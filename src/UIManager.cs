@@ -575,11 +575,9 @@ public class UIManager : Singleton<UIManager>
     //渐隐渐现
     public void SetTweenAlphaAnim(GameObject obj, float startalpha, float endalpha, float _time)
     {
-        float golocalalpha = startalpha;
-        float endolocalalpha = endalpha;
-        TweenAlpha ta = TweenAlpha.Begin(obj, _time, endolocalalpha);
-        ta.from = golocalalpha;
-        ta.to = endolocalalpha;
+        TweenAlpha ta = TweenAlpha.Begin(obj, _time, endalpha);
+        ta.from = startalpha;
+        ta.to = endalpha;
         ta.method = UITweener.Method.Linear;
         ta.style = UITweener.Style.Once;
     }
@@ -864,7 +862,6 @@ public class UIManager : Singleton<UIManager>
             }
             GameObject go = UIs[name];
             ScriptComponent sc = go.GetComponent<ScriptComponent>();
-            bool bos = false;
             if (sc != null)
             {
                 //进入ui动画 * 把UI取走 
