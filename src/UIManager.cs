@@ -1549,8 +1549,8 @@ public class UIManager : Singleton<UIManager>
     }
 
     /// <summary>
-    /// Moves the object 10 world units up after 0.3 s, and at the same time scales it to 1 over 0.3
-    /// s.
+    /// Moves the object 10 world units up after 0.3 s, and at the same time scales it to 1.3 over
+    /// 0.3 s ("scale" wins over the x, y and z values).
     /// </summary>
     public void SetYuanITweenAnim(GameObject _obj)
     {
