@@ -567,13 +567,13 @@ public class UIEventListener : MonoBehaviour
     {
         get
         {
-            Collider component = base.GetComponent<Collider>();
-            if (component != null)
+            Collider collider = base.GetComponent<Collider>();
+            if (collider != null)
             {
-                return component.enabled;
+                return collider.enabled;
             }
-            Collider2D component2 = base.GetComponent<Collider2D>();
-            return !(component2 == null) && component2.enabled;
+            Collider2D collider2D = base.GetComponent<Collider2D>();
+            return collider2D != null && collider2D.enabled;
         }
     }
 
@@ -715,12 +715,12 @@ public class UIEventListener : MonoBehaviour
     /// </summary>
     static public UIEventListener Get(GameObject go)
     {
-        UIEventListener uieventListener = go.GetComponent<UIEventListener>();
-        if (uieventListener == null)
+        UIEventListener listener = go.GetComponent<UIEventListener>();
+        if (listener == null)
         {
-            uieventListener = go.AddComponent<UIEventListener>();
+            listener = go.AddComponent<UIEventListener>();
         }
-        return uieventListener;
+        return listener;
     }
 
     //检查是否点击结束
@@ -728,9 +728,9 @@ public class UIEventListener : MonoBehaviour
     {
         // True if any touch ended or the left mouse button was released during the current frame.
         // The result is only valid for the frame in which it is read.
-        foreach (Touch i in Input.touches)
+        foreach (Touch touch in Input.touches)
         {
-            if (i.phase == TouchPhase.Ended)
+            if (touch.phase == TouchPhase.Ended)
             {
                 return true;
             }
