@@ -300,20 +300,20 @@ using Scorpio;
 	bool CanMove(){
 		// The base count of open UIs allowed is 1, or 2 when not using local resources. Each
 		// listed overlay that is open adds one, so camera input is blocked only by other UIs.
-		int num = 1;
+		int allowedCount = 1;
 		if (GameData.usingLocalRes == false)
 		{
-			num = 2;
+			allowedCount = 2;
 		}
 
 		if (UIManager.Instance.UIs.ContainsKey ("NoticeUI")) {
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("MessageUI")) {
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("ItemEffectUI")) {
-			num ++;
+			allowedCount ++;
 		}
 
 		if (UIManager.Instance.UIs.ContainsKey ("NewUserUI")) {
@@ -322,11 +322,11 @@ using Scorpio;
 			if(circle.activeInHierarchy){
 				return false;
 			}
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("GuideUI")) {
-			num ++;
+			allowedCount ++;
 		}
-		return (UIManager.Instance.OpenUICount() <= num);
+		return (UIManager.Instance.OpenUICount() <= allowedCount);
 	}
 }
