@@ -72,7 +72,7 @@ using Scorpio;
 
 		if (Camera.main == null) return;
 
-		Ray ray = GameData.cameraMain.ScreenPointToRay((Vector3) e.Position);
+		Ray ray = GameData.cameraMain.ScreenPointToRay(e.Position);
 		RaycastHit hitInfo;
 		if (Physics.Raycast(ray, out hitInfo))
 		{
@@ -130,7 +130,7 @@ using Scorpio;
 		// A zero or negative time still gives one step, so the division below never divides by
 		// zero.
 		moveCnt = (moveCnt <= 0 ? 1 : moveCnt);
-		deltaPos = delta / (float)moveCnt;
+		deltaPos = delta / moveCnt;
 
 		GameData.SetBool("OnCamMove", true);
 		GameData.SetBool("OnCamSpring", false);
