@@ -145,7 +145,6 @@ using Scorpio;
 			onMoveDone = delegate(){
 				Scorpio.ScriptFunction func = (Scorpio.ScriptFunction)onDone;
 				func.call();
-				return;
 			};
 		} else {
 			onMoveDone = null;
