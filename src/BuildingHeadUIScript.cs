@@ -129,8 +129,7 @@ public class BuildingHeadUIScript : MonoBehaviour
 
 	public void UpdatePosition()
 	{
-		Vector3 localPosition = Util.WorldToUIPosition(_BuildingGo.transform.position);
-		base.transform.localPosition = localPosition;
+		base.transform.localPosition = Util.WorldToUIPosition(_BuildingGo.transform.position);
 	}
 
 	public void UpdateScale()
