@@ -749,35 +749,35 @@ public class UIEventListener : MonoBehaviour
     /// onDragOver, onDragEnd and onTooltip have no object-typed setter, so scripts can only reach
     /// them through these fields directly.
     /// </summary>
-    public UIEventListener.VoidDelegate onSubmit;
+    public VoidDelegate onSubmit;
 
-    public UIEventListener.VoidDelegate onClick;
+    public VoidDelegate onClick;
 
-    public UIEventListener.VoidDelegate onDoubleClick;
+    public VoidDelegate onDoubleClick;
 
-    public UIEventListener.BoolDelegate onHover;
+    public BoolDelegate onHover;
 
-    public UIEventListener.BoolDelegate onPress;
+    public BoolDelegate onPress;
 
-    public UIEventListener.BoolDelegate onSelect;
+    public BoolDelegate onSelect;
 
-    public UIEventListener.FloatDelegate onScroll;
+    public FloatDelegate onScroll;
 
-    public UIEventListener.VoidDelegate onDragStart;
+    public VoidDelegate onDragStart;
 
-    public UIEventListener.VectorDelegate onDrag;
+    public VectorDelegate onDrag;
 
-    public UIEventListener.VoidDelegate onDragOver;
+    public VoidDelegate onDragOver;
 
-    public UIEventListener.VoidDelegate onDragOut;
+    public VoidDelegate onDragOut;
 
-    public UIEventListener.VoidDelegate onDragEnd;
+    public VoidDelegate onDragEnd;
 
-    public UIEventListener.ObjectDelegate onDrop;
+    public ObjectDelegate onDrop;
 
-    public UIEventListener.KeyCodeDelegate onKey;
+    public KeyCodeDelegate onKey;
 
-    public UIEventListener.BoolDelegate onTooltip;
+    public BoolDelegate onTooltip;
 
     /// <summary>
     /// This holds the realtimeSinceStartup value of the last handled click, the reference point for
