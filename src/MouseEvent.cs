@@ -72,7 +72,7 @@ using Scorpio;
 
 		if (Camera.main == null) return;
 
-		Ray ray = GameData.cameraMain.ScreenPointToRay((Vector3) e.Position);
+		Ray ray = GameData.cameraMain.ScreenPointToRay(e.Position);
 		RaycastHit hitInfo;
 		if (Physics.Raycast(ray, out hitInfo))
 		{
@@ -130,7 +130,7 @@ using Scorpio;
 		// A zero or negative time still gives one step, so the division below never divides by
 		// zero.
 		moveCnt = (moveCnt <= 0 ? 1 : moveCnt);
-		deltaPos = delta / (float)moveCnt;
+		deltaPos = delta / moveCnt;
 
 		GameData.SetBool("OnCamMove", true);
 		GameData.SetBool("OnCamSpring", false);
@@ -145,7 +145,6 @@ using Scorpio;
 			onMoveDone = delegate(){
 				Scorpio.ScriptFunction func = (Scorpio.ScriptFunction)onDone;
 				func.call();
-				return;
 			};
 		} else {
 			onMoveDone = null;
@@ -300,20 +299,20 @@ using Scorpio;
 	bool CanMove(){
 		// The base count of open UIs allowed is 1, or 2 when not using local resources. Each
 		// listed overlay that is open adds one, so camera input is blocked only by other UIs.
-		int num = 1;
+		int allowedCount = 1;
 		if (GameData.usingLocalRes == false)
 		{
-			num = 2;
+			allowedCount = 2;
 		}
 
 		if (UIManager.Instance.UIs.ContainsKey ("NoticeUI")) {
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("MessageUI")) {
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("ItemEffectUI")) {
-			num ++;
+			allowedCount ++;
 		}
 
 		if (UIManager.Instance.UIs.ContainsKey ("NewUserUI")) {
@@ -322,11 +321,11 @@ using Scorpio;
 			if(circle.activeInHierarchy){
 				return false;
 			}
-			num ++;
+			allowedCount ++;
 		}
 		if (UIManager.Instance.UIs.ContainsKey ("GuideUI")) {
-			num ++;
+			allowedCount ++;
 		}
-		return (UIManager.Instance.OpenUICount() <= num);
+		return (UIManager.Instance.OpenUICount() <= allowedCount);
 	}
 }
