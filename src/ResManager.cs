@@ -614,7 +614,7 @@ public class ResManager : Singleton<ResManager>
 		{
 			if (GameData.usingLocalRes)
 			{
-				this.PreLoadRes("staticData", 1, dFinish);
+				this.PreLoadRes("staticData", (int)ResType.STATIC_DATA, dFinish);
 			}
 			else
 			{
@@ -664,7 +664,7 @@ public class ResManager : Singleton<ResManager>
 		});
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 5, dFinish);
+			this.PreLoadRes(name, (int)ResType.UNIT, dFinish);
 		}
 		else
 		{
@@ -684,7 +684,7 @@ public class ResManager : Singleton<ResManager>
 		});
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 8, dFinish);
+			this.PreLoadRes(name, (int)ResType.SOUND, dFinish);
 		}
 		else
 		{
@@ -696,7 +696,7 @@ public class ResManager : Singleton<ResManager>
 	{
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 6, dFinish);
+			this.PreLoadRes(name, (int)ResType.ICON, dFinish);
 		}
 		else
 		{
@@ -727,7 +727,7 @@ public class ResManager : Singleton<ResManager>
 	public void UpdateByType(string type, ResManager.voidDelegate dFinish = null)
 	{
 		this.isUpdate = true;
-		this.PreLoadRes(type, 99, dFinish);
+		this.PreLoadRes(type, (int)ResType.UPDATE, dFinish);
 	}
 
 	public void PlayVideo(string name)
@@ -950,13 +950,13 @@ public class ResManager : Singleton<ResManager>
 		bool flag2 = false;
 		switch (resType)
 		{
-		case 0:
+		case (int)ResType.VERSION:
 			if (!this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 1:
+		case (int)ResType.STATIC_DATA:
 			flag = this.IsStaticDataLocal(out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -978,7 +978,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 2:
+		case (int)ResType.UI_OBJ:
 			flag = this.IsUIObjLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1000,7 +1000,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 3:
+		case (int)ResType.UI_ATLAS:
 			flag = this.IsUIObjLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1022,7 +1022,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 4:
+		case (int)ResType.UI_TEXTURE:
 			flag = this.IsUIObjLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1044,7 +1044,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 5:
+		case (int)ResType.UNIT:
 			flag = this.IsUnitLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1066,7 +1066,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 6:
+		case (int)ResType.ICON:
 			flag = this.IsIconLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1088,7 +1088,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 7:
+		case (int)ResType.SCORPIO_SCRIPT:
 			flag = this.IsScriptDataLocal(out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1110,7 +1110,7 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 8:
+		case (int)ResType.SOUND:
 			flag = this.IsSoundLocal(name, out num, out flag2);
 			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
 			{
@@ -1132,12 +1132,12 @@ public class ResManager : Singleton<ResManager>
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 9:
+		case (int)ResType.VIDEO:
 			this._downLoadList.Add(name, (ResType)resType);
 			this.loadMaxCnt++;
 			this.loadSize += 4000000;
 			break;
-		case 99:
+		case (int)ResType.UPDATE:
 			this.SetDownLoadList(name);
 			break;
 		default:
