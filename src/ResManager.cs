@@ -945,9 +945,9 @@ public class ResManager : Singleton<ResManager>
 
 	public void PreLoadRes(string name, int resType, ResManager.voidDelegate dFinish = null)
 	{
-		bool flag = true;
-		int num = 0;
-		bool flag2 = false;
+		bool isLocal = true;
+		int version = 0;
+		bool needDownload = false;
 		switch (resType)
 		{
 		case (int)ResType.VERSION:
@@ -957,8 +957,8 @@ public class ResManager : Singleton<ResManager>
 			}
 			break;
 		case (int)ResType.STATIC_DATA:
-			flag = this.IsStaticDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsStaticDataLocal(out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -969,18 +969,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.UI_OBJ:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -991,18 +991,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.UI_ATLAS:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1013,18 +1013,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.UI_TEXTURE:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1035,18 +1035,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.UNIT:
-			flag = this.IsUnitLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsUnitLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1057,18 +1057,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.ICON:
-			flag = this.IsIconLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsIconLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1079,18 +1079,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.SCORPIO_SCRIPT:
-			flag = this.IsScriptDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsScriptDataLocal(out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1101,18 +1101,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
 		case (int)ResType.SOUND:
-			flag = this.IsSoundLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+			isLocal = this.IsSoundLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1123,11 +1123,11 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
