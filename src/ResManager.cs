@@ -165,13 +165,13 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this.GetCurWWWProgress() != 0f && this.curDowloadCnt < this.downloadSize.Count)
 		{
-			int num = this.downloadSize[this.curDowloadCnt];
-			float num2 = this.GetCurWWWProgress() * (float)num;
+			int currentSize = this.downloadSize[this.curDowloadCnt];
+			float downloaded = this.GetCurWWWProgress() * (float)currentSize;
 			for (int i = 0; i < this.curDowloadCnt; i++)
 			{
-				num2 += (float)this.downloadSize[i];
+				downloaded += (float)this.downloadSize[i];
 			}
-			this.UpdateScript.PercentageMethod(num2 / (float)this.loadSize, this.loadSize);
+			this.UpdateScript.PercentageMethod(downloaded / (float)this.loadSize, this.loadSize);
 		}
 	}
 
@@ -3930,16 +3930,16 @@ public class ResManager : Singleton<ResManager>
 
 	public void ShowUpdateTips(ResManager.voidDelegate DFinish = null)
 	{
-		int num = 0;
+		int totalSize = 0;
 		for (int i = GameData.localVersion + 1; i <= GameData.version; i++)
 		{
-			int num2 = int.Parse(this._webVersionObj.TryGet(i.ToString()).ToString());
-			num += num2;
-			this.downloadSize.Add(num2);
+			int size = int.Parse(this._webVersionObj.TryGet(i.ToString()).ToString());
+			totalSize += size;
+			this.downloadSize.Add(size);
 		}
 		this.UpdateScript.UpdateObj.SetActive(true);
-		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
-		this.loadSize = num;
+		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+		this.loadSize = totalSize;
 		this.curDowloadCnt = 0;
 		this.UpdateStorage = DFinish;
 	}
