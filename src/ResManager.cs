@@ -166,12 +166,12 @@ public class ResManager : Singleton<ResManager>
 		if (this.GetCurWWWProgress() != 0f && this.curDowloadCnt < this.downloadSize.Count)
 		{
 			int currentSize = this.downloadSize[this.curDowloadCnt];
-			float downloaded = this.GetCurWWWProgress() * (float)currentSize;
+			float downloaded = this.GetCurWWWProgress() * currentSize;
 			for (int i = 0; i < this.curDowloadCnt; i++)
 			{
-				downloaded += (float)this.downloadSize[i];
+				downloaded += this.downloadSize[i];
 			}
-			this.UpdateScript.PercentageMethod(downloaded / (float)this.loadSize, this.loadSize);
+			this.UpdateScript.PercentageMethod(downloaded / this.loadSize, this.loadSize);
 		}
 	}
 
@@ -439,7 +439,7 @@ public class ResManager : Singleton<ResManager>
 		if (flag)
 		{
 			this.UpdateScript.UpdateObj.SetActive(true);
-			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 			this.UpdateStorage = DFinish;
 		}
 		else if (DFinish != null)
@@ -3938,7 +3938,7 @@ public class ResManager : Singleton<ResManager>
 			this.downloadSize.Add(size);
 		}
 		this.UpdateScript.UpdateObj.SetActive(true);
-		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 		this.loadSize = totalSize;
 		this.curDowloadCnt = 0;
 		this.UpdateStorage = DFinish;
