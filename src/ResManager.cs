@@ -811,8 +811,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("TxtScript", filepath.Replace('.', '!').Replace('/', '!'));
-			return textAsset2;
+			return (TextAsset)this._LoadAssetRes("TxtScript", filepath.Replace('.', '!').Replace('/', '!'));
 		}
 	}
 
@@ -829,8 +828,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("StaticData", filepath.Replace('.', '!'));
-			return textAsset2;
+			return (TextAsset)this._LoadAssetRes("StaticData", filepath.Replace('.', '!'));
 		}
 	}
 
@@ -841,8 +839,7 @@ public class ResManager : Singleton<ResManager>
 			this.GetLocalUnit(name);
 			return this._units[name];
 		}
-		GameObject gameObject = (GameObject)this._LoadAssetRes("unit", name.Substring(name.LastIndexOf('/') + 1));
-		return gameObject;
+		return (GameObject)this._LoadAssetRes("unit", name.Substring(name.LastIndexOf('/') + 1));
 	}
 
 	public AudioClip GetSound(string name)
@@ -861,10 +858,8 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			string text = "sound~" + array[array.Length - 1];
-			text = array[array.Length - 1].ToLower();
-			AudioClip audioClip = (AudioClip)this._LoadAssetRes("sound", text);
-			return audioClip;
+			string text = array[array.Length - 1].ToLower();
+			return (AudioClip)this._LoadAssetRes("sound", text);
 		}
 	}
 
@@ -885,8 +880,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			GameObject gameObject = (GameObject)this._LoadAssetRes("ui", name);
-			return gameObject;
+			return (GameObject)this._LoadAssetRes("ui", name);
 		}
 	}
 
@@ -938,8 +932,7 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			Texture texture = (Texture)this._LoadAssetRes("icon", array[array.Length - 1]);
-			return texture;
+			return (Texture)this._LoadAssetRes("icon", array[array.Length - 1]);
 		}
 	}
 
@@ -2002,8 +1995,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2212,8 +2204,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2437,8 +2428,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2632,8 +2622,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = "UI";
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2827,8 +2816,7 @@ public class ResManager : Singleton<ResManager>
 				"p"
 			}).ToString();
 			this.curWWWName = "TxtScript";
-			AssetBundleCreateRequest ab = null;
-			ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+			AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 			yield return ab;
 			if (ab != null && ab.assetBundle != null)
 			{
@@ -3089,8 +3077,7 @@ public class ResManager : Singleton<ResManager>
 				"p"
 			}).ToString();
 			this.curWWWName = "StaticData";
-			AssetBundleCreateRequest ab = null;
-			ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+			AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 			yield return ab;
 			if (ab != null && ab.assetBundle != null)
 			{
@@ -3871,9 +3858,7 @@ public class ResManager : Singleton<ResManager>
 
 	public static void CreateFile(string name, string path, string content)
 	{
-		StreamWriter streamWriter;
-		string path2 = path + name;
-		streamWriter = File.CreateText(path2);
+		StreamWriter streamWriter = File.CreateText(path + name);
 		streamWriter.WriteLine(content);
 		streamWriter.Close();
 		streamWriter.Dispose();
@@ -3881,7 +3866,6 @@ public class ResManager : Singleton<ResManager>
 
 	public static SimpleJson.JsonObject ReadJson(string path)
 	{
-		SimpleJson.JsonObject jsonObject = new SimpleJson.JsonObject();
 		string json = ResManager.ReadTextFile(path);
 		return (SimpleJson.JsonObject)SimpleJson.SimpleJson.DeserializeObject(json);
 	}
@@ -3947,7 +3931,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
@@ -4047,7 +4030,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadPackageVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
@@ -4162,7 +4144,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadHotfixVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
