@@ -1838,33 +1838,33 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadUpdate(string name, ResManager.voidDelegate DFinish = null)
 	{
-		string[] tempStr = name.Split(new char[]
+		string[] nameParts = name.Split(new char[]
 		{
 			'/'
 		});
-		string tS2 = string.Empty;
-		for (int index = 1; index < tempStr.Length; index++)
+		string resName = string.Empty;
+		for (int index = 1; index < nameParts.Length; index++)
 		{
-			tS2 = tS2 + tempStr[index] + "/";
+			resName = resName + nameParts[index] + "/";
 		}
-		tS2 = tS2.Remove(tS2.Length - 1, 1);
+		resName = resName.Remove(resName.Length - 1, 1);
 		string path = this._resVersionList.TryGet(new object[]
 		{
-			tempStr[0],
-			tS2,
+			nameParts[0],
+			resName,
 			"p"
 		}).ToString();
 		int version = int.Parse(this._resVersionList.TryGet(new object[]
 		{
-			tempStr[0],
-			tS2,
+			nameParts[0],
+			resName,
 			"v"
 		}).ToString());
 		string url = this.webResUrl + path + this.GeneratePostfix();
 		GameData.Log(url);
 		WWW www = WWW.LoadFromCacheOrDownload(url, version);
 		this.curWWW = www;
-		this.curWWWName = tempStr[1];
+		this.curWWWName = nameParts[1];
 		yield return www;
 		if (www.error == null && www.isDone)
 		{
@@ -3594,9 +3594,9 @@ public class ResManager : Singleton<ResManager>
 		AssetBundle assetBundle = this._LoadBundle(text);
 		if (assetBundle != null)
 		{
-			UnityEngine.Object @object = assetBundle.LoadAsset(assetBundle.GetAllAssetNames()[0]);
-			this._objMap.Add(text, @object);
-			return @object;
+			UnityEngine.Object asset = assetBundle.LoadAsset(assetBundle.GetAllAssetNames()[0]);
+			this._objMap.Add(text, asset);
+			return asset;
 		}
 		return null;
 	}
