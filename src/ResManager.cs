@@ -197,11 +197,11 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	public void YiJiePay(string name, string produceId, int num)
+	public void YiJiePay(string name, string productId, int num)
 	{
 		if (this.APay != null)
 		{
-			this.APay.Pay(name, produceId, num);
+			this.APay.Pay(name, productId, num);
 		}
 	}
 
@@ -2804,7 +2804,7 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	private IEnumerator DownloadScriptData(bool islocal, int version, ResManager.voidDelegate DFinsh = null)
+	private IEnumerator DownloadScriptData(bool islocal, int version, ResManager.voidDelegate DFinish = null)
 	{
 		string url = string.Empty;
 		if (islocal)
@@ -2822,9 +2822,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this.LoadLoginScript(ab.assetBundle);
 				this.LoadScriptBundle(ab.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 				this.curWWW = null;
 			}
@@ -2848,9 +2848,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this.LoadLoginScript(www.assetBundle);
 				this.LoadScriptBundle(www.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 			}
 			else if (www.error != null)
@@ -3065,7 +3065,7 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	private IEnumerator DownloadStaticData(bool islocal, int version, ResManager.voidDelegate DFinsh = null)
+	private IEnumerator DownloadStaticData(bool islocal, int version, ResManager.voidDelegate DFinish = null)
 	{
 		string url = string.Empty;
 		if (islocal)
@@ -3083,9 +3083,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this._sdAssets = ab.assetBundle;
 				this.StaticDataToJson(ab.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 				this.curWWW = null;
 			}
@@ -3109,9 +3109,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this._sdAssets = www.assetBundle;
 				this.StaticDataToJson(www.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 			}
 			else if (www.error != null)
