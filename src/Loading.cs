@@ -11,7 +11,7 @@ public class Loading : MonoBehaviour
 {
     private AsyncOperation op = new AsyncOperation();
 
-    private UISlider sb;
+    private UISlider loadingBar;
 #pragma warning disable 414
     private bool loading = false;
     private ResManager.voidDelegate callBack;
@@ -131,11 +131,11 @@ public class Loading : MonoBehaviour
     }
     private void Setpercentage(float v)
     {
-        if (sb == null)
+        if (loadingBar == null)
         {
-            sb = transform.Find("LoginBar").GetComponent<UISlider>();
+            loadingBar = transform.Find("LoginBar").GetComponent<UISlider>();
         }
-        sb.value = v;
+        loadingBar.value = v;
     }
 
     int UseDays(int sec)
@@ -173,18 +173,18 @@ public class Loading : MonoBehaviour
         {
             firstRecharge = Convert.ToInt32(activityMsg.TryGet("firstRecharge"));
         }
-        SimpleJson.JsonObject _Tb = (SimpleJson.JsonObject)Singleton<StaticDataManager>.Instance.Get("Loading");
-        int _Count = _Tb.Count;
+        SimpleJson.JsonObject loadingTable = (SimpleJson.JsonObject)Singleton<StaticDataManager>.Instance.Get("Loading");
+        int rowCount = loadingTable.Count;
         int priority = 1;
         int conditionType = 1;
         int ID = 1;
         List<string> randList = new List<string>();
         List<string> prioList = new List<string>();
-        int randCount = 0;
+        int randIndex = 0;
         // The default background is always in the random list, so the random list is never empty;
         // when priority-2 rows match, the pick is made among them instead.
         randList.Add(Loadingstr);
-        for (int i = 0; i < _Count; i++)
+        for (int i = 0; i < rowCount; i++)
         {
             // The row key is i here, but the other fields below read row i + 1.
             ID =Singleton<StaticDataManager>.Instance.GetInt( new object[] { "Loading", i, "id" });
@@ -250,18 +250,18 @@ public class Loading : MonoBehaviour
             }
             else if (conditionType == 5)
             {
-                bool over = false;
-                SimpleJson.JsonObject acType = (SimpleJson.JsonObject)Singleton<StaticDataManager>.Instance.Get("Activity");
-                int _Actcount = acType.Count;
-                for (int j = 0; j < _Actcount; j++)
+                bool hasActivity = false;
+                SimpleJson.JsonObject activityTable = (SimpleJson.JsonObject)Singleton<StaticDataManager>.Instance.Get("Activity");
+                int activityCount = activityTable.Count;
+                for (int j = 0; j < activityCount; j++)
                 {
                     int type = Singleton<StaticDataManager>.Instance.GetInt(new object[] { "Activity", j + 1, "type" });
                     if (Convert.ToInt32(value[0]) == type)
                     {
-                        over = true;
+                        hasActivity = true;
                     }
                 }
-                if (over)
+                if (hasActivity)
                 {
                     if (priority == 2)
                     {
@@ -276,13 +276,13 @@ public class Loading : MonoBehaviour
         }
         if (prioList.Count == 0)
         {
-            randCount = UnityEngine.Random.Range(0, randList.Count);
-            Loadingstr = randList[randCount];
+            randIndex = UnityEngine.Random.Range(0, randList.Count);
+            Loadingstr = randList[randIndex];
         }
         else
         {
-            randCount = UnityEngine.Random.Range(0, prioList.Count);
-            Loadingstr = prioList[randCount];
+            randIndex = UnityEngine.Random.Range(0, prioList.Count);
+            Loadingstr = prioList[randIndex];
         }
         GameData.PreLoadingStr = Loadingstr;
         Singleton<ResManager>.Instance.PreLoadIcon(Loadingstr);
