@@ -14,7 +14,7 @@ public class UpdateMethod : MonoBehaviour
     public UILabel UpdateLabel;
     public UILabel TipsLabel;
 
-    private string TipsNum;
+    private string lastTip;
 
     void Start()
     {
@@ -67,7 +67,7 @@ public class UpdateMethod : MonoBehaviour
 
     public void OnUpdateTipsBtn(GameObject go)
     {
-        string[] _str = {
+        string[] tips = {
             "多人模式，掉线的队友会切换成自动攻击",
             "合理使用属性克制，可以轻松打通关卡",
             "星期限定关卡会掉落大量属性结晶和勋章",
@@ -79,18 +79,18 @@ public class UpdateMethod : MonoBehaviour
             "勋章不够用？努力冲击无尽排行吧",
             "战斗力不足？记得强化自己的装备和战姬哟"
         };
-        ArrayList arrayList = new ArrayList(_str);
+        ArrayList arrayList = new ArrayList(tips);
         // Removing the last tip shown means the same tip never appears twice in a row. Remove
         // matches by string equality, leaving nine choices.
-        if (TipsNum != null)
+        if (lastTip != null)
         {
-            arrayList.Remove(TipsNum);
+            arrayList.Remove(lastTip);
         }
         // The int overload of Random.Range excludes the upper bound, so the index always falls
         // inside the list.
-        int _index = Random.Range(0, arrayList.Count);
-        TipsNum = arrayList[_index].ToString();
+        int index = Random.Range(0, arrayList.Count);
+        lastTip = arrayList[index].ToString();
 
-        TipsLabel.text = TipsNum;
+        TipsLabel.text = lastTip;
     }
 }
