@@ -37,11 +37,11 @@ public class Zip
                 Directory.CreateDirectory(dir);
             }
 
-            using ZipInputStream s1 = new ZipInputStream(File.OpenRead(file));
+            using ZipInputStream zipStream = new ZipInputStream(File.OpenRead(file));
           
             ZipEntry theEntry;
             ArrayList arrFile = new ArrayList();
-            while ((theEntry = s1.GetNextEntry()) != null)
+            while ((theEntry = zipStream.GetNextEntry()) != null)
             {
                 // Entries with a rooted path or a ".." segment are skipped, so none is written
                 // above dir.
@@ -65,7 +65,7 @@ public class Zip
                     while (true)
                     {
                         // Read returns 0 at the end of the current entry.
-                        size = s1.Read(data, 0, data.Length);
+                        size = zipStream.Read(data, 0, data.Length);
                         if (size > 0)
                         {
                             streamWriter.Write(data, 0, size);
@@ -79,7 +79,7 @@ public class Zip
                     arrFile.Add(fileName);
                 }
             }
-            s1.Close();
+            zipStream.Close();
 
             return arrFile;
         }
