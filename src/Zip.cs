@@ -16,7 +16,6 @@ public class Zip
             FastZip fastZip = new FastZip();
             fastZip.CreateEmptyDirectories = true;
             fastZip.CreateZip(filename, directory, true, string.Empty);
-            fastZip = null;
         }
         catch (Exception)
         {
