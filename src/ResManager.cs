@@ -165,13 +165,13 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this.GetCurWWWProgress() != 0f && this.curDowloadCnt < this.downloadSize.Count)
 		{
-			int num = this.downloadSize[this.curDowloadCnt];
-			float num2 = this.GetCurWWWProgress() * (float)num;
+			int currentSize = this.downloadSize[this.curDowloadCnt];
+			float downloaded = this.GetCurWWWProgress() * currentSize;
 			for (int i = 0; i < this.curDowloadCnt; i++)
 			{
-				num2 += (float)this.downloadSize[i];
+				downloaded += this.downloadSize[i];
 			}
-			this.UpdateScript.PercentageMethod(num2 / (float)this.loadSize, this.loadSize);
+			this.UpdateScript.PercentageMethod(downloaded / this.loadSize, this.loadSize);
 		}
 	}
 
@@ -197,11 +197,11 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	public void YiJiePay(string name, string produceId, int num)
+	public void YiJiePay(string name, string productId, int num)
 	{
 		if (this.APay != null)
 		{
-			this.APay.Pay(name, produceId, num);
+			this.APay.Pay(name, productId, num);
 		}
 	}
 
@@ -439,7 +439,7 @@ public class ResManager : Singleton<ResManager>
 		if (flag)
 		{
 			this.UpdateScript.UpdateObj.SetActive(true);
-			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 			this.UpdateStorage = DFinish;
 		}
 		else if (DFinish != null)
@@ -614,7 +614,7 @@ public class ResManager : Singleton<ResManager>
 		{
 			if (GameData.usingLocalRes)
 			{
-				this.PreLoadRes("staticData", 1, dFinish);
+				this.PreLoadRes("staticData", (int)ResType.STATIC_DATA, dFinish);
 			}
 			else
 			{
@@ -664,7 +664,7 @@ public class ResManager : Singleton<ResManager>
 		});
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 5, dFinish);
+			this.PreLoadRes(name, (int)ResType.UNIT, dFinish);
 		}
 		else
 		{
@@ -684,7 +684,7 @@ public class ResManager : Singleton<ResManager>
 		});
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 8, dFinish);
+			this.PreLoadRes(name, (int)ResType.SOUND, dFinish);
 		}
 		else
 		{
@@ -696,7 +696,7 @@ public class ResManager : Singleton<ResManager>
 	{
 		if (GameData.usingLocalRes)
 		{
-			this.PreLoadRes(name, 6, dFinish);
+			this.PreLoadRes(name, (int)ResType.ICON, dFinish);
 		}
 		else
 		{
@@ -727,7 +727,7 @@ public class ResManager : Singleton<ResManager>
 	public void UpdateByType(string type, ResManager.voidDelegate dFinish = null)
 	{
 		this.isUpdate = true;
-		this.PreLoadRes(type, 99, dFinish);
+		this.PreLoadRes(type, (int)ResType.UPDATE, dFinish);
 	}
 
 	public void PlayVideo(string name)
@@ -811,8 +811,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("TxtScript", filepath.Replace('.', '!').Replace('/', '!'));
-			return textAsset2;
+			return (TextAsset)this._LoadAssetRes("TxtScript", filepath.Replace('.', '!').Replace('/', '!'));
 		}
 	}
 
@@ -829,8 +828,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("StaticData", filepath.Replace('.', '!'));
-			return textAsset2;
+			return (TextAsset)this._LoadAssetRes("StaticData", filepath.Replace('.', '!'));
 		}
 	}
 
@@ -841,8 +839,7 @@ public class ResManager : Singleton<ResManager>
 			this.GetLocalUnit(name);
 			return this._units[name];
 		}
-		GameObject gameObject = (GameObject)this._LoadAssetRes("unit", name.Substring(name.LastIndexOf('/') + 1));
-		return gameObject;
+		return (GameObject)this._LoadAssetRes("unit", name.Substring(name.LastIndexOf('/') + 1));
 	}
 
 	public AudioClip GetSound(string name)
@@ -861,10 +858,8 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			string text = "sound~" + array[array.Length - 1];
-			text = array[array.Length - 1].ToLower();
-			AudioClip audioClip = (AudioClip)this._LoadAssetRes("sound", text);
-			return audioClip;
+			string text = array[array.Length - 1].ToLower();
+			return (AudioClip)this._LoadAssetRes("sound", text);
 		}
 	}
 
@@ -885,8 +880,7 @@ public class ResManager : Singleton<ResManager>
 		}
 		else
 		{
-			GameObject gameObject = (GameObject)this._LoadAssetRes("ui", name);
-			return gameObject;
+			return (GameObject)this._LoadAssetRes("ui", name);
 		}
 	}
 
@@ -938,27 +932,26 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			Texture texture = (Texture)this._LoadAssetRes("icon", array[array.Length - 1]);
-			return texture;
+			return (Texture)this._LoadAssetRes("icon", array[array.Length - 1]);
 		}
 	}
 
 	public void PreLoadRes(string name, int resType, ResManager.voidDelegate dFinish = null)
 	{
-		bool flag = true;
-		int num = 0;
-		bool flag2 = false;
+		bool isLocal = true;
+		int version = 0;
+		bool needDownload = false;
 		switch (resType)
 		{
-		case 0:
+		case (int)ResType.VERSION:
 			if (!this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 1:
-			flag = this.IsStaticDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.STATIC_DATA:
+			isLocal = this.IsStaticDataLocal(out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -969,18 +962,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 2:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.UI_OBJ:
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -991,18 +984,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 3:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.UI_ATLAS:
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1013,18 +1006,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 4:
-			flag = this.IsUIObjLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.UI_TEXTURE:
+			isLocal = this.IsUIObjLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1035,18 +1028,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 5:
-			flag = this.IsUnitLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.UNIT:
+			isLocal = this.IsUnitLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1057,18 +1050,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 6:
-			flag = this.IsIconLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.ICON:
+			isLocal = this.IsIconLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1079,18 +1072,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 7:
-			flag = this.IsScriptDataLocal(out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.SCORPIO_SCRIPT:
+			isLocal = this.IsScriptDataLocal(out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1101,18 +1094,18 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 8:
-			flag = this.IsSoundLocal(name, out num, out flag2);
-			if (!flag && flag2 && !this._downLoadList.ContainsKey(name))
+		case (int)ResType.SOUND:
+			isLocal = this.IsSoundLocal(name, out version, out needDownload);
+			if (!isLocal && needDownload && !this._downLoadList.ContainsKey(name))
 			{
 				this._downLoadList.Add(name, (ResType)resType);
 				this.loadMaxCnt++;
@@ -1123,21 +1116,21 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}).ToString());
 			}
-			else if (!flag && !flag2 && !this._loadList.ContainsKey(name))
+			else if (!isLocal && !needDownload && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
-			if (flag && !this._loadList.ContainsKey(name))
+			if (isLocal && !this._loadList.ContainsKey(name))
 			{
 				this._loadList.Add(name, (ResType)resType);
 			}
 			break;
-		case 9:
+		case (int)ResType.VIDEO:
 			this._downLoadList.Add(name, (ResType)resType);
 			this.loadMaxCnt++;
 			this.loadSize += 4000000;
 			break;
-		case 99:
+		case (int)ResType.UPDATE:
 			this.SetDownLoadList(name);
 			break;
 		default:
@@ -1845,33 +1838,33 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadUpdate(string name, ResManager.voidDelegate DFinish = null)
 	{
-		string[] tempStr = name.Split(new char[]
+		string[] nameParts = name.Split(new char[]
 		{
 			'/'
 		});
-		string tS2 = string.Empty;
-		for (int index = 1; index < tempStr.Length; index++)
+		string resName = string.Empty;
+		for (int index = 1; index < nameParts.Length; index++)
 		{
-			tS2 = tS2 + tempStr[index] + "/";
+			resName = resName + nameParts[index] + "/";
 		}
-		tS2 = tS2.Remove(tS2.Length - 1, 1);
+		resName = resName.Remove(resName.Length - 1, 1);
 		string path = this._resVersionList.TryGet(new object[]
 		{
-			tempStr[0],
-			tS2,
+			nameParts[0],
+			resName,
 			"p"
 		}).ToString();
 		int version = int.Parse(this._resVersionList.TryGet(new object[]
 		{
-			tempStr[0],
-			tS2,
+			nameParts[0],
+			resName,
 			"v"
 		}).ToString());
 		string url = this.webResUrl + path + this.GeneratePostfix();
 		GameData.Log(url);
 		WWW www = WWW.LoadFromCacheOrDownload(url, version);
 		this.curWWW = www;
-		this.curWWWName = tempStr[1];
+		this.curWWWName = nameParts[1];
 		yield return www;
 		if (www.error == null && www.isDone)
 		{
@@ -2002,8 +1995,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2212,8 +2204,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2437,8 +2428,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = name;
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2632,8 +2622,7 @@ public class ResManager : Singleton<ResManager>
 					"p"
 				}).ToString();
 				this.curWWWName = "UI";
-				AssetBundleCreateRequest ab = null;
-				ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+				AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 				yield return ab;
 				if (ab != null && ab.assetBundle != null)
 				{
@@ -2815,7 +2804,7 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	private IEnumerator DownloadScriptData(bool islocal, int version, ResManager.voidDelegate DFinsh = null)
+	private IEnumerator DownloadScriptData(bool islocal, int version, ResManager.voidDelegate DFinish = null)
 	{
 		string url = string.Empty;
 		if (islocal)
@@ -2827,16 +2816,15 @@ public class ResManager : Singleton<ResManager>
 				"p"
 			}).ToString();
 			this.curWWWName = "TxtScript";
-			AssetBundleCreateRequest ab = null;
-			ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+			AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 			yield return ab;
 			if (ab != null && ab.assetBundle != null)
 			{
 				this.LoadLoginScript(ab.assetBundle);
 				this.LoadScriptBundle(ab.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 				this.curWWW = null;
 			}
@@ -2860,9 +2848,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this.LoadLoginScript(www.assetBundle);
 				this.LoadScriptBundle(www.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 			}
 			else if (www.error != null)
@@ -3077,7 +3065,7 @@ public class ResManager : Singleton<ResManager>
 		}
 	}
 
-	private IEnumerator DownloadStaticData(bool islocal, int version, ResManager.voidDelegate DFinsh = null)
+	private IEnumerator DownloadStaticData(bool islocal, int version, ResManager.voidDelegate DFinish = null)
 	{
 		string url = string.Empty;
 		if (islocal)
@@ -3089,16 +3077,15 @@ public class ResManager : Singleton<ResManager>
 				"p"
 			}).ToString();
 			this.curWWWName = "StaticData";
-			AssetBundleCreateRequest ab = null;
-			ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
+			AssetBundleCreateRequest ab = AssetBundle.LoadFromFileAsync(Application.dataPath + "!assets/" + url);
 			yield return ab;
 			if (ab != null && ab.assetBundle != null)
 			{
 				this._sdAssets = ab.assetBundle;
 				this.StaticDataToJson(ab.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 				this.curWWW = null;
 			}
@@ -3122,9 +3109,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				this._sdAssets = www.assetBundle;
 				this.StaticDataToJson(www.assetBundle);
-				if (DFinsh != null)
+				if (DFinish != null)
 				{
-					DFinsh();
+					DFinish();
 				}
 			}
 			else if (www.error != null)
@@ -3607,9 +3594,9 @@ public class ResManager : Singleton<ResManager>
 		AssetBundle assetBundle = this._LoadBundle(text);
 		if (assetBundle != null)
 		{
-			UnityEngine.Object @object = assetBundle.LoadAsset(assetBundle.GetAllAssetNames()[0]);
-			this._objMap.Add(text, @object);
-			return @object;
+			UnityEngine.Object asset = assetBundle.LoadAsset(assetBundle.GetAllAssetNames()[0]);
+			this._objMap.Add(text, asset);
+			return asset;
 		}
 		return null;
 	}
@@ -3871,9 +3858,7 @@ public class ResManager : Singleton<ResManager>
 
 	public static void CreateFile(string name, string path, string content)
 	{
-		StreamWriter streamWriter;
-		string path2 = path + name;
-		streamWriter = File.CreateText(path2);
+		StreamWriter streamWriter = File.CreateText(path + name);
 		streamWriter.WriteLine(content);
 		streamWriter.Close();
 		streamWriter.Dispose();
@@ -3881,7 +3866,6 @@ public class ResManager : Singleton<ResManager>
 
 	public static SimpleJson.JsonObject ReadJson(string path)
 	{
-		SimpleJson.JsonObject jsonObject = new SimpleJson.JsonObject();
 		string json = ResManager.ReadTextFile(path);
 		return (SimpleJson.JsonObject)SimpleJson.SimpleJson.DeserializeObject(json);
 	}
@@ -3930,16 +3914,16 @@ public class ResManager : Singleton<ResManager>
 
 	public void ShowUpdateTips(ResManager.voidDelegate DFinish = null)
 	{
-		int num = 0;
+		int totalSize = 0;
 		for (int i = GameData.localVersion + 1; i <= GameData.version; i++)
 		{
-			int num2 = int.Parse(this._webVersionObj.TryGet(i.ToString()).ToString());
-			num += num2;
-			this.downloadSize.Add(num2);
+			int size = int.Parse(this._webVersionObj.TryGet(i.ToString()).ToString());
+			totalSize += size;
+			this.downloadSize.Add(size);
 		}
 		this.UpdateScript.UpdateObj.SetActive(true);
-		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + ((float)num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
-		this.loadSize = num;
+		this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+		this.loadSize = totalSize;
 		this.curDowloadCnt = 0;
 		this.UpdateStorage = DFinish;
 	}
@@ -3947,7 +3931,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
@@ -4047,7 +4030,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadPackageVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
@@ -4162,7 +4144,6 @@ public class ResManager : Singleton<ResManager>
 	private IEnumerator DownloadHotfixVersion(ResManager.voidDelegate DFinish = null)
 	{
 		string url1 = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
-		int ver = 1;
 		WWW www = new WWW(url1);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
