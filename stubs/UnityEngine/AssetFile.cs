@@ -28,9 +28,7 @@ namespace UnityEngine
                 case ".wav":
                 case ".mp3":
                 case ".ogg":
-                    var clip = (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
-                    clip.name = name;
-                    return clip;
+                    return new AudioClip { name = name };
                 default:
                     return new TextAsset(bytes) { name = name };
             }
