@@ -60,7 +60,7 @@ namespace XLua
         {
             MethodInfo invoke = type.GetMethod("Invoke");
             ParameterExpression[] ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
-            Expression args = Expression.NewArrayInit(typeof(object), ps.Select(p => (Expression)Expression.Convert(p, typeof(object))));
+            Expression args = Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object))));
             MethodInfo callAs = typeof(Lua).GetMethod(nameof(CallAs), BindingFlags.NonPublic | BindingFlags.Static);
             Expression call = Expression.Call(callAs, Expression.Constant(fn), args, Expression.Constant(invoke.ReturnType, typeof(Type)));
             Expression body = invoke.ReturnType == typeof(void) ? call : Expression.Convert(call, invoke.ReturnType);
