@@ -66,11 +66,10 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             SdkLog.Record("FB.LogInWithReadPermissions", permissions);
-            LoginResult result = new LoginResult();
             if (testUserId != null)
                 AccessToken.CurrentAccessToken = new AccessToken(testUserId, testToken);
             if (callback != null)
-                callback(result);
+                callback(new LoginResult());
         }
 
         public static void LogOut()
