@@ -21,7 +21,7 @@ public class WorldTestScript : MonoBehaviour
 }
 
 /// <summary>
-/// The world map (W1–W9) on one small world: a 3×3 block of tiles (rows and cols 4..6) around the
+/// The world map on one small world: a 3×3 block of tiles (rows and cols 4..6) around the
 /// player's tile 5*5, whose units are the player, two monsters, two resource islands and a
 /// treasure ship; the scripts are tables of C# functions that record their calls.
 /// </summary>
@@ -156,7 +156,7 @@ public class WorldTests : EngineTest
     protected static readonly Vector3 Home = new Vector3(165f, 0f, 155f);
 
     [Fact]
-    public void W1_ConstructAllBuildsTilesAndUnitsThenCallsBack()
+    public void ConstructAllBuildsTilesAndUnitsThenCallsBack()
     {
         Build();
         Assert.True(FramesUntil(() => Count("loaded") > 0, 20));
@@ -194,7 +194,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W2_DragPansCoastsAndAsksTheServerForTilesPastTheEdge()
+    public void DragPansCoastsAndAsksTheServerForTilesPastTheEdge()
     {
         TcpListener server = new TcpListener(IPAddress.Loopback, 0);
         server.Start();
@@ -275,7 +275,7 @@ public class WorldTests : EngineTest
     protected static readonly Vector3 From = Home + Side, To = new Vector3(170f, 0f, 160f) + Side;
 
     [Fact]
-    public void W3_TapsOpenTheUnitsAndTheMarchsPanels()
+    public void TapsOpenTheUnitsAndTheMarchsPanels()
     {
         Build();
         Frames(5);
@@ -303,7 +303,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W4_CameraFliesToATargetAndBackHome()
+    public void CameraFliesToATargetAndBackHome()
     {
         Build();
         Frames(3);
@@ -334,7 +334,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W5_FindersCycleTargetsAndFindUnits()
+    public void FindersCycleTargetsAndFindUnits()
     {
         Build();
         Frames(3);
@@ -360,7 +360,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W6_MarchGoesFightsComesBackAndEndsOnTheServerClock()
+    public void MarchGoesFightsComesBackAndEndsOnTheServerClock()
     {
         Build();
         Frames(3);
@@ -416,7 +416,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W7_UnitsShowOnlyInViewWithPooledIconsUnderDriftingClouds()
+    public void UnitsShowOnlyInViewWithPooledIconsUnderDriftingClouds()
     {
         Build();
         Frames(3);
@@ -463,7 +463,7 @@ public class WorldTests : EngineTest
     }
 
     [Fact]
-    public void W9_ExecuteMarksEveryIslandOfTheLayout()
+    public void ExecuteMarksEveryIslandOfTheLayout()
     {
         Resource("StaticData/WorldMap.txt", "[{\"playerIslandNum\":2,\"playerPoint1\":[512,1024],\"playerPoint2\":[1024,512]," +
             "\"resouceIslandNum\":1,\"resoucePoint1\":[256,256],\"centerKingdom1\":[768,768],\"bossIslandNum\":1,\"boss1\":[512,256]}]");
