@@ -57,7 +57,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float playerPoint_x = float.Parse(playerPoint[0].ToString());
 				float playerPoint_y = float.Parse(playerPoint[1].ToString());
 
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				// Map pixel coordinates are divided by PIXEL_SCALE and placed on the ground plane,
 				// with map y becoming local z.
@@ -72,7 +72,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float resoucePoint_x = float.Parse(resoucePoint[0].ToString());
 				float resoucePoint_y = float.Parse(resoucePoint[1].ToString());
 
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(resoucePoint_x/MapConfig.PIXEL_SCALE,0f,resoucePoint_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -85,7 +85,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float shipPoint_x = float.Parse(shipPoint[0].ToString());
 				float shipPoing_y = float.Parse(shipPoint[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(shipPoint_x/MapConfig.PIXEL_SCALE,0f,shipPoing_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -98,7 +98,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float guildBosPoint_x = float.Parse(guildBosPoint[0].ToString());
 				float guildBosPoint_y = float.Parse(guildBosPoint[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(guildBosPoint_x/MapConfig.PIXEL_SCALE,0f,guildBosPoint_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -111,7 +111,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float pearlIslandPoint_x = float.Parse(pearlIslandPoint[0].ToString());
 				float pearlIslandPoint_y = float.Parse(pearlIslandPoint[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(pearlIslandPoint_x/MapConfig.PIXEL_SCALE,0f,pearlIslandPoint_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -124,7 +124,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float center_x = float.Parse(center[0].ToString());
 				float center_y = float.Parse(center[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(center_x/MapConfig.PIXEL_SCALE,0f,center_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -137,7 +137,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float boss_x = float.Parse(boss[0].ToString());
 				float boss_y = float.Parse(boss[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(boss_x/MapConfig.PIXEL_SCALE,0f,boss_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
@@ -150,7 +150,7 @@ public class ShowGridUnit : MonoBehaviour {
 				float acropolis_x = float.Parse(acropolis[0].ToString());
 				float acropolis_y = float.Parse(acropolis[1].ToString());
 				
-				child = (GameObject)GameObject.Instantiate(cubeTsf.gameObject);
+				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
 				child.transform.localPosition = new Vector3(acropolis_x/MapConfig.PIXEL_SCALE,0f,acropolis_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);

@@ -33,7 +33,7 @@ public class WorldGrid : MonoBehaviour
 
         Singleton<ResManager>.Instance.PreLoadUnit(modelName, () =>
         {
-            GameObject model= Instantiate(Singleton<ResManager>.Instance.GetUnit(modelName)) as GameObject;
+            GameObject model= Instantiate(Singleton<ResManager>.Instance.GetUnit(modelName));
             model.transform.parent = transform;
             model.name = modelName;
             // GRID_SIZE is 30, so the model gets scale 1 and sits 50 units below the tile.

@@ -208,7 +208,7 @@ public class WorldMap : MonoBehaviour
         int index = UnityEngine.Random.Range(1, 5);
         string key = "Object/Object_Cloud_0" + index;
         if (Singleton<ResManager>.Instance.GetUnit(key) == null) return;
-        var cloudObj = Instantiate(Singleton<ResManager>.Instance.GetUnit(key)) as GameObject;
+        var cloudObj = Instantiate(Singleton<ResManager>.Instance.GetUnit(key));
         cloudObj.transform.parent = transform;
         cloudObj.transform.position = pos;
         Util.ChangeLayerRecursively(cloudObj.transform, LayerMask.NameToLayer("March"));
@@ -483,7 +483,7 @@ public class WorldMap : MonoBehaviour
                 else
                 {
                     // Monsters with resourceId 0 are left out of the search.
-                    if (Convert.ToInt32(unit.resourceId) == 0) 
+                    if (unit.resourceId == 0) 
                     {
                         continue;
                     }
@@ -575,9 +575,9 @@ public class WorldMap : MonoBehaviour
         string str0 = playerUnitInfo.TryGet("col").ToString();
         // Tile objects are named "row*col" under this transform. The result is null when the home
         // tile is not loaded.
-        if (transform.transform.Find((str + "*" + str0)) == null)
+        if (transform.Find((str + "*" + str0)) == null)
             return null;
-        GameObject obj = transform.transform.Find((str + "*" + str0)).gameObject;
+        GameObject obj = transform.Find((str + "*" + str0)).gameObject;
         return obj;
     }
 
@@ -837,7 +837,7 @@ public class WorldMap : MonoBehaviour
             Transform monoTsf = lineRoot.Find(marchId);
             if (monoTsf == null)
             {
-                GameObject lineObj = Instantiate(lineTsf.gameObject) as GameObject;
+                GameObject lineObj = Instantiate(lineTsf.gameObject);
                 lineObj.name = marchId;
                 lineObj.transform.parent = lineRoot;
                 WorldMarch marchLine = lineObj.AddComponent<WorldMarch>();

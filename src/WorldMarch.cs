@@ -348,7 +348,7 @@ public class WorldMarch : MonoBehaviour
                     // Each escort is named pirateId_i. With an empty pirateId this gives "_0",
                     // "_1", and so on.
                     GameObject newShip = GameObject.Instantiate<GameObject>(Singleton<ResManager>.Instance.GetUnit(pModelName));
-                    newShip.name = pirateId.ToString() + "_" + i;
+                    newShip.name = pirateId + "_" + i;
                     newShip.transform.parent = modelGo.transform;
                     newShip.transform.localScale = Vector3.one * 0.35f;
                     Vector3 shipPos = Vector3.zero;
@@ -734,7 +734,7 @@ public class WorldMarch : MonoBehaviour
         float timeStamp = (float)(GameTime.GetCurServerScecond() - timer);
         if (cdTime - timeStamp <= 0.1f)
         {
-            GameObject.Destroy(base.gameObject);
+            GameObject.Destroy(gameObject);
         }
     }
 

@@ -141,7 +141,7 @@ public class WorldUnit : MonoBehaviour
                         ScriptTable ScriptGameInfo = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
                         // _BossScale is converted from its text form. Text that is not an integer
                         // makes Convert.ToInt32 throw.
-                        int nScale = Convert.ToInt32((ScriptGameInfo as ScriptTable).GetValue("_BossScale").ToString());
+                        int nScale = Convert.ToInt32(ScriptGameInfo.GetValue("_BossScale").ToString());
                         modelGo.transform.Find("Model").localScale = Vector3.one * nScale;
                     }
                 });
@@ -336,7 +336,7 @@ public class WorldUnit : MonoBehaviour
                 modelName = Singleton<StaticDataManager>.Instance.GetString("TreasureShip", resourceId, "model");
                 level = Singleton<StaticDataManager>.Instance.GetInt("TreasureShip", resourceId, "level");
                 Power = Singleton<StaticDataManager>.Instance.GetInt("TreasureShip", resourceId, "needZhanLi");
-                string zhanli = (ScriptGameInfo1 as ScriptTable).GetValue("HerototalPower").Call().ToString();
+                string zhanli = ScriptGameInfo1.GetValue("HerototalPower").Call().ToString();
                 // Priority is 1 when the required Power is at most the hero total power, otherwise
                 // 2.
                 priority = Power <= Convert.ToInt32(zhanli) ? 1 : 2;
@@ -380,7 +380,7 @@ public class WorldUnit : MonoBehaviour
                 modelName = Singleton<StaticDataManager>.Instance.GetString("WorldMonster", resourceId, "model");
                 level = Singleton<StaticDataManager>.Instance.GetInt("WorldMonster", resourceId, "level");
 
-				JsonObject info1 = GameData.StrToJson((ScriptPlayer as ScriptTable).GetValue("_UserLoginMap").ToJson()) as JsonObject;
+				JsonObject info1 = GameData.StrToJson(ScriptPlayer.GetValue("_UserLoginMap").ToJson());
 				int bossLv = Convert.ToInt32(info1.TryGet("bossLv"));
 				// Priority is 1 up to one level above bossLv. With bossLv 4, monsters up to level
 				// 5 get priority 1.
@@ -399,7 +399,7 @@ public class WorldUnit : MonoBehaviour
             transform.localPosition = GetUnitPos(row, col);
             position = transform.position;
         }
-        JsonObject currentUser = (ScriptPlayer as ScriptTable).GetValue("_UserInfoMsg").ObjectValue as JsonObject;
+        JsonObject currentUser = ScriptPlayer.GetValue("_UserInfoMsg").ObjectValue as JsonObject;
         string user = currentUser.TryGet("userName").ToString();
         // The player's own unit is found by matching userName.
         if (user == userName)
@@ -467,7 +467,7 @@ public class WorldUnit : MonoBehaviour
     {
         // This requires the icon, which exists only while the unit is in view with its model
         // loaded.
-        ScriptTable ScriptStaticFunc = myUIGo.gameObject.GetComponent<IslandHeadUIScript>().GetScorpioTxtInfo();
+        ScriptTable ScriptStaticFunc = myUIGo.GetComponent<IslandHeadUIScript>().GetScorpioTxtInfo();
         myUIGo.GetComponent<ScriptComponent>().CallScorpioScriptFunction("OnClickBtn", ScriptStaticFunc, type.ToString());
     }
 }
