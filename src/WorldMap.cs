@@ -443,13 +443,10 @@ public class WorldMap : MonoBehaviour
         List<WorldUnit> resourceUnits = new List<WorldUnit>();
         List<WorldUnit> monsterUnits = new List<WorldUnit>();
         List<WorldUnit> baoChuanUnits = new List<WorldUnit>();
-        JsonObject count = new JsonObject();
         for (int i = 0; i < keys.Count; ++i)
         {
             WorldGrid grid = gridDict[keys[i]];
             List<string> unitKeys = new List<string>(grid.unitDict.Keys);
-            WorldUnit ui = null;
-            JsonObject num = new JsonObject();
             for (int j = 0; j < unitKeys.Count; ++j)
             {
                 WorldUnit unit = grid.unitDict[unitKeys[j]];
@@ -575,18 +572,16 @@ public class WorldMap : MonoBehaviour
         string str0 = playerUnitInfo.TryGet("col").ToString();
         // Tile objects are named "row*col" under this transform. The result is null when the home
         // tile is not loaded.
-        if (transform.Find((str + "*" + str0)) == null)
+        if (transform.Find(str + "*" + str0) == null)
             return null;
-        GameObject obj = transform.Find((str + "*" + str0)).gameObject;
-        return obj;
+        return transform.Find(str + "*" + str0).gameObject;
     }
 
     public WorldUnit NewMonsterInfo(string num)
     {
         // Throws if the home tile or the unit "10*num" is not loaded. NewMonsterPos checks for the
         // home tile first.
-        WorldUnit obj = MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
-        return obj;
+        return MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
     }
 
     public void NewMonsterPos(string num)
@@ -830,8 +825,6 @@ public class WorldMap : MonoBehaviour
         // the line and its entry.
         if (state == MarchState.goTo || state == MarchState.fight || state == MarchState.back || state == MarchState.concentrate)
         {
-            bool inMap = false;
-
             string marchId = marchInfo.TryGet("marchId").ToString();
             marchInfoList[marchId] = marchInfo;
             Transform monoTsf = lineRoot.Find(marchId);

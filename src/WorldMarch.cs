@@ -231,8 +231,7 @@ public class WorldMarch : MonoBehaviour
                 newShip.name = shipId.ToString();
                 newShip.transform.parent = modelGo.transform;
                 newShip.transform.localScale = Vector3.one * 0.6f;
-                Vector3 shipPos = Vector3.zero;
-                shipPos = GetPos(0, pirateCnt + 1, false);
+                Vector3 shipPos = GetPos(0, pirateCnt + 1, false);
                 newShip.transform.localPosition = shipPos;
 
                 GameObject goShadow = GameObject.Instantiate<GameObject>(Singleton<ResManager>.Instance.GetUnit("Shadow"));
@@ -266,7 +265,6 @@ public class WorldMarch : MonoBehaviour
         Transform ft = modelGo.transform.Find("Target");
         if (ft == null)
         {
-            int shipIdT = Convert.ToInt32(((JsonObject)shipList[0]).TryGet("id"));
             Singleton<ResManager>.Instance.PreLoadUnit("Monster/Monster_Farmer_01_d", () =>
             {
                 GameObject newTarget = GameObject.Instantiate<GameObject>(Singleton<ResManager>.Instance.GetUnit("Monster/Monster_Farmer_01_d"));
@@ -351,8 +349,7 @@ public class WorldMarch : MonoBehaviour
                     newShip.name = pirateId + "_" + i;
                     newShip.transform.parent = modelGo.transform;
                     newShip.transform.localScale = Vector3.one * 0.35f;
-                    Vector3 shipPos = Vector3.zero;
-                    shipPos = GetPos(i + 1, pirateCnt + 1, false);
+                    Vector3 shipPos = GetPos(i + 1, pirateCnt + 1, false);
                     newShip.transform.localPosition = shipPos;
 
                     GameObject goShadow = GameObject.Instantiate<GameObject>(Singleton<ResManager>.Instance.GetUnit("Shadow"));

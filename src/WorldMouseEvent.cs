@@ -24,7 +24,6 @@ public class WorldMouseEvent : MonoBehaviour
         moveSpeed = Singleton<StaticDataManager>.Instance.GetFloat("GameParams", "outScreenSpeed");
         groundPlane = new Plane(Vector3.up, 0);
         GameData.SetBool("OnCamSpring", false);
-        GameData.SetBool("OnDrag",false);
         GameData.SetBool("OnDrag", false);
     }
 

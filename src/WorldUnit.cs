@@ -294,7 +294,7 @@ public class WorldUnit : MonoBehaviour
         cdFightTime = Convert.ToInt32(json.TryGet("cdFightTime"));
         national = Convert.ToInt32(json.TryGet("national"));
         centerState = (CenterState)Convert.ToInt32(json.TryGet("centerState"));
-        office = Convert.ToInt32(json.TryGet("office")); ;
+        office = Convert.ToInt32(json.TryGet("office"));
 
 
         cityModelId = Convert.ToInt32(json.TryGet("cityModelId"));
