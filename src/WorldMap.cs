@@ -606,9 +606,9 @@ public class WorldMap : MonoBehaviour
         Vector3 pos = centerPos;
         pos.y = 16.6f;
         // Moves the camera back along z so that a camera at height 16.6, tilted down by its x
-        // angle, looks at centerPos. The constant turns degrees into radians. Example: at 45
-        // degrees tan is 1, so the camera sits 16.6 behind the target.
-        pos.z -= pos.y / Mathf.Tan(0.017453292f * GameData.cameraMain.transform.localEulerAngles.x);
+        // angle, looks at centerPos. Example: at 45 degrees tan is 1, so the camera sits 16.6
+        // behind the target.
+        pos.z -= pos.y / Mathf.Tan(Mathf.Deg2Rad * GameData.cameraMain.transform.localEulerAngles.x);
         GameData.cameraMain.transform.position = pos;
         GameObject ui = Singleton<UIManager>.Instance.GetUI("HomeUI");
         ScriptComponent script = ui.GetComponent<ScriptComponent>();
