@@ -80,16 +80,16 @@ public class WorldGrid : MonoBehaviour
         countryId = System.Convert.ToInt32(json.TryGet("countryId"));
         mapId = json.TryGet("mapId").ToString();
 
-        //把 “单位消息” 的 “类型-ID”  以 List<string> realVersions 返回，然后判断
+        //把 “单位消息” 的 “类型-ID”  以 List<string> staleKeys 返回，然后判断
         #region 模型住宅类建筑 和 模型部队类型 处理
 
         //取出已经显示的ID
-        List<string> realVersions = new List<string>();
+        List<string> staleKeys = new List<string>();
         // This starts as every shown key. Matched keys are removed, so the keys left at the end
         // are stale.
-        foreach (string ver in unitDict.Keys)
+        foreach (string key in unitDict.Keys)
         {
-            realVersions.Add(ver);
+            staleKeys.Add(key);
         }
      
         List<SimpleJson.JsonObject> list = (List<SimpleJson.JsonObject>)json.TryGet("unitMsg");
@@ -101,14 +101,14 @@ public class WorldGrid : MonoBehaviour
             if (System.Convert.ToInt32(list[i].TryGet("unitid")) == 0) continue;
 
             //锁定范围  -自己类型-
-            string verLockKey = type + "*" + System.Convert.ToInt32(list[i].TryGet("unitid"));
+            string unitKey = type + "*" + System.Convert.ToInt32(list[i].TryGet("unitid"));
 
             //更新时
-            if (unitDict.ContainsKey(verLockKey))
+            if (unitDict.ContainsKey(unitKey))
             {
                 
-                unitDict[verLockKey].InitByJson(this, list[i]);
-                realVersions.Remove(verLockKey);
+                unitDict[unitKey].InitByJson(this, list[i]);
+                staleKeys.Remove(unitKey);
 
             }
 
@@ -116,19 +116,19 @@ public class WorldGrid : MonoBehaviour
             //首次添加
             {
                 // The key also becomes the GameObject name.
-                GameObject go = new GameObject(verLockKey, typeof(WorldUnit));
+                GameObject go = new GameObject(unitKey, typeof(WorldUnit));
                 go.transform.parent = transform;
                 WorldUnit wu = go.GetComponent<WorldUnit>();  
                 wu.InitByJson(this, list[i]);
-                unitDict.Add(verLockKey, wu);
+                unitDict.Add(unitKey, wu);
             }
         }
         //由于其他格id和这个格子不同，去掉他
-        for (int i = 0; i < realVersions.Count; i++)
+        for (int i = 0; i < staleKeys.Count; i++)
         {
-            string version = realVersions[i];
-            Destroy(unitDict[version].gameObject);
-            unitDict.Remove(version);
+            string key = staleKeys[i];
+            Destroy(unitDict[key].gameObject);
+            unitDict.Remove(key);
         }
 
         #endregion
@@ -149,9 +149,9 @@ public class WorldGrid : MonoBehaviour
     public void Destroy()
     {
         // Only the unit objects are destroyed. The tile and its terrain model stay.
-        foreach (string ver in unitDict.Keys)
+        foreach (string key in unitDict.Keys)
         {
-            Destroy(unitDict[ver].gameObject);
+            Destroy(unitDict[key].gameObject);
         }
         unitDict.Clear();
     }
