@@ -269,7 +269,7 @@ public class WorldUnit : MonoBehaviour
         // The timer records the server second when this data was accepted.
         info.TrySet("timer", GameTime.GetCurServerScecond());
         ScriptTable ScriptPlayer = Singleton<ResManager>.Instance.GetStaticScript("ScriptPlayer");
-        ScriptTable ScriptGameInfo1 = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
+        ScriptTable ScriptGameInfo = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
         // A monster's model dropped at zero resources in Update loads again once they come back.
         if (type == UnitType.monster && resourceNum <= 0 && Convert.ToInt32(json.TryGet("resourceNum")) > 0)
             modelInited = false;
@@ -336,7 +336,7 @@ public class WorldUnit : MonoBehaviour
                 modelName = Singleton<StaticDataManager>.Instance.GetString("TreasureShip", resourceId, "model");
                 level = Singleton<StaticDataManager>.Instance.GetInt("TreasureShip", resourceId, "level");
                 Power = Singleton<StaticDataManager>.Instance.GetInt("TreasureShip", resourceId, "needZhanLi");
-                string zhanli = ScriptGameInfo1.GetValue("HerototalPower").Call().ToString();
+                string zhanli = ScriptGameInfo.GetValue("HerototalPower").Call().ToString();
                 // Priority is 1 when the required Power is at most the hero total power, otherwise
                 // 2.
                 priority = Power <= Convert.ToInt32(zhanli) ? 1 : 2;
@@ -380,8 +380,8 @@ public class WorldUnit : MonoBehaviour
                 modelName = Singleton<StaticDataManager>.Instance.GetString("WorldMonster", resourceId, "model");
                 level = Singleton<StaticDataManager>.Instance.GetInt("WorldMonster", resourceId, "level");
 
-				JsonObject info1 = GameData.StrToJson(ScriptPlayer.GetValue("_UserLoginMap").ToJson());
-				int bossLv = Convert.ToInt32(info1.TryGet("bossLv"));
+				JsonObject loginMap = GameData.StrToJson(ScriptPlayer.GetValue("_UserLoginMap").ToJson());
+				int bossLv = Convert.ToInt32(loginMap.TryGet("bossLv"));
 				// Priority is 1 up to one level above bossLv. With bossLv 4, monsters up to level
 				// 5 get priority 1.
 				priority = level <= bossLv + 1 ?1 : 2;
