@@ -426,17 +426,17 @@ public class WorldMap : MonoBehaviour
 
     public Vector3 MonsterTypePos(int type)
     {
-        UnitType archiveType = UnitType.sinkShip;
+        UnitType targetType = UnitType.sinkShip;
         // Types 2 to 4 pick resource islands whose configured type equals type - 1. Type 1 picks
         // monsters. Any other value keeps sinkShip, which is reached only through the type 5
         // branch.
         if (type == 2 || type == 3 || type == 4)
         {
-            archiveType = UnitType.resource;
+            targetType = UnitType.resource;
         }
         else if (type == 1)
         {
-            archiveType = UnitType.monster;
+            targetType = UnitType.monster;
         }
 
         List<string> keys = new List<string>(gridDict.Keys);
@@ -465,11 +465,11 @@ public class WorldMap : MonoBehaviour
                     continue;
                 }
 
-                if (unit.type != archiveType)
+                if (unit.type != targetType)
                 {
                     continue;
                 }
-                if (archiveType == UnitType.resource)
+                if (targetType == UnitType.resource)
                 {
                     int resourceType = Singleton<StaticDataManager>.Instance.GetInt("ResourceIsland", unit.resourceId, "type");
                     if (resourceType == type - 1)
@@ -489,7 +489,7 @@ public class WorldMap : MonoBehaviour
             }
         }
 
-        if (archiveType == UnitType.resource)
+        if (targetType == UnitType.resource)
         {
             // Sorts nearest to the player first. The shared index then steps one entry per call
             // and wraps to 0 at the end, so repeated calls cycle through the targets.
@@ -509,7 +509,7 @@ public class WorldMap : MonoBehaviour
             }
             return resourceUnits.Count == 0 ? Vector3.zero : resourceUnits[GameData.resourceListNum].position;
         }
-        else if (archiveType == UnitType.monster)
+        else if (targetType == UnitType.monster)
         {
             // Sorts by ascending priority, and for equal priority by descending level.
             monsterUnits.Sort((x, y) =>
@@ -568,13 +568,13 @@ public class WorldMap : MonoBehaviour
 
     public GameObject MyPos()
     {
-        string str = playerUnitInfo.TryGet("row").ToString();
-        string str0 = playerUnitInfo.TryGet("col").ToString();
+        string row = playerUnitInfo.TryGet("row").ToString();
+        string col = playerUnitInfo.TryGet("col").ToString();
         // Tile objects are named "row*col" under this transform. The result is null when the home
         // tile is not loaded.
-        if (transform.Find(str + "*" + str0) == null)
+        if (transform.Find(row + "*" + col) == null)
             return null;
-        return transform.Find(str + "*" + str0).gameObject;
+        return transform.Find(row + "*" + col).gameObject;
     }
 
     public WorldUnit NewMonsterInfo(string num)
