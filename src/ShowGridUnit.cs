@@ -83,11 +83,11 @@ public class ShowGridUnit : MonoBehaviour {
 			for(int j=1; j<=shipIslandNum; j++){
 				JsonArray shipPoint = (JsonArray)obj.TryGet("shipIslandPoint"+j);
 				float shipPoint_x = float.Parse(shipPoint[0].ToString());
-				float shipPoing_y = float.Parse(shipPoint[1].ToString());
+				float shipPoint_y = float.Parse(shipPoint[1].ToString());
 				
 				child = GameObject.Instantiate(cubeTsf.gameObject);
 				child.transform.parent = this.transform;
-				child.transform.localPosition = new Vector3(shipPoint_x/MapConfig.PIXEL_SCALE,0f,shipPoing_y/MapConfig.PIXEL_SCALE);
+				child.transform.localPosition = new Vector3(shipPoint_x/MapConfig.PIXEL_SCALE,0f,shipPoint_y/MapConfig.PIXEL_SCALE);
 				child.SetActive(true);
 			}
 
