@@ -467,7 +467,7 @@ public class WorldUnit : MonoBehaviour
     {
         // This requires the icon, which exists only while the unit is in view with its model
         // loaded.
-        ScriptTable ScriptStaticFunc = myUIGo.GetComponent<IslandHeadUIScript>().GetScorpioTxtInfo();
-        myUIGo.GetComponent<ScriptComponent>().CallScorpioScriptFunction("OnClickBtn", ScriptStaticFunc, type.ToString());
+        ScriptTable scriptTxtInfo = myUIGo.GetComponent<IslandHeadUIScript>().GetScorpioTxtInfo();
+        myUIGo.GetComponent<ScriptComponent>().CallScorpioScriptFunction("OnClickBtn", scriptTxtInfo, type.ToString());
     }
 }
