@@ -593,9 +593,9 @@ public class WorldMap : MonoBehaviour
         }
         WorldUnit obj = MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
         ScriptTable script = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
-        Vector3 info = obj.position;
+        Vector3 pos = obj.position;
         ScriptObject[] so = new ScriptObject[1];
-        so[0] = script.Script.CreateObject(info);
+        so[0] = script.Script.CreateObject(pos);
         ScriptTable scriptS = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
         scriptS.GetValue("Location").Call(so);
     }
