@@ -208,7 +208,7 @@ public class WorldMap : MonoBehaviour
         int index = UnityEngine.Random.Range(1, 5);
         string key = "Object/Object_Cloud_0" + index;
         if (Singleton<ResManager>.Instance.GetUnit(key) == null) return;
-        var cloudObj = Instantiate(Singleton<ResManager>.Instance.GetUnit(key)) as GameObject;
+        var cloudObj = Instantiate(Singleton<ResManager>.Instance.GetUnit(key));
         cloudObj.transform.parent = transform;
         cloudObj.transform.position = pos;
         Util.ChangeLayerRecursively(cloudObj.transform, LayerMask.NameToLayer("March"));
@@ -426,30 +426,27 @@ public class WorldMap : MonoBehaviour
 
     public Vector3 MonsterTypePos(int type)
     {
-        UnitType archiveType = UnitType.sinkShip;
+        UnitType targetType = UnitType.sinkShip;
         // Types 2 to 4 pick resource islands whose configured type equals type - 1. Type 1 picks
         // monsters. Any other value keeps sinkShip, which is reached only through the type 5
         // branch.
         if (type == 2 || type == 3 || type == 4)
         {
-            archiveType = UnitType.resource;
+            targetType = UnitType.resource;
         }
         else if (type == 1)
         {
-            archiveType = UnitType.monster;
+            targetType = UnitType.monster;
         }
 
         List<string> keys = new List<string>(gridDict.Keys);
         List<WorldUnit> resourceUnits = new List<WorldUnit>();
         List<WorldUnit> monsterUnits = new List<WorldUnit>();
         List<WorldUnit> baoChuanUnits = new List<WorldUnit>();
-        JsonObject count = new JsonObject();
         for (int i = 0; i < keys.Count; ++i)
         {
             WorldGrid grid = gridDict[keys[i]];
             List<string> unitKeys = new List<string>(grid.unitDict.Keys);
-            WorldUnit ui = null;
-            JsonObject num = new JsonObject();
             for (int j = 0; j < unitKeys.Count; ++j)
             {
                 WorldUnit unit = grid.unitDict[unitKeys[j]];
@@ -468,11 +465,11 @@ public class WorldMap : MonoBehaviour
                     continue;
                 }
 
-                if (unit.type != archiveType)
+                if (unit.type != targetType)
                 {
                     continue;
                 }
-                if (archiveType == UnitType.resource)
+                if (targetType == UnitType.resource)
                 {
                     int resourceType = Singleton<StaticDataManager>.Instance.GetInt("ResourceIsland", unit.resourceId, "type");
                     if (resourceType == type - 1)
@@ -483,7 +480,7 @@ public class WorldMap : MonoBehaviour
                 else
                 {
                     // Monsters with resourceId 0 are left out of the search.
-                    if (Convert.ToInt32(unit.resourceId) == 0) 
+                    if (unit.resourceId == 0) 
                     {
                         continue;
                     }
@@ -492,7 +489,7 @@ public class WorldMap : MonoBehaviour
             }
         }
 
-        if (archiveType == UnitType.resource)
+        if (targetType == UnitType.resource)
         {
             // Sorts nearest to the player first. The shared index then steps one entry per call
             // and wraps to 0 at the end, so repeated calls cycle through the targets.
@@ -512,7 +509,7 @@ public class WorldMap : MonoBehaviour
             }
             return resourceUnits.Count == 0 ? Vector3.zero : resourceUnits[GameData.resourceListNum].position;
         }
-        else if (archiveType == UnitType.monster)
+        else if (targetType == UnitType.monster)
         {
             // Sorts by ascending priority, and for equal priority by descending level.
             monsterUnits.Sort((x, y) =>
@@ -571,22 +568,20 @@ public class WorldMap : MonoBehaviour
 
     public GameObject MyPos()
     {
-        string str = playerUnitInfo.TryGet("row").ToString();
-        string str0 = playerUnitInfo.TryGet("col").ToString();
+        string row = playerUnitInfo.TryGet("row").ToString();
+        string col = playerUnitInfo.TryGet("col").ToString();
         // Tile objects are named "row*col" under this transform. The result is null when the home
         // tile is not loaded.
-        if (transform.transform.Find((str + "*" + str0)) == null)
+        if (transform.Find(row + "*" + col) == null)
             return null;
-        GameObject obj = transform.transform.Find((str + "*" + str0)).gameObject;
-        return obj;
+        return transform.Find(row + "*" + col).gameObject;
     }
 
     public WorldUnit NewMonsterInfo(string num)
     {
         // Throws if the home tile or the unit "10*num" is not loaded. NewMonsterPos checks for the
         // home tile first.
-        WorldUnit obj = MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
-        return obj;
+        return MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
     }
 
     public void NewMonsterPos(string num)
@@ -598,9 +593,9 @@ public class WorldMap : MonoBehaviour
         }
         WorldUnit obj = MyPos().transform.Find("10*" + num).GetComponent<WorldUnit>();
         ScriptTable script = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
-        Vector3 info = obj.position;
+        Vector3 pos = obj.position;
         ScriptObject[] so = new ScriptObject[1];
-        so[0] = script.Script.CreateObject(info);
+        so[0] = script.Script.CreateObject(pos);
         ScriptTable scriptS = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
         scriptS.GetValue("Location").Call(so);
     }
@@ -611,9 +606,9 @@ public class WorldMap : MonoBehaviour
         Vector3 pos = centerPos;
         pos.y = 16.6f;
         // Moves the camera back along z so that a camera at height 16.6, tilted down by its x
-        // angle, looks at centerPos. The constant turns degrees into radians. Example: at 45
-        // degrees tan is 1, so the camera sits 16.6 behind the target.
-        pos.z -= pos.y / Mathf.Tan(0.017453292f * GameData.cameraMain.transform.localEulerAngles.x);
+        // angle, looks at centerPos. Example: at 45 degrees tan is 1, so the camera sits 16.6
+        // behind the target.
+        pos.z -= pos.y / Mathf.Tan(Mathf.Deg2Rad * GameData.cameraMain.transform.localEulerAngles.x);
         GameData.cameraMain.transform.position = pos;
         GameObject ui = Singleton<UIManager>.Instance.GetUI("HomeUI");
         ScriptComponent script = ui.GetComponent<ScriptComponent>();
@@ -830,14 +825,12 @@ public class WorldMap : MonoBehaviour
         // the line and its entry.
         if (state == MarchState.goTo || state == MarchState.fight || state == MarchState.back || state == MarchState.concentrate)
         {
-            bool inMap = false;
-
             string marchId = marchInfo.TryGet("marchId").ToString();
             marchInfoList[marchId] = marchInfo;
             Transform monoTsf = lineRoot.Find(marchId);
             if (monoTsf == null)
             {
-                GameObject lineObj = Instantiate(lineTsf.gameObject) as GameObject;
+                GameObject lineObj = Instantiate(lineTsf.gameObject);
                 lineObj.name = marchId;
                 lineObj.transform.parent = lineRoot;
                 WorldMarch marchLine = lineObj.AddComponent<WorldMarch>();
