@@ -8,7 +8,7 @@ public class SdkTests : EngineTest
     readonly LuaEnv lua = new LuaEnv();
 
     [Fact]
-    public void X1_AnalyticsCallsReachTheServices()
+    public void AnalyticsCallsReachTheServices()
     {
         SDKManager sdk = Singleton<SDKManager>.Instance;
         sdk.SDKSetAccountName("early");
@@ -55,7 +55,7 @@ public class SdkTests : EngineTest
     }
 
     [Fact]
-    public void X2_FacebookAndGoogleLoginAndBindReachTheLuaCallbacks()
+    public void FacebookAndGoogleLoginAndBindReachTheLuaCallbacks()
     {
         SDKLoginManager login = LoginScripts();
         Assert.Equal(new[] { "FB.Init", "FB.ActivateApp", "PlayGamesPlatform.Activate" }, SdkLog.Events);
@@ -71,7 +71,7 @@ public class SdkTests : EngineTest
     }
 
     [Fact]
-    public void X2_NoAccountMeansNoLogin()
+    public void NoAccountMeansNoLogin()
     {
         SDKLoginManager login = LoginScripts();
         string token = login.GetSDKToken();

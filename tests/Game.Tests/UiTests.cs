@@ -67,7 +67,7 @@ public abstract class UiTest : EngineTest
 public class UiStackTests : UiTest
 {
     [Fact]
-    public void U1_PushPopAndTheHideAllMarker()
+    public void PushPopAndTheHideAllMarker()
     {
         View("HomeUI");
         ScriptTable shop = View("ShopUI", 5);
@@ -104,7 +104,7 @@ public class UiStackTests : UiTest
     }
 
     [Fact]
-    public void U1_DestroyAllPopAllCutAndTheHomeScreen()
+    public void DestroyAllPopAllCutAndTheHomeScreen()
     {
         View("HomeUI");
         View("ShopUI", 5);
@@ -145,7 +145,7 @@ public class UiStackTests : UiTest
     }
 
     [Fact]
-    public void U1_ShowCloseBattleEndAndBackToLogin()
+    public void ShowCloseBattleEndAndBackToLogin()
     {
         View("HomeUI");
         View("BattleUI", 3);
@@ -184,7 +184,7 @@ public class UiStackTests : UiTest
     }
 
     [Fact]
-    public void U1_TheTutorialOverlayStaysOutOfTheStack()
+    public void TheTutorialOverlayStaysOutOfTheStack()
     {
         View("HomeUI");
         View("ShopUI", 5);
@@ -211,7 +211,7 @@ public class UiStackTests : UiTest
 public class UiSetupTests : UiTest
 {
     [Fact]
-    public void U2_RootFitsTheScreenAndViewSetsCameraAndQuality()
+    public void RootFitsTheScreenAndViewSetsCameraAndQuality()
     {
         UIRoot root = Root.GetComponent<UIRoot>();
         Assert.Equal((1173, 660, false, true), (root.manualWidth, root.manualHeight, root.fitWidth, root.fitHeight));
@@ -231,7 +231,7 @@ public class UiSetupTests : UiTest
     }
 
     [Fact]
-    public void U2_FocusFullscreenScreensAndTheTouchBlock()
+    public void FocusFullscreenScreensAndTheTouchBlock()
     {
         View("HomeUI");
         View("MapUI", 5, fullscreen: true);
@@ -267,7 +267,7 @@ public class UiSetupTests : UiTest
 public class UiHelperTests : UiTest
 {
     [Fact]
-    public void U3_IconTextureTipsDelayAndDataText()
+    public void IconTextureTipsDelayAndDataText()
     {
         Resource("Icon/hero_1.png", "png");
         Shipped("UI/ErrorTips.prefab", "UI/GetResourceTips.prefab");
@@ -304,7 +304,7 @@ public class UiHelperTests : UiTest
     }
 
     [Fact]
-    public void U3_TweenHelpersMoveOverFrames()
+    public void TweenHelpersMoveOverFrames()
     {
         GameObject a = Child(Root, "A"), b = Child(Root, "B"), c = Child(Root, "C"), d = Child(Root, "D");
         d.AddComponent<UISprite>();
@@ -338,7 +338,7 @@ public class UiHelperTests : UiTest
     }
 
     [Fact]
-    public void U3_ModelScreenshotAndCharacterTexturesAndOverlays()
+    public void ModelScreenshotAndCharacterTexturesAndOverlays()
     {
         Data("Monster", "{\"101\":{\"animation\":\"Crab\"}}");
         Resource("Unit/Crab.prefab", "{\"name\":\"Crab\",\"components\":[{\"type\":\"CapsuleCollider\",\"fields\":{\"height\":2}}],\"children\":[{\"name\":\"Model\",\"components\":[{\"type\":\"Animation\"}]}]}");
@@ -412,7 +412,7 @@ public class UiInputTests : UiTest
     }
 
     [Fact]
-    public void U4_NativeScorpioAndLuaClicksWithDebounceAndSound()
+    public void NativeScorpioAndLuaClicksWithDebounceAndSound()
     {
         GameObject btn = Button(out UIEventListener l);
         List<string> clicks = new List<string>();
@@ -439,7 +439,7 @@ public class UiInputTests : UiTest
     }
 
     [Fact]
-    public void U4_SoundChoiceColliderGateAndArguments()
+    public void SoundChoiceColliderGateAndArguments()
     {
         GameObject btn = Button(out UIEventListener l);
         Lua.DoString("pressed = '' function onPress(go, down) pressed = pressed .. tostring(down) end");
@@ -471,7 +471,7 @@ public class UiInputTests : UiTest
     }
 
     [Fact]
-    public void U5_ScriptFunctionAsEachListedDelegateType()
+    public void ScriptFunctionAsEachListedDelegateType()
     {
         DelegateFactory factory = new DelegateFactory();
         object[] got = null;
@@ -513,7 +513,7 @@ public class UiInputTests : UiTest
 public class UiComponentTests : UiTest
 {
     [Fact]
-    public void U6_SortBehaviorKeepsModelsBetweenWidgetsAndClips()
+    public void SortBehaviorKeepsModelsBetweenWidgetsAndClips()
     {
         GameObject panelGo = new GameObject("Panel");
         panelGo.transform.position = new Vector3(50, 0, 0);
@@ -549,7 +549,7 @@ public class UiComponentTests : UiTest
     }
 
     [Fact]
-    public void U6_ViewportCameraFollowsItsAnchorsAndUvScrolls()
+    public void ViewportCameraFollowsItsAnchorsAndUvScrolls()
     {
         MainCam.orthographic = true;
         MainCam.aspect = 2f;
@@ -598,7 +598,7 @@ public class UiHeadScriptTests : UiTest
     }
 
     [Fact]
-    public void U7_IconScriptHandsSetupToItsScript()
+    public void IconScriptHandsSetupToItsScript()
     {
         Head("IconUI", "IconUICScript", "", "Init", "InitEquipStar", "InitEnemy");
         GameObject icon = UI.CreateIcon("IconUI");
@@ -613,7 +613,7 @@ public class UiHeadScriptTests : UiTest
     }
 
     [Fact]
-    public void U7_IslandHeadFollowsTheCircleFlagAndDropsAGridsParams()
+    public void IslandHeadFollowsTheCircleFlagAndDropsAGridsParams()
     {
         Head("IslandHeadUI", "IslandHeadUIScript", "", "Conceal", "ShowInfo");
         IslandHeadUIScript._ParamsJson = new SimpleJson.JsonObject();
@@ -639,7 +639,7 @@ public class UiHeadScriptTests : UiTest
     }
 
     [Fact]
-    public void U7_BuildingHeadTracksItsBuildingAndReportsFlagChanges()
+    public void BuildingHeadTracksItsBuildingAndReportsFlagChanges()
     {
         string slider = "{\"name\":\"Slider\",\"components\":[{\"type\":\"UISlider\"}],\"children\":[{\"name\":\"Icon\",\"components\":[{\"type\":\"UISprite\"}]},{\"name\":\"Foreground\"}]}";
         Head("BuildingHeadUI", "BuildingHeadUIScript", slider, "Test", "SetShowCircle", "SetObjActive", "SetBtnShow", "UpdateBuildingInfo");
@@ -674,7 +674,7 @@ public class UiHeadScriptTests : UiTest
     }
 
     [Fact]
-    public void U7_TutorialPointerPinsItsCircleAndRunsTheStateFunction()
+    public void TutorialPointerPinsItsCircleAndRunsTheStateFunction()
     {
         Head("NewUserUI", "NewUserUIScript", "{\"name\":\"Circle\"}", "Guide");
         MainCam.orthographic = true;
@@ -719,7 +719,7 @@ public class UiLuaComponentTests : UiTest
     }
 
     [Fact]
-    public void U8_LuaTableFunctionsRunOnTheComponentsLifecycle()
+    public void LuaTableFunctionsRunOnTheComponentsLifecycle()
     {
         Lua.DoString(Behaviour);
         Resource("UI/ShopLua.prefab", "{\"name\":\"ShopLua\",\"components\":[{\"type\":\"LuaComponent\",\"fields\":{\"luaScript\":\"ui.shop\"}}]}");
@@ -736,7 +736,7 @@ public class UiLuaComponentTests : UiTest
     }
 
     [Fact]
-    public void U8_AComponentAddedAtRunTimeIsInitialisedByItsCaller()
+    public void AComponentAddedAtRunTimeIsInitialisedByItsCaller()
     {
         Lua.DoString(Behaviour);
         GameObject go = new GameObject("Late");
@@ -791,7 +791,7 @@ public class UiCastleCameraTests : UiTest
     }
 
     [Fact]
-    public void U9_DragPansGlidesAndStaysInBounds()
+    public void DragPansGlidesAndStaysInBounds()
     {
         Vector3 under = Ground(new Vector2(630, 360));
         Drag(ContinuousGesturePhase.Started);
@@ -821,7 +821,7 @@ public class UiCastleCameraTests : UiTest
     }
 
     [Fact]
-    public void U9_TapsSwipesAndPinches()
+    public void TapsSwipesAndPinches()
     {
         Vector3 centre = Ground(new Vector2(640, 360));
         GameObject building = new GameObject("Building_12");
@@ -851,7 +851,7 @@ public class UiCastleCameraTests : UiTest
     }
 
     [Fact]
-    public void U9_OpenScreensAndTheGuideCircleBlockTaps()
+    public void OpenScreensAndTheGuideCircleBlockTaps()
     {
         View("HomeUI");
         View("ShopUI", 5);
@@ -873,7 +873,7 @@ public class UiCastleCameraTests : UiTest
     }
 
     [Fact]
-    public void U9_MoveByMovesExactlyByDeltaThenCallsBack()
+    public void MoveByMovesExactlyByDeltaThenCallsBack()
     {
         Vector3 start = cam.position;
         int done = 0;
@@ -897,7 +897,7 @@ public class UiCastleCameraTests : UiTest
 public class UiSpriteLineTests : UiTest
 {
     [Fact]
-    public void U10_SpriteLinesAlongPointsAndNodes()
+    public void SpriteLinesAlongPointsAndNodes()
     {
         Resource("UI/Route.prefab", "{\"name\":\"Route\",\"components\":[{\"type\":\"SpriteLineRender\",\"fields\":{\"spriteName\":\"dot\",\"width\":2,\"depth\":7,\"posArray\":[[0,0,0],[3,4,0],[3,10,0]]}}]}");
         GameObject route = UI.CreateUI("Route");
