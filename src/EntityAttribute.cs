@@ -41,12 +41,12 @@ public class EntityAttribute
 		set
 		{
 			this.Armor = value;
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int reducedParams = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"ReducedParams"
 			});
-			this.ignoreDamageRate = this.Armor / (this.Armor + (float)@int);
+			this.ignoreDamageRate = this.Armor / (this.Armor + (float)reducedParams);
 		}
 	}
 
@@ -63,17 +63,17 @@ public class EntityAttribute
 		set
 		{
 			this.AtkSpeed = value;
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int attackSpeedNum = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"attackSpeedNum"
 			});
-			int int2 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int intervalNum = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"intervalNum"
 			});
-			this.atkRate = (float)int2 * 1f / (1f + this.AtkSpeed / (float)@int * 1f);
+			this.atkRate = (float)intervalNum * 1f / (1f + this.AtkSpeed / (float)attackSpeedNum * 1f);
 		}
 	}
 
@@ -89,12 +89,12 @@ public class EntityAttribute
 		set
 		{
 			this.Crit = value;
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int critNum = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"critNum"
 			});
-			this.critRate = this.Crit / (this.Crit + (float)@int) * 100f;
+			this.critRate = this.Crit / (this.Crit + (float)critNum) * 100f;
 		}
 	}
 
@@ -107,12 +107,12 @@ public class EntityAttribute
 		set
 		{
 			this.Precision = value;
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int precisionNum = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"precisionNum"
 			});
-			this.precisionRate = this.Precision / (this.Precision + (float)@int) * 100f;
+			this.precisionRate = this.Precision / (this.Precision + (float)precisionNum) * 100f;
 		}
 	}
 
@@ -125,12 +125,12 @@ public class EntityAttribute
 		set
 		{
 			this.Dodge = value;
-			int @int = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int dodgeNum = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"GameParams",
 				"dodgeNum"
 			});
-			this.dodgeRate = this.Dodge / (this.Dodge + (float)@int) * 100f;
+			this.dodgeRate = this.Dodge / (this.Dodge + (float)dodgeNum) * 100f;
 		}
 	}
 
