@@ -46,7 +46,7 @@ public class EntityAttribute
 				"GameParams",
 				"ReducedParams"
 			});
-			this.ignoreDamageRate = this.Armor / (this.Armor + (float)reducedParams);
+			this.ignoreDamageRate = this.Armor / (this.Armor + reducedParams);
 		}
 	}
 
@@ -73,7 +73,7 @@ public class EntityAttribute
 				"GameParams",
 				"intervalNum"
 			});
-			this.atkRate = (float)intervalNum * 1f / (1f + this.AtkSpeed / (float)attackSpeedNum * 1f);
+			this.atkRate = intervalNum / (1f + this.AtkSpeed / attackSpeedNum);
 		}
 	}
 
@@ -94,7 +94,7 @@ public class EntityAttribute
 				"GameParams",
 				"critNum"
 			});
-			this.critRate = this.Crit / (this.Crit + (float)critNum) * 100f;
+			this.critRate = this.Crit / (this.Crit + critNum) * 100f;
 		}
 	}
 
@@ -112,7 +112,7 @@ public class EntityAttribute
 				"GameParams",
 				"precisionNum"
 			});
-			this.precisionRate = this.Precision / (this.Precision + (float)precisionNum) * 100f;
+			this.precisionRate = this.Precision / (this.Precision + precisionNum) * 100f;
 		}
 	}
 
@@ -130,7 +130,7 @@ public class EntityAttribute
 				"GameParams",
 				"dodgeNum"
 			});
-			this.dodgeRate = this.Dodge / (this.Dodge + (float)dodgeNum) * 100f;
+			this.dodgeRate = this.Dodge / (this.Dodge + dodgeNum) * 100f;
 		}
 	}
 
