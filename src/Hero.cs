@@ -138,10 +138,10 @@ public class Hero : Entity
 			"killGainPower"
 		});
 		// Maps skill id to level. A skill missing from it counts as level 0, or not learned.
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		Dictionary<int, int> skillLevels = new Dictionary<int, int>();
 		if (this.type == "FriendChild" || this.type == "EnemyChild" || this.fightInfo.ContainsKey("isfake"))
 		{
-			string @string = Singleton<StaticDataManager>.Instance.GetString(new object[]
+			string order = Singleton<StaticDataManager>.Instance.GetString(new object[]
 			{
 				"Ship",
 				this.id,
@@ -149,31 +149,31 @@ public class Hero : Entity
 			});
 			// skillsorder is a string of digits. 'a' is skipped, 0 means key "skills", and n means
 			// "skillsn". Child or fake units get every listed skill at level 1.
-			for (int i = 0; i < @string.Length; i++)
+			for (int i = 0; i < order.Length; i++)
 			{
-				if (@string[i] != 'a')
+				if (order[i] != 'a')
 				{
-					int num = Convert.ToInt32(@string[i].ToString());
-					string key = "skills" + ((num != 0) ? num.ToString() : string.Empty);
-					int int2 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+					int slot = Convert.ToInt32(order[i].ToString());
+					string key = "skills" + ((slot != 0) ? slot.ToString() : string.Empty);
+					int skillId = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 					{
 						"Ship",
 						this.id,
 						key
 					});
-					dictionary[int2] = 1;
+					skillLevels[skillId] = 1;
 				}
 			}
 		}
 		else
 		{
 			// Throws if the fight info has no skillMsg list.
-			List<JsonObject> list = (List<JsonObject>)this.fightInfo.TryGet("skillMsg");
-			for (int j = 0; j < list.Count; j++)
+			List<JsonObject> skillMsg = (List<JsonObject>)this.fightInfo.TryGet("skillMsg");
+			for (int j = 0; j < skillMsg.Count; j++)
 			{
-				int num2 = Convert.ToInt32(list[j].TryGet("skillId"));
-				int value = Convert.ToInt32(list[j].TryGet("lv"));
-				dictionary[num2] = value;
+				int skillId = Convert.ToInt32(skillMsg[j].TryGet("skillId"));
+				int skillLv = Convert.ToInt32(skillMsg[j].TryGet("lv"));
+				skillLevels[skillId] = skillLv;
 			}
 		}
 		this.speed = Singleton<StaticDataManager>.Instance.GetFloat(new object[]
@@ -182,7 +182,7 @@ public class Hero : Entity
 			this.id,
 			"speed"
 		});
-		string[] array = Singleton<StaticDataManager>.Instance.GetString(new object[]
+		string[] skillEffects = Singleton<StaticDataManager>.Instance.GetString(new object[]
 		{
 			"Ship",
 			this.id,
@@ -195,67 +195,67 @@ public class Hero : Entity
 		// parts throws.
 		for (int k = 0; k < 5; k++)
 		{
-			string key2 = "skills" + ((k != 0) ? k.ToString() : string.Empty);
-			int int3 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			string key = "skills" + ((k != 0) ? k.ToString() : string.Empty);
+			int skillId = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
-				key2
+				key
 			});
-			int int4 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int specialType = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Skill",
-				int3,
+				skillId,
 				"specialType"
 			});
-			int int5 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int skillType = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Skill",
-				int3,
+				skillId,
 				"type"
 			});
 			EntitySkillInfo item;
-			item.skillId = int3;
-			item.skillLv = ((!dictionary.ContainsKey(int3)) ? 0 : dictionary[int3]);
+			item.skillId = skillId;
+			item.skillLv = ((!skillLevels.ContainsKey(skillId)) ? 0 : skillLevels[skillId]);
 			// Passive skills (specialType 1 or type 2) start at battle start only if learned.
-			if (int4 == 1 || int5 == 2)
+			if (specialType == 1 || skillType == 2)
 			{
 				if (item.skillLv != 0)
 				{
-					this.startSkills.Add(int3);
+					this.startSkills.Add(skillId);
 				}
 			}
 			this.skillList.Add(item);
-			this.skillEffectIndexList.Add(Convert.ToInt32(array[k]));
+			this.skillEffectIndexList.Add(Convert.ToInt32(skillEffects[k]));
 		}
 		// Slot 0 is the normal attack and slot 1 is the power skill.
 		this.normalSkill = this.skillList[0].skillId;
 		this.powerSkill = this.skillList[1].skillId;
-		string string2 = Singleton<StaticDataManager>.Instance.GetString(new object[]
+		string skillsOrder = Singleton<StaticDataManager>.Instance.GetString(new object[]
 		{
 			"Ship",
 			this.id,
 			"skillsorder"
 		});
-		for (int l = 0; l < string2.Length; l++)
+		for (int l = 0; l < skillsOrder.Length; l++)
 		{
-			if (string2[l] != 'a')
+			if (skillsOrder[l] != 'a')
 			{
-				int num3 = Convert.ToInt32(string2[l].ToString());
-				string key3 = "skills" + ((num3 != 0) ? num3.ToString() : string.Empty);
-				int num4 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+				int slot = Convert.ToInt32(skillsOrder[l].ToString());
+				string key = "skills" + ((slot != 0) ? slot.ToString() : string.Empty);
+				int skillId = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 				{
 					"Ship",
 					this.id,
-					key3
+					key
 				});
 				// An unlearned skill in the order is replaced by the normal attack, so the queue
 				// length always matches the order.
-				if (!dictionary.ContainsKey(num4))
+				if (!skillLevels.ContainsKey(skillId))
 				{
-					num4 = this.normalSkill;
+					skillId = this.normalSkill;
 				}
-				this.skillQueue.Add(num4);
+				this.skillQueue.Add(skillId);
 			}
 		}
 		this.curRange = Singleton<StaticDataManager>.Instance.GetFloat(new object[]

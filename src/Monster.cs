@@ -85,19 +85,19 @@ public class Monster : Entity
 			this.id,
 			"speed"
 		});
-		string @string = Singleton<StaticDataManager>.Instance.GetString(new object[]
+		string skillsOrder = Singleton<StaticDataManager>.Instance.GetString(new object[]
 		{
 			"Monster",
 			this.id,
 			"skillsorder"
 		});
-		for (int i = 0; i < @string.Length; i++)
+		for (int i = 0; i < skillsOrder.Length; i++)
 		{
-			if (@string[i] != 'a')
+			if (skillsOrder[i] != 'a')
 			{
-				int num = Convert.ToInt32(@string[i].ToString());
-				string key = "skills" + ((num != 0) ? num.ToString() : string.Empty);
-				int int2 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+				int slot = Convert.ToInt32(skillsOrder[i].ToString());
+				string key = "skills" + ((slot != 0) ? slot.ToString() : string.Empty);
+				int skillId = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 				{
 					"Monster",
 					this.id,
@@ -105,13 +105,13 @@ public class Monster : Entity
 				});
 				// A 0 id means an empty slot and is left out of the queue, unlike heroes, which
 				// fall back to the normal attack.
-				if (int2 != 0)
+				if (skillId != 0)
 				{
-					this.skillQueue.Add(int2);
+					this.skillQueue.Add(skillId);
 				}
 			}
 		}
-		string[] array = Singleton<StaticDataManager>.Instance.GetString(new object[]
+		string[] skillEffects = Singleton<StaticDataManager>.Instance.GetString(new object[]
 		{
 			"Monster",
 			this.id,
@@ -122,23 +122,23 @@ public class Monster : Entity
 		});
 		for (int j = 0; j < 5; j++)
 		{
-			string text = "skills" + ((j != 0) ? j.ToString() : string.Empty);
-			int int3 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			string key = "skills" + ((j != 0) ? j.ToString() : string.Empty);
+			int skillId = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Monster",
 				this.id,
-				text
+				key
 			});
-			int int4 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int specialType = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Skill",
-				int3,
+				skillId,
 				"specialType"
 			});
-			int int5 = Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			int skillType = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Skill",
-				int3,
+				skillId,
 				"type"
 			});
 			// Slot 0 is always level 1. Other slots read a level column named after the skill key
@@ -147,18 +147,18 @@ public class Monster : Entity
 			{
 				"Monster",
 				this.id,
-				text + "Lv"
+				key + "Lv"
 			}) : 1;
 			// Unlike heroes, passives start with no level check.
-			if (int4 == 1 || int5 == 2)
+			if (specialType == 1 || skillType == 2)
 			{
-				this.startSkills.Add(int3);
+				this.startSkills.Add(skillId);
 			}
 			EntitySkillInfo item;
-			item.skillId = int3;
+			item.skillId = skillId;
 			item.skillLv = skillLv;
 			this.skillList.Add(item);
-			this.skillEffectIndexList.Add(Convert.ToInt32(array[j]));
+			this.skillEffectIndexList.Add(Convert.ToInt32(skillEffects[j]));
 		}
 		this.normalSkill = this.skillList[0].skillId;
 		this.powerSkill = this.skillList[1].skillId;
