@@ -166,7 +166,7 @@ public class BattleLabelUI : MonoBehaviour
 	private void ShowNext()
 	{
 		Hashtable hashtable = new Hashtable();
-		hashtable.Add("position", new Vector3(base.transform.position.x, base.transform.position.y + (float)m_maxy, base.transform.position.z));
+		hashtable.Add("position", new Vector3(base.transform.position.x, base.transform.position.y + m_maxy, base.transform.position.z));
 		hashtable.Add("time", 0.5f);
 		hashtable.Add("delay", 0.1f);
 		hashtable.Add("islocal", true);

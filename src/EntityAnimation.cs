@@ -318,7 +318,7 @@ public class EntityAnimation : MonoBehaviour
 			if (this.aniTime <= 0f)
 			{
 				this.aniCom.CrossFade("Attack");
-				this.aniTime = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+				this.aniTime = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 				{
 					"GameParams",
 					"worldBossMoveTime"

@@ -27,25 +27,25 @@ public class Hero : Entity
 		{
 			this.curAttr.armor = float.Parse(this.fightInfo.TryGet("armor").ToString());
 			this.curAttr.attack = float.Parse(this.fightInfo.TryGet("attack").ToString());
-			this.curAttr.atkSpeed = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.atkSpeed = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"attackSpeed"
 			});
-			this.curAttr.crit = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.crit = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"crit"
 			});
-			this.curAttr.precision = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.precision = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"precision"
 			});
-			this.curAttr.dodge = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.dodge = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
@@ -70,68 +70,68 @@ public class Hero : Entity
 		}
 		else
 		{
-			this.curAttr.armor = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.armor = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"armor"
 			});
-			this.curAttr.attack = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.attack = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"attack"
 			});
-			this.curAttr.atkSpeed = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.atkSpeed = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"attackSpeed"
 			});
-			this.curAttr.crit = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.crit = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"crit"
 			});
-			this.curAttr.precision = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.precision = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"precision"
 			});
-			this.curAttr.dodge = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+			this.curAttr.dodge = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 			{
 				"Ship",
 				this.id,
 				"dodge"
 			});
 		}
-		this.range = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.range = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Ship",
 			this.id,
 			"range"
 		});
-		this.attackPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.attackPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Ship",
 			this.id,
 			"attackPower"
 		});
-		this.beAttackPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.beAttackPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Ship",
 			this.id,
 			"beAttackPower"
 		});
-		this.maxPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.maxPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Ship",
 			this.id,
 			"maxPower"
 		});
-		this.killGainPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.killGainPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Ship",
 			this.id,

@@ -21,38 +21,38 @@ public class Monster : Entity
 	protected override void InitAttribute()
 	{
 		float instancePowerCoefficient = SceneSingleton<FightManager>.Instance.instancePowerCoefficient;
-		this.curAttr.armor = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.armor = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"_armor"
 		}) * instancePowerCoefficient;
-		this.curAttr.attack = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.attack = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"_ap"
 		}) * instancePowerCoefficient;
 		// Not scaled, so the attack interval is the same at every difficulty.
-		this.curAttr.atkSpeed = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.atkSpeed = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"_attackSpeed"
 		});
-		this.curAttr.crit = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.crit = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"_attackCrit"
 		}) * instancePowerCoefficient;
-		this.curAttr.precision = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.precision = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"_accuracy"
 		}) * instancePowerCoefficient;
-		this.curAttr.dodge = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.curAttr.dodge = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
@@ -64,13 +64,13 @@ public class Monster : Entity
 			this.id,
 			"_attackDistance"
 		});
-		this.attackPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.attackPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
 			"attackPower"
 		});
-		this.beAttackPower = (float)Singleton<StaticDataManager>.Instance.GetInt(new object[]
+		this.beAttackPower = Singleton<StaticDataManager>.Instance.GetInt(new object[]
 		{
 			"Monster",
 			this.id,
