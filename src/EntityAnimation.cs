@@ -54,42 +54,42 @@ public class EntityAnimation : MonoBehaviour
 	/// </summary>
 	public void SyncState(string s)
 	{
-		bool flag = false;
+		bool firstSync = false;
 		// On the first sync, Update runs at once so the state clip starts this frame and does not
 		// wait for the next one.
 		if (this.state == string.Empty)
 		{
-			flag = true;
+			firstSync = true;
 		}
 		this.state = s;
 		this.curAniName = string.Empty;
-		if (flag)
+		if (firstSync)
 		{
 			this.Update();
 		}
 	}
 
 	/// <summary>
-	/// Compares the old and new status lists: list2 collects removed effects and list collects
-	/// added ones. Removals run before additions, so a list that swaps one effect for another still
+	/// Compares the old and new status lists: removedStates collects removed effects and addedStates
+	/// collects added ones. Removals run before additions, so a list that swaps one effect for another still
 	/// ends in the new effect's pose.
 	/// </summary>
 	public void SyncSpacialState(List<string> newList)
 	{
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
+		List<string> addedStates = new List<string>();
+		List<string> removedStates = new List<string>();
 		for (int i = 0; i < this.spacialStateList.Count; i++)
 		{
 			if (!newList.Contains(this.spacialStateList[i]))
 			{
-				list2.Add(this.spacialStateList[i]);
+				removedStates.Add(this.spacialStateList[i]);
 			}
 		}
 		for (int j = 0; j < newList.Count; j++)
 		{
 			if (!this.spacialStateList.Contains(newList[j]))
 			{
-				list.Add(newList[j]);
+				addedStates.Add(newList[j]);
 			}
 		}
 		this.spacialStateList.Clear();
@@ -97,9 +97,9 @@ public class EntityAnimation : MonoBehaviour
 		{
 			this.spacialStateList.Add(newList[k]);
 		}
-		for (int l = 0; l < list2.Count; l++)
+		for (int l = 0; l < removedStates.Count; l++)
 		{
-			if (list2[l] == "Dizzy")
+			if (removedStates[l] == "Dizzy")
 			{
 				if (this.curAniName == "Dizzy")
 				{
@@ -108,7 +108,7 @@ public class EntityAnimation : MonoBehaviour
 				this.curAniName = string.Empty;
 				this.aniTime = 0f;
 			}
-			else if (list2[l] == "StoneGaze")
+			else if (removedStates[l] == "StoneGaze")
 			{
 				// Resets the speed of every clip, which also undoes speed changes not made by
 				// StoneGaze.
@@ -119,9 +119,9 @@ public class EntityAnimation : MonoBehaviour
 				this.aniTime = 0f;
 			}
 		}
-		for (int m = 0; m < list.Count; m++)
+		for (int m = 0; m < addedStates.Count; m++)
 		{
-			if (list[m] == "Dizzy")
+			if (addedStates[m] == "Dizzy")
 			{
 				// A dead unit stays on its Dead pose and does not start the stun clip.
 				if (!this.isDeath)
@@ -132,12 +132,12 @@ public class EntityAnimation : MonoBehaviour
 					this.aniTime = 999999f;
 				}
 			}
-			else if (list[m] == "StoneGaze")
+			else if (addedStates[m] == "StoneGaze")
 			{
 				// Speed 0 freezes the current pose of every clip.
-				foreach (AnimationState animationState2 in this.aniCom)
+				foreach (AnimationState animationState in this.aniCom)
 				{
-					animationState2.speed = 0f;
+					animationState.speed = 0f;
 				}
 				this.aniTime = 999999f;
 			}
@@ -173,21 +173,21 @@ public class EntityAnimation : MonoBehaviour
 	public float DoAnimationOnce(string aniName)
 	{
 		this.InitComponent();
-		string text = aniName;
+		string clipName = aniName;
 		// Dizzy and Transformer have no clip of their own and play Idle. curAniName still keeps
 		// the asked-for name, which is what SyncSpacialState checks for Dizzy.
 		if (aniName == "Dizzy" || aniName == "Transformer")
 		{
-			text = "Idle";
+			clipName = "Idle";
 		}
-		AnimationClip clip = this.aniCom.GetClip(text);
+		AnimationClip clip = this.aniCom.GetClip(clipName);
 		if (clip != null)
 		{
 			this.playPosition = base.transform.localPosition;
 			this.playRotation = base.transform.localRotation;
 			this.aniCom.Stop();
-			this.aniCom.Play(text);
-			if (text == "Dead")
+			this.aniCom.Play(clipName);
+			if (clipName == "Dead")
 			{
 				this.isDeath = true;
 			}
@@ -202,18 +202,18 @@ public class EntityAnimation : MonoBehaviour
 	public float DoAnimationOnceAndStop(string aniName)
 	{
 		this.InitComponent();
-		string text = aniName;
+		string clipName = aniName;
 		if (aniName == "Dizzy" || aniName == "Transformer")
 		{
-			text = "Idle";
+			clipName = "Idle";
 		}
-		AnimationClip clip = this.aniCom.GetClip(text);
+		AnimationClip clip = this.aniCom.GetClip(clipName);
 		if (clip != null)
 		{
 			this.playPosition = base.transform.localPosition;
 			this.playRotation = base.transform.localRotation;
 			this.aniCom.Stop();
-			this.aniCom.Play(text);
+			this.aniCom.Play(clipName);
 			// Holds off state loops with no real timeout until something sets aniTime again.
 			this.aniTime = 99999f;
 			this.curAniName = aniName;
