@@ -96,7 +96,7 @@ public class Entity : MonoBehaviour
 
     public JsonObject fightInfo = new JsonObject();
 
-    protected ScriptComponent heroLiftCom = null;
+    protected ScriptComponent heroLifeCom = null;
 
     protected List<Entity> tailList = new List<Entity>();
     protected Entity childEntity = null;
@@ -200,10 +200,10 @@ public class Entity : MonoBehaviour
         // 创建头顶UI
         GameObject go = Singleton<UIManager>.Instance.CreateUI("HeroLifeUI");
         go.transform.localScale = Vector3.one * 0.6f;
-        heroLiftCom = go.GetComponent<ScriptComponent>();
+        heroLifeCom = go.GetComponent<ScriptComponent>();
 
-        heroLiftCom.CallScorpioScriptFunction("Init", type);
-        heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+        heroLifeCom.CallScorpioScriptFunction("Init", type);
+        heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
 
         SetState("Ready");
         if (type == "Friend")
@@ -292,10 +292,10 @@ public class Entity : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
@@ -312,9 +312,9 @@ public class Entity : MonoBehaviour
 
     private void UpdateHeadUIPos()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.transform.localPosition = Util.WorldToUIPosition(transform.position) + Vector3.up*100;
+            heroLifeCom.transform.localPosition = Util.WorldToUIPosition(transform.position) + Vector3.up*100;
         }
     }
 
@@ -1374,9 +1374,9 @@ public class Entity : MonoBehaviour
         // boosts.
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1490,9 +1490,9 @@ public class Entity : MonoBehaviour
                 // Raises max and current life by the same amount; BuffOver only puts back maxLife.
                 maxLife += buffResult.damage;
                 life += buffResult.damage;
-                if (heroLiftCom != null)
+                if (heroLifeCom != null)
                 {
-                    heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+                    heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
                 }
                 break;
             case BuffType.ChangePower:
@@ -1694,9 +1694,9 @@ public class Entity : MonoBehaviour
 
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1709,10 +1709,10 @@ public class Entity : MonoBehaviour
             life = maxLife;
         }
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
-            heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
+            heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+            heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
         }
 
         if (type == "Friend")
@@ -1739,9 +1739,9 @@ public class Entity : MonoBehaviour
 
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1779,10 +1779,10 @@ public class Entity : MonoBehaviour
         }
         
         life -= damageInfo.damage;
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
-            heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
+            heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+            heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
         }
 
         if (life <= 0 && !dead)
@@ -2196,10 +2196,10 @@ public class Entity : MonoBehaviour
     {
         Dead(false);
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
@@ -2207,18 +2207,18 @@ public class Entity : MonoBehaviour
     {
         Dead(false);
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
     public void HideHpBar()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.gameObject.SetActive(false);
+            heroLifeCom.gameObject.SetActive(false);
         }
     }
 
