@@ -595,9 +595,8 @@ public class Entity : MonoBehaviour
         {
             float angle = i * intervalAngle;
             Vector3 tempPos = Vector3.zero;
-            tempPos.x = center.x + radius * Mathf.Cos(angle * 0.017453292f);
-            // 0.017453292 is π/180, converting degrees to radians.
-            tempPos.z = center.z + radius * Mathf.Sin(angle * 0.017453292f);
+            tempPos.x = center.x + radius * Mathf.Cos(angle * Mathf.Deg2Rad);
+            tempPos.z = center.z + radius * Mathf.Sin(angle * Mathf.Deg2Rad);
 
             if (SceneSingleton<FightManager>.Instance.CheckVacantPos(tempPos, this))
             {
