@@ -1128,8 +1128,8 @@ public class Entity : MonoBehaviour
             // 召唤物属性
             ScriptTable scriptTable = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
             ScriptObject[] scriptObjectArray = new ScriptObject[2];
-            scriptObjectArray[0] = (ScriptObject)scriptTable.Script.CreateObject(summonId);
-            scriptObjectArray[1] = (ScriptObject)scriptTable.Script.CreateObject(skillLv);
+            scriptObjectArray[0] = scriptTable.Script.CreateObject(summonId);
+            scriptObjectArray[1] = scriptTable.Script.CreateObject(skillLv);
             object o = scriptTable.GetValue("GetSummonAtt").Call(scriptObjectArray);
             JsonObject summonAtt = GameData.StrToJson(o.ToString());
 
@@ -1917,8 +1917,8 @@ public class Entity : MonoBehaviour
                 {
                     ScriptTable scriptTable = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
                     ScriptObject[] scriptObjectArray = new ScriptObject[2];
-                    scriptObjectArray[0] = (ScriptObject)scriptTable.Script.CreateObject(skillLv);
-                    scriptObjectArray[1] = (ScriptObject)scriptTable.Script.CreateObject(h);
+                    scriptObjectArray[0] = scriptTable.Script.CreateObject(skillLv);
+                    scriptObjectArray[1] = scriptTable.Script.CreateObject(h);
                     object o = scriptTable.GetValue("GetRevivePercent").Call(scriptObjectArray);
                     string percent = o.ToString();
 

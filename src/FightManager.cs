@@ -1481,7 +1481,7 @@ public class FightManager : SceneSingleton<FightManager>
     public void NewUserFightEnd()
     {
         Scorpio.ScriptTable gameInfo = Singleton<ResManager>.Instance.GetStaticScript("ScriptGameInfo");
-        string sceneName = ((Scorpio.ScriptObject)gameInfo.GetValue("GetMainSceneName")).Call().ToString();
+        string sceneName = gameInfo.GetValue("GetMainSceneName").Call().ToString();
         Singleton<ResManager>.Instance.SwitchScene(sceneName, delegate()
         {
             Singleton<UIManager>.Instance.Push("popall");
