@@ -768,8 +768,8 @@ public class FightManager : SceneSingleton<FightManager>
             }
             // Camera follow: the average z of all live ships, minus 1, and the camera only moves
             // forward, never back. With no live ships this divides by zero.
-            float avgZ = liveFriends.Count + liveEnemies.Count;
-            zSum = zSum / avgZ;
+            float shipCount = liveFriends.Count + liveEnemies.Count;
+            zSum = zSum / shipCount;
             zSum -= 1.0f;
             Vector3 currCamPos = GameData.cameraMain.transform.parent.position;
             if (currCamPos.z < zSum)
