@@ -19,12 +19,12 @@ public class BattleLabelUI : MonoBehaviour
 	public void ShowUITip(string tip, Transform tran, int type, Vector3 newPos, float time)
 	{
 		base.gameObject.layer = LayerMask.NameToLayer("UI");
-		UILabel component = base.transform.Find("Label").GetComponent<UILabel>();
-		component.text = tip;
+		UILabel label = base.transform.Find("Label").GetComponent<UILabel>();
+		label.text = tip;
 		base.transform.SetParent(tran);
 		if (type == 1)
 		{
-			component.color = Color.yellow;
+			label.color = Color.yellow;
 			base.transform.localScale = new Vector3(1f, 1f, 1f);
 			base.transform.localPosition = new Vector3(-80f, 0f, 0f);
 		}
@@ -38,7 +38,7 @@ public class BattleLabelUI : MonoBehaviour
 		{
 			base.transform.localScale = new Vector3(1f, 1f, 1f);
 			base.transform.localPosition = new Vector3(0f, 0f, 0f);
-			component.color = Color.green;
+			label.color = Color.green;
 			TweenColor tweenColor = TweenColor.Begin(base.gameObject, time, new Color(0f, 0f, 0f, 0.5f));
 			tweenColor.to = new Color(1f, 1f, 1f, 0f);
 			tweenColor.delay = 0.3f;
@@ -60,26 +60,26 @@ public class BattleLabelUI : MonoBehaviour
 	public void ShowTips(string tip, Transform tran, int type, string color)
 	{
 		base.gameObject.layer = LayerMask.NameToLayer("Default");
-		UILabel component = base.transform.Find("Label").GetComponent<UILabel>();
+		UILabel label = base.transform.Find("Label").GetComponent<UILabel>();
 		// Gives a start height of 170 or 180 (Random.Range with ints excludes 3), so stacked tips
 		// are less likely to overlap.
 		m_miny = 160 + UnityEngine.Random.Range(1, 3) * 10;
 		m_maxy = 200;
-		component.text = tip;
+		label.text = tip;
 		base.transform.SetParent(tran);
 		if (type == 1)
 		{
 			if (color == "red")
 			{
-				component.color = Color.red;
+				label.color = Color.red;
 			}
 			else if (color == "yellow")
 			{
-				component.color = Color.yellow;
+				label.color = Color.yellow;
 			}
 			else
 			{
-				component.color = new Color(1f, 0.565f, 0f, 1f);
+				label.color = new Color(1f, 0.565f, 0f, 1f);
 			}
 			m_scale = 0.6f;
 			// Starts at zero scale so the ScaleTo below grows the label into view; types 1 to 7
@@ -89,7 +89,7 @@ public class BattleLabelUI : MonoBehaviour
 		}
 		else if (type == 2)
 		{
-			component.color = Color.red;
+			label.color = Color.red;
 			m_scale = 0.6f;
 			base.transform.localScale = new Vector3(0f, 0f, 0f);
 			base.transform.localPosition = new Vector3(0f, 15f, 0f);
@@ -100,7 +100,7 @@ public class BattleLabelUI : MonoBehaviour
 		else if (type == 3)
 		{
 			m_scale = 0.7f;
-			component.color = ((!(color == "yellow")) ? Color.green : Color.yellow);
+			label.color = ((!(color == "yellow")) ? Color.green : Color.yellow);
 			base.transform.localScale = new Vector3(0f, 0f, 0f);
 			base.transform.localPosition = new Vector3(0f, m_miny, 0f);
 		}
@@ -109,7 +109,7 @@ public class BattleLabelUI : MonoBehaviour
 			m_miny = 230;
 			m_maxy = 260;
 			m_scale = 0.7f;
-			component.color = Color.yellow;
+			label.color = Color.yellow;
 			base.transform.localScale = new Vector3(0f, 0f, 0f);
 			base.transform.localPosition = new Vector3(0f, m_miny, 0f);
 		}
@@ -132,7 +132,7 @@ public class BattleLabelUI : MonoBehaviour
 			m_scale = 0.6f;
 			// Wraps the text in an NGUI colour tag, so the color argument is used as the colour
 			// code.
-			component.text = "[" + color + "]" + tip + "[-]";
+			label.text = "[" + color + "]" + tip + "[-]";
 			base.transform.localScale = new Vector3(0f, 0f, 0f);
 			base.transform.localPosition = new Vector3(0f, m_miny, 0f);
 		}
