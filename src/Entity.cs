@@ -870,14 +870,14 @@ public class Entity : MonoBehaviour
                 // Cone aimed at the primary target: it includes units whose angle from that
                 // direction is under half of skillAngle and that are closer than skillRange. For
                 // example, a skillAngle of 90 gives ±45°.
-                Vector3 cureDir = Vector3.Normalize(target.transform.localPosition - transform.localPosition);
+                Vector3 targetDir = Vector3.Normalize(target.transform.localPosition - transform.localPosition);
                 for (int i = 0; i < targetEntitys.Count; i++)
                 {
                     Vector3 compareDir = Vector3.Normalize(targetEntitys[i].transform.localPosition - transform.localPosition);
 
                     float targetDist = Vector3.Distance(targetEntitys[i].transform.localPosition, transform.localPosition);
 
-                    float cosAngle = Vector3.Dot(compareDir, cureDir);
+                    float cosAngle = Vector3.Dot(compareDir, targetDir);
                     cosAngle = Mathf.Acos(cosAngle) * 180 / Mathf.PI;
 
                     if (cosAngle < angle / 2f && targetDist < dist)
