@@ -9,8 +9,8 @@ public class BattleIconUI : MonoBehaviour {
 	}
 	
 	public void ShowIcon(string tip  , Transform uiRoot){
-		int Height = 100;
-		int Height2 = 150;
+		int fromHeight = 100;
+		int toHeight = 150;
 		this.transform.parent = uiRoot.transform;
 		// A negative x scale on the root mirrors it, so the icon is turned 180 degrees about y to
 		// face the camera again.
@@ -22,9 +22,9 @@ public class BattleIconUI : MonoBehaviour {
 		this.transform.localScale = new Vector3(2f,2f,2f);
 		this.transform.localPosition = new Vector3(0,0,0);
 		// Rises from 100 to 150 in local units over 0.8 seconds after a 0.1 second delay, once.
-		TweenPosition tweenPos = TweenPosition.Begin(this.gameObject, 0.8f , new Vector3(0, Height, 0));
-		tweenPos.from = new Vector3(0, Height, 0);
-		tweenPos.to = new Vector3(0, Height2, 0);
+		TweenPosition tweenPos = TweenPosition.Begin(this.gameObject, 0.8f , new Vector3(0, fromHeight, 0));
+		tweenPos.from = new Vector3(0, fromHeight, 0);
+		tweenPos.to = new Vector3(0, toHeight, 0);
 		tweenPos.delay = 0.1f;
 		tweenPos.style = UITweener.Style.Once;
 	}
