@@ -1605,16 +1605,16 @@ public class FightManager : SceneSingleton<FightManager>
         // Fight power difference as a fraction of the player's power, e.g. player 1000 vs required
         // 800 gives 0.2, so the scale is 1 - 0.04 = 0.96; player 800 vs 1000 gives -0.25 and a
         // scale of 1.0625. A player fightPower of zero divides by zero.
-        float chaFightPower = ((SceneSingleton<FightManager>.Instance.fightPower - dataFightPower) * 1.0f) / SceneSingleton<FightManager>.Instance.fightPower;
+        float fightPowerDiff = ((SceneSingleton<FightManager>.Instance.fightPower - dataFightPower) * 1.0f) / SceneSingleton<FightManager>.Instance.fightPower;
         // Both branches square the difference, so the scale is at most 1 when the player is
         // stronger and at least 1 when weaker; the sign only picks the direction.
-        if (chaFightPower > 0)
+        if (fightPowerDiff > 0)
         {
-            return 1 - chaFightPower * chaFightPower;
+            return 1 - fightPowerDiff * fightPowerDiff;
         }
         else
         {
-            return (1 + chaFightPower * chaFightPower);
+            return (1 + fightPowerDiff * fightPowerDiff);
         }
     }
 }
