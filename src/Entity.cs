@@ -96,7 +96,7 @@ public class Entity : MonoBehaviour
 
     public JsonObject fightInfo = new JsonObject();
 
-    protected ScriptComponent heroLiftCom = null;
+    protected ScriptComponent heroLifeCom = null;
 
     protected List<Entity> tailList = new List<Entity>();
     protected Entity childEntity = null;
@@ -200,10 +200,10 @@ public class Entity : MonoBehaviour
         // 创建头顶UI
         GameObject go = Singleton<UIManager>.Instance.CreateUI("HeroLifeUI");
         go.transform.localScale = Vector3.one * 0.6f;
-        heroLiftCom = go.GetComponent<ScriptComponent>();
+        heroLifeCom = go.GetComponent<ScriptComponent>();
 
-        heroLiftCom.CallScorpioScriptFunction("Init", type);
-        heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+        heroLifeCom.CallScorpioScriptFunction("Init", type);
+        heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
 
         SetState("Ready");
         if (type == "Friend")
@@ -292,10 +292,10 @@ public class Entity : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
@@ -312,9 +312,9 @@ public class Entity : MonoBehaviour
 
     private void UpdateHeadUIPos()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.transform.localPosition = Util.WorldToUIPosition(transform.position) + Vector3.up*100;
+            heroLifeCom.transform.localPosition = Util.WorldToUIPosition(transform.position) + Vector3.up*100;
         }
     }
 
@@ -595,9 +595,8 @@ public class Entity : MonoBehaviour
         {
             float angle = i * intervalAngle;
             Vector3 tempPos = Vector3.zero;
-            tempPos.x = center.x + radius * Mathf.Cos(angle * 0.017453292f);
-            // 0.017453292 is π/180, converting degrees to radians.
-            tempPos.z = center.z + radius * Mathf.Sin(angle * 0.017453292f);
+            tempPos.x = center.x + radius * Mathf.Cos(angle * Mathf.Deg2Rad);
+            tempPos.z = center.z + radius * Mathf.Sin(angle * Mathf.Deg2Rad);
 
             if (SceneSingleton<FightManager>.Instance.CheckVacantPos(tempPos, this))
             {
@@ -871,14 +870,14 @@ public class Entity : MonoBehaviour
                 // Cone aimed at the primary target: it includes units whose angle from that
                 // direction is under half of skillAngle and that are closer than skillRange. For
                 // example, a skillAngle of 90 gives ±45°.
-                Vector3 cureDir = Vector3.Normalize(target.transform.localPosition - transform.localPosition);
+                Vector3 targetDir = Vector3.Normalize(target.transform.localPosition - transform.localPosition);
                 for (int i = 0; i < targetEntitys.Count; i++)
                 {
                     Vector3 compareDir = Vector3.Normalize(targetEntitys[i].transform.localPosition - transform.localPosition);
 
                     float targetDist = Vector3.Distance(targetEntitys[i].transform.localPosition, transform.localPosition);
 
-                    float cosAngle = Vector3.Dot(compareDir, cureDir);
+                    float cosAngle = Vector3.Dot(compareDir, targetDir);
                     cosAngle = Mathf.Acos(cosAngle) * 180 / Mathf.PI;
 
                     if (cosAngle < angle / 2f && targetDist < dist)
@@ -1129,8 +1128,8 @@ public class Entity : MonoBehaviour
             // 召唤物属性
             ScriptTable scriptTable = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
             ScriptObject[] scriptObjectArray = new ScriptObject[2];
-            scriptObjectArray[0] = (ScriptObject)scriptTable.Script.CreateObject(summonId);
-            scriptObjectArray[1] = (ScriptObject)scriptTable.Script.CreateObject(skillLv);
+            scriptObjectArray[0] = scriptTable.Script.CreateObject(summonId);
+            scriptObjectArray[1] = scriptTable.Script.CreateObject(skillLv);
             object o = scriptTable.GetValue("GetSummonAtt").Call(scriptObjectArray);
             JsonObject summonAtt = GameData.StrToJson(o.ToString());
 
@@ -1374,9 +1373,9 @@ public class Entity : MonoBehaviour
         // boosts.
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1490,9 +1489,9 @@ public class Entity : MonoBehaviour
                 // Raises max and current life by the same amount; BuffOver only puts back maxLife.
                 maxLife += buffResult.damage;
                 life += buffResult.damage;
-                if (heroLiftCom != null)
+                if (heroLifeCom != null)
                 {
-                    heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+                    heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
                 }
                 break;
             case BuffType.ChangePower:
@@ -1694,9 +1693,9 @@ public class Entity : MonoBehaviour
 
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1709,10 +1708,10 @@ public class Entity : MonoBehaviour
             life = maxLife;
         }
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
-            heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
+            heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+            heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
         }
 
         if (type == "Friend")
@@ -1739,9 +1738,9 @@ public class Entity : MonoBehaviour
 
         if (HasSpacialState("Invincible"))
         {
-            if (heroLiftCom != null)
+            if (heroLifeCom != null)
             {
-                heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
+                heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", FlyTextType.invincible.ToString(), "免疫", 0, false);
             }
             return;
         }
@@ -1779,10 +1778,10 @@ public class Entity : MonoBehaviour
         }
         
         life -= damageInfo.damage;
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
-            heroLiftCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
+            heroLifeCom.CallScorpioScriptFunction("UpdateLife", life, maxLife);
+            heroLifeCom.CallScorpioScriptFunction("ShowFlyTextByInfo", damageInfo.flyType.ToString(), damageInfo.text, damageInfo.damage, damageInfo.crit);
         }
 
         if (life <= 0 && !dead)
@@ -1918,8 +1917,8 @@ public class Entity : MonoBehaviour
                 {
                     ScriptTable scriptTable = Singleton<ResManager>.Instance.GetStaticScript("ScriptCalculation");
                     ScriptObject[] scriptObjectArray = new ScriptObject[2];
-                    scriptObjectArray[0] = (ScriptObject)scriptTable.Script.CreateObject(skillLv);
-                    scriptObjectArray[1] = (ScriptObject)scriptTable.Script.CreateObject(h);
+                    scriptObjectArray[0] = scriptTable.Script.CreateObject(skillLv);
+                    scriptObjectArray[1] = scriptTable.Script.CreateObject(h);
                     object o = scriptTable.GetValue("GetRevivePercent").Call(scriptObjectArray);
                     string percent = o.ToString();
 
@@ -2196,10 +2195,10 @@ public class Entity : MonoBehaviour
     {
         Dead(false);
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
@@ -2207,18 +2206,18 @@ public class Entity : MonoBehaviour
     {
         Dead(false);
 
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            Destroy(heroLiftCom.gameObject);
-            heroLiftCom = null;
+            Destroy(heroLifeCom.gameObject);
+            heroLifeCom = null;
         }
     }
 
     public void HideHpBar()
     {
-        if (heroLiftCom != null)
+        if (heroLifeCom != null)
         {
-            heroLiftCom.gameObject.SetActive(false);
+            heroLifeCom.gameObject.SetActive(false);
         }
     }
 
