@@ -802,15 +802,15 @@ public class WorldMap : MonoBehaviour
     #region 刷新数据
     public WorldUnit GetUnit(string mapId, int islandId)
     {
-        foreach (string str in gridDict.Keys)
+        foreach (string gridKey in gridDict.Keys)
         {
-            if (gridDict[str].mapId == mapId)
+            if (gridDict[gridKey].mapId == mapId)
             {
-                foreach (string str2 in gridDict[str].unitDict.Keys)
+                foreach (string unitKey in gridDict[gridKey].unitDict.Keys)
                 {
-                    if (gridDict[str].unitDict[str2].id == islandId)
+                    if (gridDict[gridKey].unitDict[unitKey].id == islandId)
                     {
-                        return gridDict[str].unitDict[str2];
+                        return gridDict[gridKey].unitDict[unitKey];
                     }
                 }
             }
