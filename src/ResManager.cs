@@ -340,12 +340,12 @@ public class ResManager : Singleton<ResManager>
 			"TxtScript",
 			"StaticData"
 		};
-		bool flag = false;
-		int num = 0;
+		bool needUpdate = false;
+		int totalSize = 0;
 		for (int i = 0; i < 6; i++)
 		{
-			bool flag2 = false;
-			bool flag3 = false;
+			bool isNewer = false;
+			bool needDownload = false;
 			if (this._baseResVersionList.TryGet(new object[]
 			{
 				array[i],
@@ -376,17 +376,17 @@ public class ResManager : Singleton<ResManager>
 						array[i],
 						"p"
 					}).ToString();
-					flag3 = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
+					needDownload = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
 						"v"
 					}).ToString()));
-					flag2 = true;
+					isNewer = true;
 				}
 				else
 				{
-					flag3 = false;
+					needDownload = false;
 				}
 			}
 			else
@@ -398,13 +398,13 @@ public class ResManager : Singleton<ResManager>
 					"v"
 				}) != null)
 				{
-					string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+					string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
 						"p"
 					}).ToString();
-					flag3 = !Caching.IsVersionCached(absoluteUri2, int.Parse(this._resVersionList.TryGet(new object[]
+					needDownload = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
@@ -413,13 +413,13 @@ public class ResManager : Singleton<ResManager>
 				}
 				else
 				{
-					flag3 = false;
+					needDownload = false;
 				}
-				flag2 = true;
+				isNewer = true;
 			}
-			if (flag2 && flag3)
+			if (isNewer && needDownload)
 			{
-				flag = true;
+				needUpdate = true;
 				if (this._resVersionList.TryGet(new object[]
 				{
 					array[i],
@@ -427,7 +427,7 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}) != null)
 				{
-					num += int.Parse(this._resVersionList.TryGet(new object[]
+					totalSize += int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
@@ -436,10 +436,10 @@ public class ResManager : Singleton<ResManager>
 				}
 			}
 		}
-		if (flag)
+		if (needUpdate)
 		{
 			this.UpdateScript.UpdateObj.SetActive(true);
-			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 			this.UpdateStorage = DFinish;
 		}
 		else if (DFinish != null)
