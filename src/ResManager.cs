@@ -1526,21 +1526,21 @@ public class ResManager : Singleton<ResManager>
 								{
 									if (this._resVersionList.ContainsKey("Sound"))
 									{
-										SimpleJson.JsonObject jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-										int num = 0;
-										bool flag = false;
-										for (int i = 0; i < jsonObject.Count; i++)
+										SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+										int version = 0;
+										bool needDownload = false;
+										for (int i = 0; i < soundList.Count; i++)
 										{
-											if (!this.IsSoundLocal(jsonObject.KeysArray[i], out num, out flag))
+											if (!this.IsSoundLocal(soundList.KeysArray[i], out version, out needDownload))
 											{
-												if (flag)
+												if (needDownload)
 												{
-													this._downLoadList.Add("Sound/" + jsonObject.KeysArray[i], ResType.UPDATE);
+													this._downLoadList.Add("Sound/" + soundList.KeysArray[i], ResType.UPDATE);
 													this.loadMaxCnt++;
 													this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 													{
 														"Sound",
-														jsonObject.KeysArray[i],
+														soundList.KeysArray[i],
 														"s"
 													}).ToString());
 												}
@@ -1551,21 +1551,21 @@ public class ResManager : Singleton<ResManager>
 							}
 							else if (this._resVersionList.ContainsKey("Unit"))
 							{
-								SimpleJson.JsonObject jsonObject2 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-								int num2 = 0;
-								bool flag2 = false;
-								for (int j = 0; j < jsonObject2.Count; j++)
+								SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+								int version = 0;
+								bool needDownload = false;
+								for (int j = 0; j < unitList.Count; j++)
 								{
-									if (!this.IsUnitLocal(jsonObject2.KeysArray[j], out num2, out flag2))
+									if (!this.IsUnitLocal(unitList.KeysArray[j], out version, out needDownload))
 									{
-										if (flag2)
+										if (needDownload)
 										{
-											this._downLoadList.Add("Unit/" + jsonObject2.KeysArray[j], ResType.UPDATE);
+											this._downLoadList.Add("Unit/" + unitList.KeysArray[j], ResType.UPDATE);
 											this.loadMaxCnt++;
 											this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 											{
 												"Unit",
-												jsonObject2.KeysArray[j],
+												unitList.KeysArray[j],
 												"s"
 											}).ToString());
 										}
@@ -1575,22 +1575,22 @@ public class ResManager : Singleton<ResManager>
 						}
 						else if (this._resVersionList.ContainsKey("Icon"))
 						{
-							SimpleJson.JsonObject jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							int num3 = 0;
-							bool flag3 = false;
-							jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							for (int k = 0; k < jsonObject3.Count; k++)
+							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							int version = 0;
+							bool needDownload = false;
+							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							for (int k = 0; k < iconList.Count; k++)
 							{
-								if (!this.IsIconLocal(jsonObject3.KeysArray[k], out num3, out flag3))
+								if (!this.IsIconLocal(iconList.KeysArray[k], out version, out needDownload))
 								{
-									if (flag3)
+									if (needDownload)
 									{
-										this._downLoadList.Add("Icon/" + jsonObject3.KeysArray[k], ResType.UPDATE);
+										this._downLoadList.Add("Icon/" + iconList.KeysArray[k], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"Icon",
-											jsonObject3.KeysArray[k],
+											iconList.KeysArray[k],
 											"s"
 										}).ToString());
 									}
@@ -1602,21 +1602,21 @@ public class ResManager : Singleton<ResManager>
 					{
 						if (this._resVersionList.ContainsKey("UI"))
 						{
-							SimpleJson.JsonObject jsonObject4 = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-							int num4 = 0;
-							bool flag4 = false;
-							for (int l = 0; l < jsonObject4.Count; l++)
+							SimpleJson.JsonObject uiList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+							int version = 0;
+							bool needDownload = false;
+							for (int l = 0; l < uiList.Count; l++)
 							{
-								if (!this.IsUIObjLocal(jsonObject4.KeysArray[l], out num4, out flag4))
+								if (!this.IsUIObjLocal(uiList.KeysArray[l], out version, out needDownload))
 								{
-									if (flag4)
+									if (needDownload)
 									{
-										this._downLoadList.Add("UI/" + jsonObject4.KeysArray[l], ResType.UPDATE);
+										this._downLoadList.Add("UI/" + uiList.KeysArray[l], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"UI",
-											jsonObject4.KeysArray[l],
+											uiList.KeysArray[l],
 											"s"
 										}).ToString());
 									}
@@ -1625,22 +1625,22 @@ public class ResManager : Singleton<ResManager>
 						}
 						if (this._resVersionList.ContainsKey("Icon"))
 						{
-							SimpleJson.JsonObject jsonObject5 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							int num5 = 0;
-							bool flag5 = false;
-							jsonObject5 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							for (int m = 0; m < jsonObject5.Count; m++)
+							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							int version = 0;
+							bool needDownload = false;
+							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							for (int m = 0; m < iconList.Count; m++)
 							{
-								if (!this.IsIconLocal(jsonObject5.KeysArray[m], out num5, out flag5))
+								if (!this.IsIconLocal(iconList.KeysArray[m], out version, out needDownload))
 								{
-									if (flag5)
+									if (needDownload)
 									{
-										this._downLoadList.Add("Icon/" + jsonObject5.KeysArray[m], ResType.UPDATE);
+										this._downLoadList.Add("Icon/" + iconList.KeysArray[m], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"Icon",
-											jsonObject5.KeysArray[m],
+											iconList.KeysArray[m],
 											"s"
 										}).ToString());
 									}
@@ -1651,9 +1651,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				else if (this._resVersionList.ContainsKey("StaticData"))
 				{
-					int num6 = 0;
-					bool flag6 = false;
-					if (!this.IsStaticDataLocal(out num6, out flag6) && flag6)
+					int version = 0;
+					bool needDownload = false;
+					if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 					{
 						this._downLoadList.Add("StaticData/StaticData", ResType.UPDATE);
 						this.loadMaxCnt++;
@@ -1670,9 +1670,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				if (this._resVersionList.ContainsKey("StaticData"))
 				{
-					int num7 = 0;
-					bool flag7 = false;
-					if (!this.IsStaticDataLocal(out num7, out flag7) && flag7)
+					int version = 0;
+					bool needDownload = false;
+					if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 					{
 						this._downLoadList.Add("StaticData/StaticData", ResType.UPDATE);
 						this.loadMaxCnt++;
@@ -1686,39 +1686,39 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("UI"))
 				{
-					SimpleJson.JsonObject jsonObject6 = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-					int num8 = 0;
-					bool flag8 = false;
-					for (int n = 0; n < jsonObject6.Count; n++)
+					SimpleJson.JsonObject resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+					int version = 0;
+					bool needDownload = false;
+					for (int n = 0; n < resList.Count; n++)
 					{
-						if (!this.IsUIObjLocal(jsonObject6.KeysArray[n], out num8, out flag8))
+						if (!this.IsUIObjLocal(resList.KeysArray[n], out version, out needDownload))
 						{
-							if (flag8)
+							if (needDownload)
 							{
-								this._downLoadList.Add("UI/" + jsonObject6.KeysArray[n], ResType.UPDATE);
+								this._downLoadList.Add("UI/" + resList.KeysArray[n], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"UI",
-									jsonObject6.KeysArray[n],
+									resList.KeysArray[n],
 									"s"
 								}).ToString());
 							}
 						}
 					}
-					jsonObject6 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-					for (int num9 = 0; jsonObject6 != null && num9 < jsonObject6.Count; num9++)
+					resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+					for (int i = 0; resList != null && i < resList.Count; i++)
 					{
-						if (!this.IsIconLocal(jsonObject6.KeysArray[num9], out num8, out flag8))
+						if (!this.IsIconLocal(resList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag8)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Icon/" + jsonObject6.KeysArray[num9], ResType.UPDATE);
+								this._downLoadList.Add("Icon/" + resList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Icon",
-									jsonObject6.KeysArray[num9],
+									resList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
@@ -1727,21 +1727,21 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("Unit"))
 				{
-					SimpleJson.JsonObject jsonObject7 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-					int num10 = 0;
-					bool flag9 = false;
-					for (int num11 = 0; num11 < jsonObject7.Count; num11++)
+					SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+					int version = 0;
+					bool needDownload = false;
+					for (int i = 0; i < unitList.Count; i++)
 					{
-						if (!this.IsUnitLocal(jsonObject7.KeysArray[num11], out num10, out flag9))
+						if (!this.IsUnitLocal(unitList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag9)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Unit/" + jsonObject7.KeysArray[num11], ResType.UPDATE);
+								this._downLoadList.Add("Unit/" + unitList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Unit",
-									jsonObject7.KeysArray[num11],
+									unitList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
@@ -1750,21 +1750,21 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("Sound"))
 				{
-					SimpleJson.JsonObject jsonObject8 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-					int num12 = 0;
-					bool flag10 = false;
-					for (int num13 = 0; num13 < jsonObject8.Count; num13++)
+					SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+					int version = 0;
+					bool needDownload = false;
+					for (int i = 0; i < soundList.Count; i++)
 					{
-						if (!this.IsSoundLocal(jsonObject8.KeysArray[num13], out num12, out flag10))
+						if (!this.IsSoundLocal(soundList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag10)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Sound/" + jsonObject8.KeysArray[num13], ResType.UPDATE);
+								this._downLoadList.Add("Sound/" + soundList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Sound",
-									jsonObject8.KeysArray[num13],
+									soundList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
