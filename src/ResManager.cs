@@ -1779,29 +1779,29 @@ public class ResManager : Singleton<ResManager>
 	{
 		if (this._resVersionList.ContainsKey("StaticData"))
 		{
-			int num = 0;
-			bool flag = false;
-			if (!this.IsStaticDataLocal(out num, out flag) && flag)
+			int version = 0;
+			bool needDownload = false;
+			if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 			{
 				return true;
 			}
 		}
 		if (this._resVersionList.ContainsKey("UI"))
 		{
-			SimpleJson.JsonObject jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-			int num2 = 0;
-			bool flag2 = false;
-			for (int i = 0; i < jsonObject.Count; i++)
+			SimpleJson.JsonObject resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+			int version = 0;
+			bool needDownload = false;
+			for (int i = 0; i < resList.Count; i++)
 			{
-				if (!this.IsUIObjLocal(jsonObject.KeysArray[i], out num2, out flag2) && flag2)
+				if (!this.IsUIObjLocal(resList.KeysArray[i], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
 			}
-			jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-			for (int j = 0; jsonObject != null && j < jsonObject.Count; j++)
+			resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+			for (int j = 0; resList != null && j < resList.Count; j++)
 			{
-				if (!this.IsIconLocal(jsonObject.KeysArray[j], out num2, out flag2) && flag2)
+				if (!this.IsIconLocal(resList.KeysArray[j], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
@@ -1809,12 +1809,12 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this._resVersionList.ContainsKey("Unit"))
 		{
-			SimpleJson.JsonObject jsonObject2 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-			int num3 = 0;
-			bool flag3 = false;
-			for (int k = 0; k < jsonObject2.Count; k++)
+			SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+			int version = 0;
+			bool needDownload = false;
+			for (int k = 0; k < unitList.Count; k++)
 			{
-				if (!this.IsUnitLocal(jsonObject2.KeysArray[k], out num3, out flag3) && flag3)
+				if (!this.IsUnitLocal(unitList.KeysArray[k], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
@@ -1822,12 +1822,12 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this._resVersionList.ContainsKey("Sound"))
 		{
-			SimpleJson.JsonObject jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-			int num4 = 0;
-			bool flag4 = false;
-			for (int l = 0; l < jsonObject3.Count; l++)
+			SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+			int version = 0;
+			bool needDownload = false;
+			for (int l = 0; l < soundList.Count; l++)
 			{
-				if (!this.IsSoundLocal(jsonObject3.KeysArray[l], out num4, out flag4) && flag4)
+				if (!this.IsSoundLocal(soundList.KeysArray[l], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
