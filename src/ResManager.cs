@@ -452,12 +452,12 @@ public class ResManager : Singleton<ResManager>
 	{
 		GameObject mainCamera = GameObject.Find("Main Camera");
 		mainCamera.GetComponent<Camera>().enabled = true;
-		GameObject gameObject = GameObject.Find("UI Root");
-		GameObject gameObject2 = GameObject.Find("FingerGestures");
-		GameObject gameObject3 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject3);
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.DontDestroyOnLoad(uiRoot);
+		UnityEngine.Object.DontDestroyOnLoad(fingerGestures);
+		UnityEngine.Object.DontDestroyOnLoad(fingerDebug);
 		this._downLoadList.Clear();
 		this._loadList.Clear();
 		this._dFinishStack.Clear();
@@ -536,14 +536,14 @@ public class ResManager : Singleton<ResManager>
 
 	public void SwitchLogin(ResManager.voidDelegate affterSwitch)
 	{
-		GameObject obj = GameObject.Find("Main Camera");
-		GameObject obj2 = GameObject.Find("UI Root");
-		GameObject obj3 = GameObject.Find("FingerGestures");
-		GameObject obj4 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.Destroy(obj);
-		UnityEngine.Object.Destroy(obj2);
-		UnityEngine.Object.Destroy(obj3);
-		UnityEngine.Object.Destroy(obj4);
+		GameObject mainCamera = GameObject.Find("Main Camera");
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.Destroy(mainCamera);
+		UnityEngine.Object.Destroy(uiRoot);
+		UnityEngine.Object.Destroy(fingerGestures);
+		UnityEngine.Object.Destroy(fingerDebug);
 		this._downLoadList.Clear();
 		this._loadList.Clear();
 		this._dFinishStack.Clear();
@@ -1480,14 +1480,14 @@ public class ResManager : Singleton<ResManager>
 	public void Restart()
 	{
 		this.Reset();
-		GameObject obj = GameObject.Find("Main Camera");
-		GameObject gameObject = GameObject.Find("UI Root");
-		GameObject gameObject2 = GameObject.Find("FingerGestures");
-		GameObject gameObject3 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject3);
-		UnityEngine.Object.Destroy(obj);
-		UnityEngine.Object.Destroy(gameObject);
+		GameObject mainCamera = GameObject.Find("Main Camera");
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.DontDestroyOnLoad(fingerGestures);
+		UnityEngine.Object.DontDestroyOnLoad(fingerDebug);
+		UnityEngine.Object.Destroy(mainCamera);
+		UnityEngine.Object.Destroy(uiRoot);
 		Resources.UnloadUnusedAssets();
 		GC.Collect();
 		Application.LoadLevel("LoginScene");
