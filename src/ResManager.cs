@@ -769,12 +769,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("Proto", array[array.Length - 1]);
-			if (textAsset2 == null)
+			TextAsset textAsset = (TextAsset)this._LoadAssetRes("Proto", array[array.Length - 1]);
+			if (textAsset == null)
 			{
 				return null;
 			}
-			return textAsset2.bytes;
+			return textAsset.bytes;
 		}
 	}
 
@@ -2932,18 +2932,18 @@ public class ResManager : Singleton<ResManager>
 		});
 		for (int i = 0; i < array.Length; i++)
 		{
-			TextAsset textAsset2 = scriptBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
-			if (textAsset2 != null)
+			TextAsset scriptAsset = scriptBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScriptStr(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScriptStr(scriptAsset.name, scriptAsset.text);
 				}
 				catch (Exception ex)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name,
+						"Script Error: " + scriptAsset.name,
 						ex
 					});
 					return;
@@ -2965,18 +2965,18 @@ public class ResManager : Singleton<ResManager>
 		for (int i = 0; i < array.Length; i++)
 		{
 			string path = array[i].Replace("\r", string.Empty);
-			TextAsset textAsset2 = Resources.Load("TxtScript/UI/" + path, typeof(TextAsset)) as TextAsset;
-			if (textAsset2 != null)
+			TextAsset scriptAsset = Resources.Load("TxtScript/UI/" + path, typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScriptStr(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScriptStr(scriptAsset.name, scriptAsset.text);
 				}
 				catch (Exception)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name
+						"Script Error: " + scriptAsset.name
 					});
 					return;
 				}
@@ -3763,12 +3763,12 @@ public class ResManager : Singleton<ResManager>
 			'\n'
 		});
 		this._UnLoadAsset("textscript", "TxtScriptList", true);
-		TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "LoginUIScript");
-		if (textAsset2 != null)
+		TextAsset scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "LoginUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "LoginUIScript", true);
 			}
 			catch (Exception ex)
@@ -3777,39 +3777,39 @@ public class ResManager : Singleton<ResManager>
 				{
 					"Script Error: ",
 					ex,
-					textAsset2.name
+					scriptAsset.name
 				});
 			}
 		}
-		textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "ResLoadingUIScript");
-		if (textAsset2 != null)
+		scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "ResLoadingUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "ResLoadingUIScript", true);
 			}
 			catch (Exception)
 			{
 				GameData.LogError(new object[]
 				{
-					"Script Error: " + textAsset2.name
+					"Script Error: " + scriptAsset.name
 				});
 			}
 		}
-		textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "LoadingUIScript");
-		if (textAsset2 != null)
+		scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "LoadingUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "LoadingUIScript", true);
 			}
 			catch (Exception ex2)
 			{
 				GameData.LogError(new object[]
 				{
-					"Script Error: " + textAsset2.name,
+					"Script Error: " + scriptAsset.name,
 					ex2
 				});
 			}
@@ -3817,18 +3817,18 @@ public class ResManager : Singleton<ResManager>
 		for (int i = 0; i < array.Length; i++)
 		{
 			string name = array[i].Replace("\r", string.Empty);
-			textAsset2 = (TextAsset)this._LoadAssetRes("textscript", name);
-			if (textAsset2 != null)
+			scriptAsset = (TextAsset)this._LoadAssetRes("textscript", name);
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				}
 				catch (Exception ex3)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name,
+						"Script Error: " + scriptAsset.name,
 						ex3
 					});
 					break;
