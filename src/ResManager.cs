@@ -2894,12 +2894,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				Scorpio.ScriptCache.CacheScript(textAsset.name, textAsset.text);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
 					"Script Error: " + textAsset.name,
-					ex2
+					ex
 				});
 			}
 		}
@@ -2910,12 +2910,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				Scorpio.ScriptCache.CacheScript(textAsset.name, textAsset.text);
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
 					"Script Error: " + textAsset.name,
-					ex3
+					ex
 				});
 			}
 		}
@@ -3339,7 +3339,7 @@ public class ResManager : Singleton<ResManager>
 			{
 				Launch.Script.LoadStringFromCache(name, string.Empty, true);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
@@ -3347,7 +3347,7 @@ public class ResManager : Singleton<ResManager>
 				});
 				GameData.LogError(new object[]
 				{
-					"Start is error " + ex2
+					"Start is error " + ex
 				});
 			}
 		}
@@ -3805,12 +3805,12 @@ public class ResManager : Singleton<ResManager>
 				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "LoadingUIScript", true);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
 					"Script Error: " + scriptAsset.name,
-					ex2
+					ex
 				});
 			}
 		}
@@ -3824,12 +3824,12 @@ public class ResManager : Singleton<ResManager>
 				{
 					Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
 					GameData.LogError(new object[]
 					{
 						"Script Error: " + scriptAsset.name,
-						ex3
+						ex
 					});
 					break;
 				}
