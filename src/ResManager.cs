@@ -3133,39 +3133,39 @@ public class ResManager : Singleton<ResManager>
 		TextAsset textAsset = Resources.Load("StaticData/staticDataList", typeof(TextAsset)) as TextAsset;
 		string jsonStr = textAsset.text;
 		SimpleJson.JsonObject json = GameData.StrToJson(jsonStr);
-		TextAsset textAsset2 = Resources.Load<TextAsset>("StaticData/messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset2.text);
-		string[] array = json.TryGet("sd").ToString().Split(new char[]
+		TextAsset messageAsset = Resources.Load<TextAsset>("StaticData/messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
+		string[] dataNames = json.TryGet("sd").ToString().Split(new char[]
 		{
 			','
 		});
 		this.staticData = new SimpleJson.JsonObject();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < dataNames.Length; i++)
 		{
-			TextAsset textAsset3 = Resources.Load<TextAsset>("StaticData/" + array[i]);
-			string[] array2 = array[i].Split(new char[]
+			TextAsset dataAsset = Resources.Load<TextAsset>("StaticData/" + dataNames[i]);
+			string[] nameParts = dataNames[i].Split(new char[]
 			{
 				'_'
 			});
-			Singleton<StaticDataManager>.Instance.ReadStaticData(array2[0], textAsset3.text);
+			Singleton<StaticDataManager>.Instance.ReadStaticData(nameParts[0], dataAsset.text);
 		}
 		CSV csv = new CSV();
 		csv.Load("url");
-		SimpleJson.JsonObject json2 = csv.ToJson();
+		SimpleJson.JsonObject urlJson = csv.ToJson();
 		this.staticData.TrySet(new object[]
 		{
 			"url",
-			json2
+			urlJson
 		});
-		string[] array3 = json.TryGet("ss").ToString().Split(new char[]
+		string[] scriptNames = json.TryGet("ss").ToString().Split(new char[]
 		{
 			','
 		});
 		this.staticScriptList.Clear();
-		for (int j = 0; j < array3.Length; j++)
+		for (int j = 0; j < scriptNames.Length; j++)
 		{
-			TextAsset textAsset4 = Resources.Load("StaticData/" + array3[j], typeof(TextAsset)) as TextAsset;
-			if (textAsset4 != null)
+			TextAsset scriptAsset = Resources.Load("StaticData/" + scriptNames[j], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3179,9 +3179,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset4.name, textAsset4.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset4.name));
-					this.staticScriptList.Add(textAsset4.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset4.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
