@@ -3214,11 +3214,11 @@ public class ResManager : Singleton<ResManager>
 		{
 			return;
 		}
-		TextAsset textAsset = staticDataBundle.LoadAsset<TextAsset>("messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset.text);
+		TextAsset messageAsset = staticDataBundle.LoadAsset<TextAsset>("messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
 		this.staticData = new SimpleJson.JsonObject();
-		TextAsset textAsset2 = staticDataBundle.LoadAsset<TextAsset>("table");
-		Singleton<StaticDataManager>.Instance.ReadStaticData(textAsset2.text);
+		TextAsset tableAsset = staticDataBundle.LoadAsset<TextAsset>("table");
+		Singleton<StaticDataManager>.Instance.ReadStaticData(tableAsset.text);
 		CSV csv = new CSV();
 		csv.Load("url", staticDataBundle);
 		SimpleJson.JsonObject json = csv.ToJson();
@@ -3227,12 +3227,12 @@ public class ResManager : Singleton<ResManager>
 			"url",
 			json
 		});
-		string[] array = this.StaticScriptListToArray(staticDataBundle);
+		string[] scriptNames = this.StaticScriptListToArray(staticDataBundle);
 		this.staticScriptList.Clear();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < scriptNames.Length; i++)
 		{
-			TextAsset textAsset3 = staticDataBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
-			if (textAsset3 != null)
+			TextAsset scriptAsset = staticDataBundle.LoadAsset(scriptNames[i], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3246,9 +3246,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset3.name, textAsset3.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset3.name));
-					this.staticScriptList.Add(textAsset3.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset3.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
