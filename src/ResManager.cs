@@ -3679,13 +3679,13 @@ public class ResManager : Singleton<ResManager>
 
     public void _LoadStaticData()
 	{
-		TextAsset textAsset = (TextAsset)this._LoadAssetRes("staticdata", "messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset.text);
+		TextAsset messageAsset = (TextAsset)this._LoadAssetRes("staticdata", "messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
 		this._UnLoadAsset("staticdata", "messageJson", true);
 		this.staticData = new SimpleJson.JsonObject();
 		CSV csv = new CSV();
-		TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("staticdata", "url");
-		csv.Load("url", textAsset2.text);
+		TextAsset urlAsset = (TextAsset)this._LoadAssetRes("staticdata", "url");
+		csv.Load("url", urlAsset.text);
 		SimpleJson.JsonObject json = csv.ToJson();
 		this.staticData.TrySet(new object[]
 		{
@@ -3693,32 +3693,32 @@ public class ResManager : Singleton<ResManager>
 			json
 		});
 		this._UnLoadAsset("staticdata", "url", true);
-		TextAsset textAsset3 = (TextAsset)this._LoadAssetRes("staticdata", "staticDataList");
-		SimpleJson.JsonObject jsonObject = GameData.StrToJson(textAsset3.text);
-		string[] array = jsonObject.TryGet("ss").ToString().Split(new char[]
+		TextAsset listAsset = (TextAsset)this._LoadAssetRes("staticdata", "staticDataList");
+		SimpleJson.JsonObject jsonObject = GameData.StrToJson(listAsset.text);
+		string[] scriptNames = jsonObject.TryGet("ss").ToString().Split(new char[]
 		{
 			','
 		});
-		string[] array2 = jsonObject.TryGet("sd").ToString().Split(new char[]
+		string[] dataNames = jsonObject.TryGet("sd").ToString().Split(new char[]
 		{
 			','
 		});
 		this._UnLoadAsset("staticdata", "staticDataList", true);
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < dataNames.Length; i++)
 		{
-			TextAsset textAsset4 = (TextAsset)this._LoadAssetRes("staticdata", array2[i]);
-			string[] array3 = array2[i].Split(new char[]
+			TextAsset dataAsset = (TextAsset)this._LoadAssetRes("staticdata", dataNames[i]);
+			string[] nameParts = dataNames[i].Split(new char[]
 			{
 				'_'
 			});
-			Singleton<StaticDataManager>.Instance.ReadStaticData(array3[0], textAsset4.text);
-			this._UnLoadAsset("staticdata", array2[i], true);
+			Singleton<StaticDataManager>.Instance.ReadStaticData(nameParts[0], dataAsset.text);
+			this._UnLoadAsset("staticdata", dataNames[i], true);
 		}
 		this.staticScriptList.Clear();
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < scriptNames.Length; j++)
 		{
-			TextAsset textAsset5 = (TextAsset)this._LoadAssetRes("staticdata", array[j]);
-			if (textAsset5 != null)
+			TextAsset scriptAsset = (TextAsset)this._LoadAssetRes("staticdata", scriptNames[j]);
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3732,9 +3732,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset5.name, textAsset5.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset5.name));
-					this.staticScriptList.Add(textAsset5.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset5.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
@@ -3748,7 +3748,7 @@ public class ResManager : Singleton<ResManager>
 					});
 					break;
 				}
-				this._UnLoadAsset("staticdata", array[j], true);
+				this._UnLoadAsset("staticdata", scriptNames[j], true);
 			}
 		}
 	}
