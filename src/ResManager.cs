@@ -1955,13 +1955,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Unit",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2140,13 +2140,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Sound",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2388,13 +2388,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Icon",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2582,13 +2582,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"UI",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2790,8 +2790,8 @@ public class ResManager : Singleton<ResManager>
 					"TxtScript",
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + "TxtScript.unity3d";
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				string absoluteUri = this.webResUrl + "TxtScript.unity3d";
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -3051,8 +3051,8 @@ public class ResManager : Singleton<ResManager>
 					"StaticData",
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + "StaticData.unity3d";
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				string absoluteUri = this.webResUrl + "StaticData.unity3d";
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
