@@ -3388,9 +3388,9 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadResVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
+		string versionUrl = this.webResUrl + "version.txt" + this.GeneratePostfix();
 		int ver = 1;
-		WWW www = new WWW(url1);
+		WWW www = new WWW(versionUrl);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -3930,8 +3930,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.webResUrl + "version.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -4029,8 +4029,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadPackageVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -4143,8 +4143,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadHotfixVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
