@@ -4073,24 +4073,24 @@ public class ResManager : Singleton<ResManager>
 	{
 		this._messageTitle.text = title;
 		this._messageContent.text = content;
-		UIEventListener.VoidDelegate onClick = delegate(GameObject go)
+		UIEventListener.VoidDelegate onYesClick = delegate(GameObject go)
 		{
 			if (yesFun != null)
 			{
 				yesFun();
 			}
 		};
-		UIEventListener.Get(this._messageYesBtn.gameObject).onClick = onClick;
+		UIEventListener.Get(this._messageYesBtn.gameObject).onClick = onYesClick;
 		if (noFun != null)
 		{
-			UIEventListener.VoidDelegate onClick2 = delegate(GameObject go)
+			UIEventListener.VoidDelegate onNoClick = delegate(GameObject go)
 			{
 				if (noFun != null)
 				{
 					noFun();
 				}
 			};
-			UIEventListener.Get(this._messageNoBtn.gameObject).onClick = onClick2;
+			UIEventListener.Get(this._messageNoBtn.gameObject).onClick = onNoClick;
 			this._messageYesBtn.gameObject.transform.position = new Vector3(150f, -144f, 0f);
 			this._messageYesBtn.gameObject.SetActive(true);
 			this._messageNoBtn.gameObject.transform.position = new Vector3(-150f, -144f, 0f);
