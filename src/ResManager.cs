@@ -4210,16 +4210,16 @@ public class ResManager : Singleton<ResManager>
 		Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue("HotfixScript"));
 		this.hotfixScript = (Scorpio.ScriptTable)Launch.Script.GetValue("HotfixScript");
 		this.hotfixScript.GetValue("Init").Call();
-		GameObject sp01 = GameObject.Find("UI Root/Splash/Splash0").gameObject;
-		GameObject sp02 = GameObject.Find("UI Root/Splash/Splash1").gameObject;
-		sp01.SetActive(true);
+		GameObject splash0 = GameObject.Find("UI Root/Splash/Splash0").gameObject;
+		GameObject splash1 = GameObject.Find("UI Root/Splash/Splash1").gameObject;
+		splash0.SetActive(true);
 		Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 		{
-			sp02.SetActive(true);
+			splash1.SetActive(true);
 			Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 			{
-				sp01.SetActive(false);
-				sp02.SetActive(false);
+				splash0.SetActive(false);
+				splash1.SetActive(false);
 				this.Init();
 				this.inited = true;
 			}), 2f);
