@@ -340,12 +340,12 @@ public class ResManager : Singleton<ResManager>
 			"TxtScript",
 			"StaticData"
 		};
-		bool flag = false;
-		int num = 0;
+		bool needUpdate = false;
+		int totalSize = 0;
 		for (int i = 0; i < 6; i++)
 		{
-			bool flag2 = false;
-			bool flag3 = false;
+			bool isNewer = false;
+			bool needDownload = false;
 			if (this._baseResVersionList.TryGet(new object[]
 			{
 				array[i],
@@ -376,17 +376,17 @@ public class ResManager : Singleton<ResManager>
 						array[i],
 						"p"
 					}).ToString();
-					flag3 = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
+					needDownload = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
 						"v"
 					}).ToString()));
-					flag2 = true;
+					isNewer = true;
 				}
 				else
 				{
-					flag3 = false;
+					needDownload = false;
 				}
 			}
 			else
@@ -398,13 +398,13 @@ public class ResManager : Singleton<ResManager>
 					"v"
 				}) != null)
 				{
-					string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+					string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
 						"p"
 					}).ToString();
-					flag3 = !Caching.IsVersionCached(absoluteUri2, int.Parse(this._resVersionList.TryGet(new object[]
+					needDownload = !Caching.IsVersionCached(absoluteUri, int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
@@ -413,13 +413,13 @@ public class ResManager : Singleton<ResManager>
 				}
 				else
 				{
-					flag3 = false;
+					needDownload = false;
 				}
-				flag2 = true;
+				isNewer = true;
 			}
-			if (flag2 && flag3)
+			if (isNewer && needDownload)
 			{
-				flag = true;
+				needUpdate = true;
 				if (this._resVersionList.TryGet(new object[]
 				{
 					array[i],
@@ -427,7 +427,7 @@ public class ResManager : Singleton<ResManager>
 					"s"
 				}) != null)
 				{
-					num += int.Parse(this._resVersionList.TryGet(new object[]
+					totalSize += int.Parse(this._resVersionList.TryGet(new object[]
 					{
 						array[i],
 						array[i],
@@ -436,10 +436,10 @@ public class ResManager : Singleton<ResManager>
 				}
 			}
 		}
-		if (flag)
+		if (needUpdate)
 		{
 			this.UpdateScript.UpdateObj.SetActive(true);
-			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (num / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
+			this.UpdateScript.UpdateLabel.text = "檢測到有更新檔案大小為" + (totalSize / 1000f / 1024f).ToString("f2") + "MB(3G/LTE使用時會產生額外的費用，建議在穩定的WI-FI環境中進行下載), 現在就進行更新嗎 ?";
 			this.UpdateStorage = DFinish;
 		}
 		else if (DFinish != null)
@@ -452,12 +452,12 @@ public class ResManager : Singleton<ResManager>
 	{
 		GameObject mainCamera = GameObject.Find("Main Camera");
 		mainCamera.GetComponent<Camera>().enabled = true;
-		GameObject gameObject = GameObject.Find("UI Root");
-		GameObject gameObject2 = GameObject.Find("FingerGestures");
-		GameObject gameObject3 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject3);
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.DontDestroyOnLoad(uiRoot);
+		UnityEngine.Object.DontDestroyOnLoad(fingerGestures);
+		UnityEngine.Object.DontDestroyOnLoad(fingerDebug);
 		this._downLoadList.Clear();
 		this._loadList.Clear();
 		this._dFinishStack.Clear();
@@ -536,14 +536,14 @@ public class ResManager : Singleton<ResManager>
 
 	public void SwitchLogin(ResManager.voidDelegate affterSwitch)
 	{
-		GameObject obj = GameObject.Find("Main Camera");
-		GameObject obj2 = GameObject.Find("UI Root");
-		GameObject obj3 = GameObject.Find("FingerGestures");
-		GameObject obj4 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.Destroy(obj);
-		UnityEngine.Object.Destroy(obj2);
-		UnityEngine.Object.Destroy(obj3);
-		UnityEngine.Object.Destroy(obj4);
+		GameObject mainCamera = GameObject.Find("Main Camera");
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.Destroy(mainCamera);
+		UnityEngine.Object.Destroy(uiRoot);
+		UnityEngine.Object.Destroy(fingerGestures);
+		UnityEngine.Object.Destroy(fingerDebug);
 		this._downLoadList.Clear();
 		this._loadList.Clear();
 		this._dFinishStack.Clear();
@@ -769,12 +769,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				'/'
 			});
-			TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("Proto", array[array.Length - 1]);
-			if (textAsset2 == null)
+			TextAsset textAsset = (TextAsset)this._LoadAssetRes("Proto", array[array.Length - 1]);
+			if (textAsset == null)
 			{
 				return null;
 			}
-			return textAsset2.bytes;
+			return textAsset.bytes;
 		}
 	}
 
@@ -1480,14 +1480,14 @@ public class ResManager : Singleton<ResManager>
 	public void Restart()
 	{
 		this.Reset();
-		GameObject obj = GameObject.Find("Main Camera");
-		GameObject gameObject = GameObject.Find("UI Root");
-		GameObject gameObject2 = GameObject.Find("FingerGestures");
-		GameObject gameObject3 = GameObject.Find("FingerDebug");
-		UnityEngine.Object.DontDestroyOnLoad(gameObject2);
-		UnityEngine.Object.DontDestroyOnLoad(gameObject3);
-		UnityEngine.Object.Destroy(obj);
-		UnityEngine.Object.Destroy(gameObject);
+		GameObject mainCamera = GameObject.Find("Main Camera");
+		GameObject uiRoot = GameObject.Find("UI Root");
+		GameObject fingerGestures = GameObject.Find("FingerGestures");
+		GameObject fingerDebug = GameObject.Find("FingerDebug");
+		UnityEngine.Object.DontDestroyOnLoad(fingerGestures);
+		UnityEngine.Object.DontDestroyOnLoad(fingerDebug);
+		UnityEngine.Object.Destroy(mainCamera);
+		UnityEngine.Object.Destroy(uiRoot);
 		Resources.UnloadUnusedAssets();
 		GC.Collect();
 		Application.LoadLevel("LoginScene");
@@ -1526,21 +1526,21 @@ public class ResManager : Singleton<ResManager>
 								{
 									if (this._resVersionList.ContainsKey("Sound"))
 									{
-										SimpleJson.JsonObject jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-										int num = 0;
-										bool flag = false;
-										for (int i = 0; i < jsonObject.Count; i++)
+										SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+										int version = 0;
+										bool needDownload = false;
+										for (int i = 0; i < soundList.Count; i++)
 										{
-											if (!this.IsSoundLocal(jsonObject.KeysArray[i], out num, out flag))
+											if (!this.IsSoundLocal(soundList.KeysArray[i], out version, out needDownload))
 											{
-												if (flag)
+												if (needDownload)
 												{
-													this._downLoadList.Add("Sound/" + jsonObject.KeysArray[i], ResType.UPDATE);
+													this._downLoadList.Add("Sound/" + soundList.KeysArray[i], ResType.UPDATE);
 													this.loadMaxCnt++;
 													this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 													{
 														"Sound",
-														jsonObject.KeysArray[i],
+														soundList.KeysArray[i],
 														"s"
 													}).ToString());
 												}
@@ -1551,21 +1551,21 @@ public class ResManager : Singleton<ResManager>
 							}
 							else if (this._resVersionList.ContainsKey("Unit"))
 							{
-								SimpleJson.JsonObject jsonObject2 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-								int num2 = 0;
-								bool flag2 = false;
-								for (int j = 0; j < jsonObject2.Count; j++)
+								SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+								int version = 0;
+								bool needDownload = false;
+								for (int j = 0; j < unitList.Count; j++)
 								{
-									if (!this.IsUnitLocal(jsonObject2.KeysArray[j], out num2, out flag2))
+									if (!this.IsUnitLocal(unitList.KeysArray[j], out version, out needDownload))
 									{
-										if (flag2)
+										if (needDownload)
 										{
-											this._downLoadList.Add("Unit/" + jsonObject2.KeysArray[j], ResType.UPDATE);
+											this._downLoadList.Add("Unit/" + unitList.KeysArray[j], ResType.UPDATE);
 											this.loadMaxCnt++;
 											this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 											{
 												"Unit",
-												jsonObject2.KeysArray[j],
+												unitList.KeysArray[j],
 												"s"
 											}).ToString());
 										}
@@ -1575,22 +1575,22 @@ public class ResManager : Singleton<ResManager>
 						}
 						else if (this._resVersionList.ContainsKey("Icon"))
 						{
-							SimpleJson.JsonObject jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							int num3 = 0;
-							bool flag3 = false;
-							jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							for (int k = 0; k < jsonObject3.Count; k++)
+							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							int version = 0;
+							bool needDownload = false;
+							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							for (int k = 0; k < iconList.Count; k++)
 							{
-								if (!this.IsIconLocal(jsonObject3.KeysArray[k], out num3, out flag3))
+								if (!this.IsIconLocal(iconList.KeysArray[k], out version, out needDownload))
 								{
-									if (flag3)
+									if (needDownload)
 									{
-										this._downLoadList.Add("Icon/" + jsonObject3.KeysArray[k], ResType.UPDATE);
+										this._downLoadList.Add("Icon/" + iconList.KeysArray[k], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"Icon",
-											jsonObject3.KeysArray[k],
+											iconList.KeysArray[k],
 											"s"
 										}).ToString());
 									}
@@ -1602,21 +1602,21 @@ public class ResManager : Singleton<ResManager>
 					{
 						if (this._resVersionList.ContainsKey("UI"))
 						{
-							SimpleJson.JsonObject jsonObject4 = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-							int num4 = 0;
-							bool flag4 = false;
-							for (int l = 0; l < jsonObject4.Count; l++)
+							SimpleJson.JsonObject uiList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+							int version = 0;
+							bool needDownload = false;
+							for (int l = 0; l < uiList.Count; l++)
 							{
-								if (!this.IsUIObjLocal(jsonObject4.KeysArray[l], out num4, out flag4))
+								if (!this.IsUIObjLocal(uiList.KeysArray[l], out version, out needDownload))
 								{
-									if (flag4)
+									if (needDownload)
 									{
-										this._downLoadList.Add("UI/" + jsonObject4.KeysArray[l], ResType.UPDATE);
+										this._downLoadList.Add("UI/" + uiList.KeysArray[l], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"UI",
-											jsonObject4.KeysArray[l],
+											uiList.KeysArray[l],
 											"s"
 										}).ToString());
 									}
@@ -1625,22 +1625,22 @@ public class ResManager : Singleton<ResManager>
 						}
 						if (this._resVersionList.ContainsKey("Icon"))
 						{
-							SimpleJson.JsonObject jsonObject5 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							int num5 = 0;
-							bool flag5 = false;
-							jsonObject5 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-							for (int m = 0; m < jsonObject5.Count; m++)
+							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							int version = 0;
+							bool needDownload = false;
+							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+							for (int m = 0; m < iconList.Count; m++)
 							{
-								if (!this.IsIconLocal(jsonObject5.KeysArray[m], out num5, out flag5))
+								if (!this.IsIconLocal(iconList.KeysArray[m], out version, out needDownload))
 								{
-									if (flag5)
+									if (needDownload)
 									{
-										this._downLoadList.Add("Icon/" + jsonObject5.KeysArray[m], ResType.UPDATE);
+										this._downLoadList.Add("Icon/" + iconList.KeysArray[m], ResType.UPDATE);
 										this.loadMaxCnt++;
 										this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 										{
 											"Icon",
-											jsonObject5.KeysArray[m],
+											iconList.KeysArray[m],
 											"s"
 										}).ToString());
 									}
@@ -1651,9 +1651,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				else if (this._resVersionList.ContainsKey("StaticData"))
 				{
-					int num6 = 0;
-					bool flag6 = false;
-					if (!this.IsStaticDataLocal(out num6, out flag6) && flag6)
+					int version = 0;
+					bool needDownload = false;
+					if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 					{
 						this._downLoadList.Add("StaticData/StaticData", ResType.UPDATE);
 						this.loadMaxCnt++;
@@ -1670,9 +1670,9 @@ public class ResManager : Singleton<ResManager>
 			{
 				if (this._resVersionList.ContainsKey("StaticData"))
 				{
-					int num7 = 0;
-					bool flag7 = false;
-					if (!this.IsStaticDataLocal(out num7, out flag7) && flag7)
+					int version = 0;
+					bool needDownload = false;
+					if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 					{
 						this._downLoadList.Add("StaticData/StaticData", ResType.UPDATE);
 						this.loadMaxCnt++;
@@ -1686,39 +1686,39 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("UI"))
 				{
-					SimpleJson.JsonObject jsonObject6 = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-					int num8 = 0;
-					bool flag8 = false;
-					for (int n = 0; n < jsonObject6.Count; n++)
+					SimpleJson.JsonObject resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+					int version = 0;
+					bool needDownload = false;
+					for (int n = 0; n < resList.Count; n++)
 					{
-						if (!this.IsUIObjLocal(jsonObject6.KeysArray[n], out num8, out flag8))
+						if (!this.IsUIObjLocal(resList.KeysArray[n], out version, out needDownload))
 						{
-							if (flag8)
+							if (needDownload)
 							{
-								this._downLoadList.Add("UI/" + jsonObject6.KeysArray[n], ResType.UPDATE);
+								this._downLoadList.Add("UI/" + resList.KeysArray[n], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"UI",
-									jsonObject6.KeysArray[n],
+									resList.KeysArray[n],
 									"s"
 								}).ToString());
 							}
 						}
 					}
-					jsonObject6 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-					for (int num9 = 0; jsonObject6 != null && num9 < jsonObject6.Count; num9++)
+					resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+					for (int i = 0; resList != null && i < resList.Count; i++)
 					{
-						if (!this.IsIconLocal(jsonObject6.KeysArray[num9], out num8, out flag8))
+						if (!this.IsIconLocal(resList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag8)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Icon/" + jsonObject6.KeysArray[num9], ResType.UPDATE);
+								this._downLoadList.Add("Icon/" + resList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Icon",
-									jsonObject6.KeysArray[num9],
+									resList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
@@ -1727,21 +1727,21 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("Unit"))
 				{
-					SimpleJson.JsonObject jsonObject7 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-					int num10 = 0;
-					bool flag9 = false;
-					for (int num11 = 0; num11 < jsonObject7.Count; num11++)
+					SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+					int version = 0;
+					bool needDownload = false;
+					for (int i = 0; i < unitList.Count; i++)
 					{
-						if (!this.IsUnitLocal(jsonObject7.KeysArray[num11], out num10, out flag9))
+						if (!this.IsUnitLocal(unitList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag9)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Unit/" + jsonObject7.KeysArray[num11], ResType.UPDATE);
+								this._downLoadList.Add("Unit/" + unitList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Unit",
-									jsonObject7.KeysArray[num11],
+									unitList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
@@ -1750,21 +1750,21 @@ public class ResManager : Singleton<ResManager>
 				}
 				if (this._resVersionList.ContainsKey("Sound"))
 				{
-					SimpleJson.JsonObject jsonObject8 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-					int num12 = 0;
-					bool flag10 = false;
-					for (int num13 = 0; num13 < jsonObject8.Count; num13++)
+					SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+					int version = 0;
+					bool needDownload = false;
+					for (int i = 0; i < soundList.Count; i++)
 					{
-						if (!this.IsSoundLocal(jsonObject8.KeysArray[num13], out num12, out flag10))
+						if (!this.IsSoundLocal(soundList.KeysArray[i], out version, out needDownload))
 						{
-							if (flag10)
+							if (needDownload)
 							{
-								this._downLoadList.Add("Sound/" + jsonObject8.KeysArray[num13], ResType.UPDATE);
+								this._downLoadList.Add("Sound/" + soundList.KeysArray[i], ResType.UPDATE);
 								this.loadMaxCnt++;
 								this.loadSize += int.Parse(this._resVersionList.TryGet(new object[]
 								{
 									"Sound",
-									jsonObject8.KeysArray[num13],
+									soundList.KeysArray[i],
 									"s"
 								}).ToString());
 							}
@@ -1779,29 +1779,29 @@ public class ResManager : Singleton<ResManager>
 	{
 		if (this._resVersionList.ContainsKey("StaticData"))
 		{
-			int num = 0;
-			bool flag = false;
-			if (!this.IsStaticDataLocal(out num, out flag) && flag)
+			int version = 0;
+			bool needDownload = false;
+			if (!this.IsStaticDataLocal(out version, out needDownload) && needDownload)
 			{
 				return true;
 			}
 		}
 		if (this._resVersionList.ContainsKey("UI"))
 		{
-			SimpleJson.JsonObject jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
-			int num2 = 0;
-			bool flag2 = false;
-			for (int i = 0; i < jsonObject.Count; i++)
+			SimpleJson.JsonObject resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("UI");
+			int version = 0;
+			bool needDownload = false;
+			for (int i = 0; i < resList.Count; i++)
 			{
-				if (!this.IsUIObjLocal(jsonObject.KeysArray[i], out num2, out flag2) && flag2)
+				if (!this.IsUIObjLocal(resList.KeysArray[i], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
 			}
-			jsonObject = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
-			for (int j = 0; jsonObject != null && j < jsonObject.Count; j++)
+			resList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
+			for (int j = 0; resList != null && j < resList.Count; j++)
 			{
-				if (!this.IsIconLocal(jsonObject.KeysArray[j], out num2, out flag2) && flag2)
+				if (!this.IsIconLocal(resList.KeysArray[j], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
@@ -1809,12 +1809,12 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this._resVersionList.ContainsKey("Unit"))
 		{
-			SimpleJson.JsonObject jsonObject2 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
-			int num3 = 0;
-			bool flag3 = false;
-			for (int k = 0; k < jsonObject2.Count; k++)
+			SimpleJson.JsonObject unitList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Unit");
+			int version = 0;
+			bool needDownload = false;
+			for (int k = 0; k < unitList.Count; k++)
 			{
-				if (!this.IsUnitLocal(jsonObject2.KeysArray[k], out num3, out flag3) && flag3)
+				if (!this.IsUnitLocal(unitList.KeysArray[k], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
@@ -1822,12 +1822,12 @@ public class ResManager : Singleton<ResManager>
 		}
 		if (this._resVersionList.ContainsKey("Sound"))
 		{
-			SimpleJson.JsonObject jsonObject3 = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
-			int num4 = 0;
-			bool flag4 = false;
-			for (int l = 0; l < jsonObject3.Count; l++)
+			SimpleJson.JsonObject soundList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Sound");
+			int version = 0;
+			bool needDownload = false;
+			for (int l = 0; l < soundList.Count; l++)
 			{
-				if (!this.IsSoundLocal(jsonObject3.KeysArray[l], out num4, out flag4) && flag4)
+				if (!this.IsSoundLocal(soundList.KeysArray[l], out version, out needDownload) && needDownload)
 				{
 					return true;
 				}
@@ -1955,13 +1955,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Unit",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2140,13 +2140,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Sound",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2388,13 +2388,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"Icon",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2582,13 +2582,13 @@ public class ResManager : Singleton<ResManager>
 					name,
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + this._resVersionList.TryGet(new object[]
+				string absoluteUri = this.webResUrl + this._resVersionList.TryGet(new object[]
 				{
 					"UI",
 					name,
 					"p"
 				}).ToString();
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2790,8 +2790,8 @@ public class ResManager : Singleton<ResManager>
 					"TxtScript",
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + "TxtScript.unity3d";
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				string absoluteUri = this.webResUrl + "TxtScript.unity3d";
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -2894,12 +2894,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				Scorpio.ScriptCache.CacheScript(textAsset.name, textAsset.text);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
 					"Script Error: " + textAsset.name,
-					ex2
+					ex
 				});
 			}
 		}
@@ -2910,12 +2910,12 @@ public class ResManager : Singleton<ResManager>
 			{
 				Scorpio.ScriptCache.CacheScript(textAsset.name, textAsset.text);
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
 					"Script Error: " + textAsset.name,
-					ex3
+					ex
 				});
 			}
 		}
@@ -2932,18 +2932,18 @@ public class ResManager : Singleton<ResManager>
 		});
 		for (int i = 0; i < array.Length; i++)
 		{
-			TextAsset textAsset2 = scriptBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
-			if (textAsset2 != null)
+			TextAsset scriptAsset = scriptBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScriptStr(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScriptStr(scriptAsset.name, scriptAsset.text);
 				}
 				catch (Exception ex)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name,
+						"Script Error: " + scriptAsset.name,
 						ex
 					});
 					return;
@@ -2965,18 +2965,18 @@ public class ResManager : Singleton<ResManager>
 		for (int i = 0; i < array.Length; i++)
 		{
 			string path = array[i].Replace("\r", string.Empty);
-			TextAsset textAsset2 = Resources.Load("TxtScript/UI/" + path, typeof(TextAsset)) as TextAsset;
-			if (textAsset2 != null)
+			TextAsset scriptAsset = Resources.Load("TxtScript/UI/" + path, typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScriptStr(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScriptStr(scriptAsset.name, scriptAsset.text);
 				}
 				catch (Exception)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name
+						"Script Error: " + scriptAsset.name
 					});
 					return;
 				}
@@ -3051,8 +3051,8 @@ public class ResManager : Singleton<ResManager>
 					"StaticData",
 					"v"
 				}).ToString());
-				string absoluteUri2 = this.webResUrl + "StaticData.unity3d";
-				needDownload = !Caching.IsVersionCached(absoluteUri2, version);
+				string absoluteUri = this.webResUrl + "StaticData.unity3d";
+				needDownload = !Caching.IsVersionCached(absoluteUri, version);
 				return false;
 			}
 			GameData.LogError(new object[]
@@ -3133,39 +3133,39 @@ public class ResManager : Singleton<ResManager>
 		TextAsset textAsset = Resources.Load("StaticData/staticDataList", typeof(TextAsset)) as TextAsset;
 		string jsonStr = textAsset.text;
 		SimpleJson.JsonObject json = GameData.StrToJson(jsonStr);
-		TextAsset textAsset2 = Resources.Load<TextAsset>("StaticData/messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset2.text);
-		string[] array = json.TryGet("sd").ToString().Split(new char[]
+		TextAsset messageAsset = Resources.Load<TextAsset>("StaticData/messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
+		string[] dataNames = json.TryGet("sd").ToString().Split(new char[]
 		{
 			','
 		});
 		this.staticData = new SimpleJson.JsonObject();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < dataNames.Length; i++)
 		{
-			TextAsset textAsset3 = Resources.Load<TextAsset>("StaticData/" + array[i]);
-			string[] array2 = array[i].Split(new char[]
+			TextAsset dataAsset = Resources.Load<TextAsset>("StaticData/" + dataNames[i]);
+			string[] nameParts = dataNames[i].Split(new char[]
 			{
 				'_'
 			});
-			Singleton<StaticDataManager>.Instance.ReadStaticData(array2[0], textAsset3.text);
+			Singleton<StaticDataManager>.Instance.ReadStaticData(nameParts[0], dataAsset.text);
 		}
 		CSV csv = new CSV();
 		csv.Load("url");
-		SimpleJson.JsonObject json2 = csv.ToJson();
+		SimpleJson.JsonObject urlJson = csv.ToJson();
 		this.staticData.TrySet(new object[]
 		{
 			"url",
-			json2
+			urlJson
 		});
-		string[] array3 = json.TryGet("ss").ToString().Split(new char[]
+		string[] scriptNames = json.TryGet("ss").ToString().Split(new char[]
 		{
 			','
 		});
 		this.staticScriptList.Clear();
-		for (int j = 0; j < array3.Length; j++)
+		for (int j = 0; j < scriptNames.Length; j++)
 		{
-			TextAsset textAsset4 = Resources.Load("StaticData/" + array3[j], typeof(TextAsset)) as TextAsset;
-			if (textAsset4 != null)
+			TextAsset scriptAsset = Resources.Load("StaticData/" + scriptNames[j], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3179,9 +3179,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset4.name, textAsset4.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset4.name));
-					this.staticScriptList.Add(textAsset4.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset4.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
@@ -3214,11 +3214,11 @@ public class ResManager : Singleton<ResManager>
 		{
 			return;
 		}
-		TextAsset textAsset = staticDataBundle.LoadAsset<TextAsset>("messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset.text);
+		TextAsset messageAsset = staticDataBundle.LoadAsset<TextAsset>("messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
 		this.staticData = new SimpleJson.JsonObject();
-		TextAsset textAsset2 = staticDataBundle.LoadAsset<TextAsset>("table");
-		Singleton<StaticDataManager>.Instance.ReadStaticData(textAsset2.text);
+		TextAsset tableAsset = staticDataBundle.LoadAsset<TextAsset>("table");
+		Singleton<StaticDataManager>.Instance.ReadStaticData(tableAsset.text);
 		CSV csv = new CSV();
 		csv.Load("url", staticDataBundle);
 		SimpleJson.JsonObject json = csv.ToJson();
@@ -3227,12 +3227,12 @@ public class ResManager : Singleton<ResManager>
 			"url",
 			json
 		});
-		string[] array = this.StaticScriptListToArray(staticDataBundle);
+		string[] scriptNames = this.StaticScriptListToArray(staticDataBundle);
 		this.staticScriptList.Clear();
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < scriptNames.Length; i++)
 		{
-			TextAsset textAsset3 = staticDataBundle.LoadAsset(array[i], typeof(TextAsset)) as TextAsset;
-			if (textAsset3 != null)
+			TextAsset scriptAsset = staticDataBundle.LoadAsset(scriptNames[i], typeof(TextAsset)) as TextAsset;
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3246,9 +3246,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset3.name, textAsset3.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset3.name));
-					this.staticScriptList.Add(textAsset3.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset3.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
@@ -3339,7 +3339,7 @@ public class ResManager : Singleton<ResManager>
 			{
 				Launch.Script.LoadStringFromCache(name, string.Empty, true);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
@@ -3347,7 +3347,7 @@ public class ResManager : Singleton<ResManager>
 				});
 				GameData.LogError(new object[]
 				{
-					"Start is error " + ex2
+					"Start is error " + ex
 				});
 			}
 		}
@@ -3388,9 +3388,9 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadResVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
+		string versionUrl = this.webResUrl + "version.txt" + this.GeneratePostfix();
 		int ver = 1;
-		WWW www = new WWW(url1);
+		WWW www = new WWW(versionUrl);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -3679,13 +3679,13 @@ public class ResManager : Singleton<ResManager>
 
     public void _LoadStaticData()
 	{
-		TextAsset textAsset = (TextAsset)this._LoadAssetRes("staticdata", "messageJson");
-		Singleton<WebManager>.Instance.InitProtocolByJson(textAsset.text);
+		TextAsset messageAsset = (TextAsset)this._LoadAssetRes("staticdata", "messageJson");
+		Singleton<WebManager>.Instance.InitProtocolByJson(messageAsset.text);
 		this._UnLoadAsset("staticdata", "messageJson", true);
 		this.staticData = new SimpleJson.JsonObject();
 		CSV csv = new CSV();
-		TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("staticdata", "url");
-		csv.Load("url", textAsset2.text);
+		TextAsset urlAsset = (TextAsset)this._LoadAssetRes("staticdata", "url");
+		csv.Load("url", urlAsset.text);
 		SimpleJson.JsonObject json = csv.ToJson();
 		this.staticData.TrySet(new object[]
 		{
@@ -3693,32 +3693,32 @@ public class ResManager : Singleton<ResManager>
 			json
 		});
 		this._UnLoadAsset("staticdata", "url", true);
-		TextAsset textAsset3 = (TextAsset)this._LoadAssetRes("staticdata", "staticDataList");
-		SimpleJson.JsonObject jsonObject = GameData.StrToJson(textAsset3.text);
-		string[] array = jsonObject.TryGet("ss").ToString().Split(new char[]
+		TextAsset listAsset = (TextAsset)this._LoadAssetRes("staticdata", "staticDataList");
+		SimpleJson.JsonObject jsonObject = GameData.StrToJson(listAsset.text);
+		string[] scriptNames = jsonObject.TryGet("ss").ToString().Split(new char[]
 		{
 			','
 		});
-		string[] array2 = jsonObject.TryGet("sd").ToString().Split(new char[]
+		string[] dataNames = jsonObject.TryGet("sd").ToString().Split(new char[]
 		{
 			','
 		});
 		this._UnLoadAsset("staticdata", "staticDataList", true);
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < dataNames.Length; i++)
 		{
-			TextAsset textAsset4 = (TextAsset)this._LoadAssetRes("staticdata", array2[i]);
-			string[] array3 = array2[i].Split(new char[]
+			TextAsset dataAsset = (TextAsset)this._LoadAssetRes("staticdata", dataNames[i]);
+			string[] nameParts = dataNames[i].Split(new char[]
 			{
 				'_'
 			});
-			Singleton<StaticDataManager>.Instance.ReadStaticData(array3[0], textAsset4.text);
-			this._UnLoadAsset("staticdata", array2[i], true);
+			Singleton<StaticDataManager>.Instance.ReadStaticData(nameParts[0], dataAsset.text);
+			this._UnLoadAsset("staticdata", dataNames[i], true);
 		}
 		this.staticScriptList.Clear();
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < scriptNames.Length; j++)
 		{
-			TextAsset textAsset5 = (TextAsset)this._LoadAssetRes("staticdata", array[j]);
-			if (textAsset5 != null)
+			TextAsset scriptAsset = (TextAsset)this._LoadAssetRes("staticdata", scriptNames[j]);
+			if (scriptAsset != null)
 			{
 				if (Launch.Script == null)
 				{
@@ -3732,9 +3732,9 @@ public class ResManager : Singleton<ResManager>
 				}
 				try
 				{
-					Launch.Script.LoadStringFromCache(textAsset5.name, textAsset5.text, false);
-					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset5.name));
-					this.staticScriptList.Add(textAsset5.name, (Scorpio.ScriptTable)Launch.Script.GetValue(textAsset5.name));
+					Launch.Script.LoadStringFromCache(scriptAsset.name, scriptAsset.text, false);
+					Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
+					this.staticScriptList.Add(scriptAsset.name, (Scorpio.ScriptTable)Launch.Script.GetValue(scriptAsset.name));
 				}
 				catch (Exception ex)
 				{
@@ -3748,7 +3748,7 @@ public class ResManager : Singleton<ResManager>
 					});
 					break;
 				}
-				this._UnLoadAsset("staticdata", array[j], true);
+				this._UnLoadAsset("staticdata", scriptNames[j], true);
 			}
 		}
 	}
@@ -3763,12 +3763,12 @@ public class ResManager : Singleton<ResManager>
 			'\n'
 		});
 		this._UnLoadAsset("textscript", "TxtScriptList", true);
-		TextAsset textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "LoginUIScript");
-		if (textAsset2 != null)
+		TextAsset scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "LoginUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "LoginUIScript", true);
 			}
 			catch (Exception ex)
@@ -3777,59 +3777,59 @@ public class ResManager : Singleton<ResManager>
 				{
 					"Script Error: ",
 					ex,
-					textAsset2.name
+					scriptAsset.name
 				});
 			}
 		}
-		textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "ResLoadingUIScript");
-		if (textAsset2 != null)
+		scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "ResLoadingUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "ResLoadingUIScript", true);
 			}
 			catch (Exception)
 			{
 				GameData.LogError(new object[]
 				{
-					"Script Error: " + textAsset2.name
+					"Script Error: " + scriptAsset.name
 				});
 			}
 		}
-		textAsset2 = (TextAsset)this._LoadAssetRes("uiscript", "LoadingUIScript");
-		if (textAsset2 != null)
+		scriptAsset = (TextAsset)this._LoadAssetRes("uiscript", "LoadingUIScript");
+		if (scriptAsset != null)
 		{
 			try
 			{
-				Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+				Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				this._UnLoadAsset("uiscript", "LoadingUIScript", true);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				GameData.LogError(new object[]
 				{
-					"Script Error: " + textAsset2.name,
-					ex2
+					"Script Error: " + scriptAsset.name,
+					ex
 				});
 			}
 		}
 		for (int i = 0; i < array.Length; i++)
 		{
 			string name = array[i].Replace("\r", string.Empty);
-			textAsset2 = (TextAsset)this._LoadAssetRes("textscript", name);
-			if (textAsset2 != null)
+			scriptAsset = (TextAsset)this._LoadAssetRes("textscript", name);
+			if (scriptAsset != null)
 			{
 				try
 				{
-					Scorpio.ScriptCache.CacheScript(textAsset2.name, textAsset2.text);
+					Scorpio.ScriptCache.CacheScript(scriptAsset.name, scriptAsset.text);
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
 					GameData.LogError(new object[]
 					{
-						"Script Error: " + textAsset2.name,
-						ex3
+						"Script Error: " + scriptAsset.name,
+						ex
 					});
 					break;
 				}
@@ -3930,8 +3930,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "version.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.webResUrl + "version.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -4029,8 +4029,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadPackageVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.webResUrl + "packageVer.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -4073,24 +4073,24 @@ public class ResManager : Singleton<ResManager>
 	{
 		this._messageTitle.text = title;
 		this._messageContent.text = content;
-		UIEventListener.VoidDelegate onClick = delegate(GameObject go)
+		UIEventListener.VoidDelegate onYesClick = delegate(GameObject go)
 		{
 			if (yesFun != null)
 			{
 				yesFun();
 			}
 		};
-		UIEventListener.Get(this._messageYesBtn.gameObject).onClick = onClick;
+		UIEventListener.Get(this._messageYesBtn.gameObject).onClick = onYesClick;
 		if (noFun != null)
 		{
-			UIEventListener.VoidDelegate onClick2 = delegate(GameObject go)
+			UIEventListener.VoidDelegate onNoClick = delegate(GameObject go)
 			{
 				if (noFun != null)
 				{
 					noFun();
 				}
 			};
-			UIEventListener.Get(this._messageNoBtn.gameObject).onClick = onClick2;
+			UIEventListener.Get(this._messageNoBtn.gameObject).onClick = onNoClick;
 			this._messageYesBtn.gameObject.transform.position = new Vector3(150f, -144f, 0f);
 			this._messageYesBtn.gameObject.SetActive(true);
 			this._messageNoBtn.gameObject.transform.position = new Vector3(-150f, -144f, 0f);
@@ -4143,8 +4143,8 @@ public class ResManager : Singleton<ResManager>
 
 	private IEnumerator DownloadHotfixVersion(ResManager.voidDelegate DFinish = null)
 	{
-		string url1 = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
-		WWW www = new WWW(url1);
+		string url = this.hotfixUrl + "hotfix.txt" + this.GeneratePostfix();
+		WWW www = new WWW(url);
 		this.curWWW = www;
 		this.curWWWName = "Ver";
 		yield return www;
@@ -4210,16 +4210,16 @@ public class ResManager : Singleton<ResManager>
 		Util.AddComponent(base.transform.gameObject, (Scorpio.ScriptTable)Launch.Script.GetValue("HotfixScript"));
 		this.hotfixScript = (Scorpio.ScriptTable)Launch.Script.GetValue("HotfixScript");
 		this.hotfixScript.GetValue("Init").Call();
-		GameObject sp01 = GameObject.Find("UI Root/Splash/Splash0").gameObject;
-		GameObject sp02 = GameObject.Find("UI Root/Splash/Splash1").gameObject;
-		sp01.SetActive(true);
+		GameObject splash0 = GameObject.Find("UI Root/Splash/Splash0").gameObject;
+		GameObject splash1 = GameObject.Find("UI Root/Splash/Splash1").gameObject;
+		splash0.SetActive(true);
 		Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 		{
-			sp02.SetActive(true);
+			splash1.SetActive(true);
 			Singleton<UIManager>.Instance.DelayFunc(new ResManager.voidDelegate(delegate
 			{
-				sp01.SetActive(false);
-				sp02.SetActive(false);
+				splash0.SetActive(false);
+				splash1.SetActive(false);
 				this.Init();
 				this.inited = true;
 			}), 2f);
