@@ -1578,7 +1578,6 @@ public class ResManager : Singleton<ResManager>
 							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
 							int version = 0;
 							bool needDownload = false;
-							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
 							for (int k = 0; k < iconList.Count; k++)
 							{
 								if (!this.IsIconLocal(iconList.KeysArray[k], out version, out needDownload))
@@ -1628,7 +1627,6 @@ public class ResManager : Singleton<ResManager>
 							SimpleJson.JsonObject iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
 							int version = 0;
 							bool needDownload = false;
-							iconList = (SimpleJson.JsonObject)this._resVersionList.TryGet("Icon");
 							for (int m = 0; m < iconList.Count; m++)
 							{
 								if (!this.IsIconLocal(iconList.KeysArray[m], out version, out needDownload))
